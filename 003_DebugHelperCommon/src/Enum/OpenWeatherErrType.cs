@@ -1,0 +1,13 @@
+using System;
+
+namespace DebugHelper.Common.Enum
+{
+    /// <summary>
+    /// Starts at 1, so the zero default matches no member.
+    /// </summary>
+    public enum OpenWeatherErrType
+    {
+        IllegalData = 1,
+        AbnormalErr = 2,
+    }
+}

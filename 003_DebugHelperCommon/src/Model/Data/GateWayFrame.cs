@@ -1,0 +1,60 @@
+using Tuya.Module;
+using Tuya.Util;
+
+namespace DebugHelper.Common.Model.Data
+{
+    /// <summary>
+    /// Gateway frame; same layout and checksum as the Wi-Fi frame, with no serial number field.
+    /// </summary>
+    public class GateWayFrame
+    {
+        /// <summary>
+        /// 帧头
+        /// </summary>
+        [FrameFormat(FieldIndex = 0, FieldType = FrameFieldType.Func, Length = 2)]
+        public byte[] Header { get; set; }
+
+        /// <summary>
+        /// 版本
+        /// </summary>
+        [FrameFormat(FieldIndex = 1, Length = 1)]
+        public byte[] Version { get; set; }
+
+        /// <summary>
+        /// 命令
+        /// </summary>
+        [FrameFormat(FieldIndex = 3, Length = 1)]
+        public byte[] CMD { get; set; }
+
+        /// <summary>
+        /// 数据长度
+        /// </summary>
+        [FrameFormat(FieldIndex = 4, Length = 2)]
+        public byte[] DataLength { get; set; }
+
+        /// <summary>
+        /// 帧数据
+        /// </summary>
+        [FrameFormat(FieldIndex = 5, LengthBy = "DataLength")]
+        public byte[] Data { get; set; }
+
+        /// <summary>
+        /// 校验位
+        /// </summary>
+        [FrameFormat(FieldIndex = 6, FieldType = FrameFieldType.CheckSum, Length = 1)]
+        public byte[] CheckBit { get { return CalculCheck(); } }
+
+        /// <summary>
+        /// 计算校验位
+        /// </summary>
+        /// <returns></returns>
+        protected virtual byte[] CalculCheck()
+        {
+            // The checksum is a one-byte sum over the bytes converted with FrameFieldType.Len.
+            var frame = this.ConvertFrameToBytes(FrameFieldType.Len);
+            var res = CommunicationHelper.Sumcheck(frame.ToArray(), frame.Count);
+
+            return new byte[] { res };
+        }
+    }
+}

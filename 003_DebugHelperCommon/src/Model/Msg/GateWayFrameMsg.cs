@@ -1,0 +1,9 @@
+using DebugHelper.Common.Model.Data;
+
+namespace DebugHelper.Common.Model.Msg
+{
+    public class GateWayFrameMsg : CommonFrame<GateWayFrame>
+    {
+
+    }
+}

@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+
+namespace ComFunction.WiFiCom
+{
+    public class BaseRsp
+    {
+        /// <summary>
+        /// Maps the module's JSON "ret" result flag.
+        /// </summary>
+        [JsonProperty(PropertyName = "ret")]
+        public bool Ret { get; set; }
+    }
+}
