@@ -223,6 +223,7 @@ namespace ElleLin
                 Stream myResponseStream = res.GetResponseStream();
                 StreamReader myStreamReader = new StreamReader(myResponseStream);
                 string retString = myStreamReader.ReadToEnd();
+                res.Close(); // frees the connection: left open, the third call to a host waits for one and times out
                
                 if (!string.IsNullOrEmpty(retString))
                 {
@@ -258,7 +259,7 @@ namespace ElleLin
             
             return CalrebexCloudIf.GetValue(m_LoginUrl, SftVersion, active, Data, version);
         }
-        public static void SetUrlSftVer(string sftVer,string sftName,_LoginUrlType urlType=_LoginUrlType.Release)
+        public static void SetUrlSftVer(string sftVer,string sftName,_LoginUrlType urlType=_LoginUrlType.Release, string loginUrl = null)
         {
             m_UrlType = urlType;
             SftVersion = sftVer;
@@ -273,6 +274,8 @@ namespace ElleLin
                     break;
                       
             }
+            // loginUrl, when given, points the typed calls at another server (e.g. a local stand-in).
+            if (loginUrl != null) m_LoginUrl = loginUrl;
             
 
         }

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace DebugHelper.Tests.ElleLin
 {
+    [Collection("CalrebexLoger")]
     public class CalrebexLogerTests
     {
         [Fact]
