@@ -8,7 +8,6 @@ using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tuya.Module;
 
 namespace DebugHelper.Ble.BLL
 {

@@ -163,7 +163,7 @@ namespace DebugHelper.Ble.BLL
         {
             // Only received log entries are checked for protocol errors, and each error found is
             // shown as its own message.
-            if (log.OpType != Tuya.Module.OperateType.recv) { return; }
+            if (log.OpType != Tuya.Module.OperateType.Receive) { return; }
 
             // 校验是否为私有协议数据包
             List<string> result = protocolCheck.GetErrorData(log.Data, portVer[0], false);

@@ -104,7 +104,7 @@ namespace DebugHelper.Ble.BLL
             try
             {
                 // Rebuilt into bytes only for the log line; parsing works on the frame itself.
-                var rsparr = Tuya.Util.CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.QpackVersion | FrameFieldType.Cmd | FrameFieldType.Length | FrameFieldType.Data).ToArray();
+                var rsparr = Tuya.Util.CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Version | FrameFieldType.Cmd | FrameFieldType.Len | FrameFieldType.Data).ToArray();
                 CommonPara.Log.Info(CommonPara.DebugCloudName + "-接收的串口数据为：" + Function.ByteToHexStr(rsparr));
                 DataAnalysis(frame);
             }

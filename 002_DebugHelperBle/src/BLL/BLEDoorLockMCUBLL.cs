@@ -10,8 +10,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Calrebex.Module;
-using Calrebex.Util;
+using Tuya.Module;
+using Tuya.Util;
 
 namespace DebugHelper.Ble.BLL
 {

@@ -123,7 +123,7 @@ namespace DebugHelper.Ble.BLL
             {
                 // This rebuilds the version, command, length and data fields only for logging; the
                 // frame object itself is what gets parsed.
-                var sp = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Version | FrameFieldType.CMD | FrameFieldType.Len | FrameFieldType.Data).ToArray();
+                var sp = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Version | FrameFieldType.Cmd | FrameFieldType.Len | FrameFieldType.Data).ToArray();
                 CommonPara.Log.Info($"{CommonPara.DebugMcuName}-接收的串口数据为：{Function.ByteToHexStr(sp)}");
                 DataAnalysis(frame);
             }

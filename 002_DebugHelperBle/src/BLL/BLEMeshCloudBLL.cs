@@ -10,9 +10,9 @@ using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Linq;
 using System.Text;
-using Calrebex.Model;
-using Calrebex.Module;
-using Calrebex.Util;
+using Tuya.Model;
+using Tuya.Module;
+using Tuya.Util;
 
 namespace DebugHelper.Ble.BLL
 {
@@ -110,7 +110,7 @@ namespace DebugHelper.Ble.BLL
             {
                 // The frame is reassembled from header, length and checksum fields only for
                 // logging.
-                var Bdata = frame.ConvertFrameToBytes(FrameFieldType.Header | FrameFieldType.Length | FrameFieldType.Verify).ToArray();
+                var Bdata = frame.ConvertFrameToBytes(FrameFieldType.Header | FrameFieldType.Len | FrameFieldType.CheckSum).ToArray();
                 CommonPara.Log.Info(CommonPara.DebugCloudName + "-接收的串口数据为：" +
                                     Function.ByteToHexStr(Bdata));
                 DataAnalysis(frame);

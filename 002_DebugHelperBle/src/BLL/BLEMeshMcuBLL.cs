@@ -88,8 +88,8 @@ namespace DebugHelper.Ble.BLL
                 // the whole frame, not just the payload.
                 byte[] bytes = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Header |
                                                                          FrameFieldType.Version |
-                                                                         FrameFieldType.CMD |
-                                                                         FrameFieldType.Length).ToArray();
+                                                                         FrameFieldType.Cmd |
+                                                                         FrameFieldType.Len).ToArray();
                 CommonPara.Log.Info($"{CommonPara.DebugMcuName}-接收的串口数据为：{Function.ByteToHexStr(bytes)}");
 
                 DataAnalysis(frame);

@@ -9,7 +9,6 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
 using System.Text;
-using Tuya.Module;
 using Tuya.Util;
 
 namespace DebugHelper.Ble.BLL

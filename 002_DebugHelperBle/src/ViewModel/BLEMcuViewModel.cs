@@ -10,7 +10,6 @@ using DebugHelper.Common.Help;
 using System.Linq;
 using System.Collections.Generic;
 using DebugHelper.Common.Enum;
-using Calrebex.Module;
 using System.Collections.ObjectModel;
 
 namespace DebugHelper.Ble.ViewModel

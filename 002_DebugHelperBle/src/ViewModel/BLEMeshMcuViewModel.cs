@@ -15,11 +15,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Tuya.Configuration;
-using Tuya.Entity;
-using Tuya.Module;
-using Tuya.Module.BottomCommunication;
-using Tuya.Module.Logger;
 
 namespace DebugHelper.Ble.ViewModel
 {

@@ -126,7 +126,7 @@ namespace DebugHelper.GateWay.BLL
         private void RecvServerLog (object sender, ComLogInfo log)
         {
             // 发送日志
-            if (log.OpType != OperateType.OPERATE_TYPE_RECV)
+            if (log.OpType != OperateType.Receive)
             {
                 return;
             }

@@ -83,7 +83,7 @@ namespace DebugHelper.GateWay.BLL
         {
             try
             {
-                byte[] buffer = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Head | FrameFieldType.Payload).ToArray();
+                byte[] buffer = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Header | FrameFieldType.Data).ToArray();
                 CommonPara.Log.Info(CommonPara.DebugMcuName + "-接收的串口数据为：" + Function.ByteToHexStr(buffer));
                 DataAnalysis(frame);
             }

@@ -8,8 +8,8 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
 using System.Text;
-using Calrebex.Module;
-using Calrebex.Util;
+using Tuya.Module;
+using Tuya.Util;
 
 namespace DebugHelper.GateWay.BLL
 {

@@ -9,7 +9,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
 using System.Text;
-using Calrebex.Util;
+using Tuya.Util;
 
 namespace DebugHelper.GateWay.BLL
 {

@@ -117,7 +117,7 @@ namespace DebugHelper.NB.BLL
         private void RecvServerLog(object sender, Tuya.Model.ComLogInfo log)
         {
             // Only received data is checked for error frames. Logs of sent data are ignored.
-            if (log.OpType != OperateType.接收数据)
+            if (log.OpType != OperateType.Receive)
             {
                 return;
             }

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Calrebex.Module;
-using Calrebex.Util;
+using Tuya.Module;
+using Tuya.Util;
 using DebugHelper.Compoment;
 using DebugHelper.Common;
 using DebugHelper.Common.Enum;
@@ -91,9 +91,8 @@ namespace DebugHelper.NB.BLL
             // reads, is logged and shown instead of escaping into the receive path.
             try
             {
-                // Only the version, command and data fields, plus the field flagged as Bit, go
-                // into the logged hex; the header is left out.
-                byte[] bytes = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Bit | FrameFieldType.Version | FrameFieldType.Cmd | FrameFieldType.Data).ToArray();
+                // The frame is rebuilt into bytes only for the log line.
+                byte[] bytes = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Len | FrameFieldType.Version | FrameFieldType.Cmd | FrameFieldType.Data).ToArray();
                 CommonPara.Log.Info(CommonPara.DebugMcuName + "-接收的串口数据为：" + bytes.ByteToHexStr());
                 DataAnalysis(frame);
             }

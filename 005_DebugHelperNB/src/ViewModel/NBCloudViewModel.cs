@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using Tuya.Module;
 
 namespace DebugHelper.NB.ViewModel
 {

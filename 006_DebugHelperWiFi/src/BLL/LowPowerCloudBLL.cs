@@ -13,9 +13,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Calrebex.Model;
-using Calrebex.Module;
-using Calrebex.Util;
+using Tuya.Model;
+using Tuya.Module;
+using Tuya.Util;
 
 namespace DebugHelper.WiFi.BLL
 {
@@ -111,7 +111,7 @@ namespace DebugHelper.WiFi.BLL
         {
             // Only device-reported data is checked for JSON errors; logs of frames sent by this
             // tool are ignored.
-            if (log.OpType != OperateType.Report)
+            if (log.OpType != OperateType.Receive)
             {
                 return;
             }

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Tuya.Module;
 using Tuya.Util;
 
 namespace DebugHelper.WiFi.BLL

@@ -155,7 +155,7 @@ namespace DebugHelper.WiFi.BLL
         private void RecvServerLog(object sender, Tuya.Model.ComLogInfo log)
         {
             // Only received data is checked. Log entries for sent data are ignored.
-            if (log.OpType != OperateType.Recv) return;
+            if (log.OpType != OperateType.Receive) return;
             // Each error found in the raw received bytes gets its own error line.
             protocolCheck.GetErrorData(log.Data, mcuCmdVer, false)?.ForEach(p =>
             {

@@ -6,14 +6,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
 using System.Text;
-using Tuya;
-using Tuya.Helper;
-using Tuya.Model;
-using Tuya.Model.Message.Msg;
 using Tuya.Module;
-using Tuya.Module.BottomCommunication.BLL.Communicatinos;
-using Tuya.Module.Dp.BLL;
-using Tuya.Module.Dp.BLL.MCUCommandData;
 using Tuya.Util;
 using Common = DebugHelper.Common;
 

@@ -15,8 +15,8 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Calrebex.Module;
-using Calrebex.Util;
+using Tuya.Module;
+using Tuya.Util;
 
 namespace DebugHelper.WiFi.BLL
 {
@@ -706,7 +706,7 @@ namespace DebugHelper.WiFi.BLL
         {
             try
             {
-                var framedata = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Cmd | FrameFieldType.Data | FrameFieldType.DataLength | FrameFieldType.Header | FrameFieldType.Version).ToArray();
+                var framedata = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Cmd | FrameFieldType.Data | FrameFieldType.Len | FrameFieldType.Header | FrameFieldType.Version).ToArray();
                 CommonPara.Log.Info($"{CommonPara.DebugMcuName}-接收的串口数据为：{Function.ByteToHexStr(framedata)}");
                 DataAnalysis(frame);
             }

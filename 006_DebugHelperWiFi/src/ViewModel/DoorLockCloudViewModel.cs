@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
-using Calrebex.Module;
 
 namespace DebugHelper.WiFi.ViewModel
 {

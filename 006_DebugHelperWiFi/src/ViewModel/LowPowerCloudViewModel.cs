@@ -17,7 +17,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using Calrebex.Module;
 
 namespace DebugHelper.WiFi.ViewModel
 {

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Calrebex.Module;
 
 namespace DebugHelper.WiFi.ViewModel
 {

@@ -14,7 +14,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Calrebex.Module;
 
 namespace DebugHelper.WiFi.ViewModel
 {

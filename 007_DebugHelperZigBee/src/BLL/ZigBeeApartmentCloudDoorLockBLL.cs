@@ -158,7 +158,7 @@ namespace DebugHelper.ZigBee.BLL
         /// <param name="log"></param>
         private void RecvServerLog(object sender, ComLogInfo log)
         {
-            if (log.OpType != OperateType.RECED)
+            if (log.OpType != OperateType.Receive)
             {
                 return;
             }
@@ -191,7 +191,7 @@ namespace DebugHelper.ZigBee.BLL
             // stop the receive handler.
             try
             {
-                var serial = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.NOS).ToArray();
+                var serial = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.All).ToArray();
                 CommonPara.Log.Info(CommonPara.DebugCloudName + "-接收的串口数据为：" + Function.ByteToHexStr(serial));
                 this.DataAnalysis(frame);
             }

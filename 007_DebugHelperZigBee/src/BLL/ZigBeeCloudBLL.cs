@@ -122,7 +122,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 // The frame is rebuilt with length and checksum only for logging. Parsing uses the
                 // frame object itself.
-                var frameBytes = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.LEN | FrameFieldType.SUM).ToArray();
+                var frameBytes = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Len | FrameFieldType.CheckSum).ToArray();
 
                 CommonPara.Log.Info(CommonPara.DebugCloudName + "-接收的串口数据为：" + Function.ByteToHexStr(frameBytes));
 

@@ -6,7 +6,6 @@ using Tuya.Module;
 using Tuya.Util;
 using System.Linq;
 using DebugHelper.Common.Model;
-using Tuya.Module.SingalType;
 using DebugHelper.Common.Model.Data;
 using Newtonsoft.Json;
 using GalaSoft.MvvmLight.Messaging;
@@ -68,7 +67,7 @@ namespace DebugHelper.ZigBee.BLL
         {
             try
             {
-                var recieveData = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.ALL).ToArray();//转换校验和前端口接收数据
+                var recieveData = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.All).ToArray();//转换校验和前端口接收数据
                 CommonPara.Log.Info(CommonPara.DebugMcuName + "-接收的串口数据为：" + Function.ByteToHexStr(recieveData));
                 DataAnalysis(frame);
             }

@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Calrebex.Util;
+using Tuya.Util;
 
 
 namespace DebugHelper.ZigBee.BLL
@@ -19,7 +19,7 @@ namespace DebugHelper.ZigBee.BLL
     /// <summary>
     /// ZigBee门锁协议通信逻辑，实现ZigBee的MCU调试的数据层和应用层通信，支持OTA升级标志位
     /// </summary>
-    public class ZigbeeMcuDoorClockSever : Calrebex.Module.CommunicationServer
+    public class ZigbeeMcuDoorClockSever : Tuya.Module.CommunicationServer
     {
         /// <summary>
         /// OTA支持标识

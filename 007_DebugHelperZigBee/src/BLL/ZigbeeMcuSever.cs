@@ -3,8 +3,8 @@ using System.Text;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using GalaSoft.MvvmLight.Messaging;
-using Calrebex.Module;
-using Calrebex.Util;
+using Tuya.Module;
+using Tuya.Util;
 
 namespace DebugHelper.ZigBee.BLL
 {

@@ -13,10 +13,7 @@ using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
 using System.Text;
-using Calrebex.Circuit.Common.Communication;
-using Calrebex.Circuit.Model.Enum;
-using Calrebex.Module;
-using Calrebex.Util;
+using Tuya.Util;
 
 namespace DebugHelper.ZigBee.BLL
 {

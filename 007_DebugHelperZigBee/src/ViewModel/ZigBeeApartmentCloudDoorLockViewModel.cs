@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DebugHelper.ZigBee.BLL;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Help;
-using Calrebex.Core;
 using DebugHelper.Common;
 using DebugHelper.Common.Enum;
 using System.IO.Ports;

@@ -10,7 +10,6 @@ using DebugHelper.Common.Help;
 using DebugHelper.ZigBee.BLL;
 using DebugHelper.ZigBee.Model;
 using DebugHelper.Common.ViewModel;
-using Tuya.Module;
 using DebugHelper.Common.Model;
 using DebugHelper.Common;
 using DebugHelper.Common.CustomControl.Dp;

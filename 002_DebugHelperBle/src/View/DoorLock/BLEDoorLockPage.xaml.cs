@@ -1,5 +1,4 @@
 using DebugHelper.Ble.ViewModel.doorlock;
-using Calrebex.Module.BottomCommunication.model.doorlock;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;

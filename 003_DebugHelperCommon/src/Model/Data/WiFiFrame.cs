@@ -64,9 +64,9 @@ namespace DebugHelper.Common.Model.Data
         /// <returns></returns>
         public int GetReceiveLen()
         {
-            // Gives the length of the bytes converted with FrameFieldType.Serial; it matches
+            // Gives the length of the bytes converted with FrameFieldType.All; it matches
             // GetReceiveData().Length.
-            return this.ConvertFrameToBytes(FrameFieldType.Serial).Count;
+            return this.ConvertFrameToBytes(FrameFieldType.All).Count;
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace DebugHelper.Common.Model.Data
         /// </summary>
         public byte[] GetReceiveData()
         {
-            return this.ConvertFrameToBytes(FrameFieldType.Serial).ToArray();
+            return this.ConvertFrameToBytes(FrameFieldType.All).ToArray();
         }
 
     }

@@ -155,7 +155,7 @@ namespace DebugHelper.Common.View.Controls
             // bytes and shown as hex; otherwise the raw bareData bytes are shown. Only the
             // collection and RichTextBox updates are marshalled to the UI thread.
             string showMsg = String.Format("[{0}]->{1}\r\n", msg.timestamp, msg.msg);
-            showMsg += msg.Data != null ? Function.ByteToHexStr(Calrebex.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
+            showMsg += msg.Data != null ? Function.ByteToHexStr(Tuya.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
             // InvokeAsync keeps the sending thread from waiting on the UI, but messages are still
             // applied in the order they were queued.
             Dispatcher.InvokeAsync(() =>
@@ -168,7 +168,7 @@ namespace DebugHelper.Common.View.Controls
         private void registerBle(BLEFrameMsg msg)
         {
             string showMsg = String.Format("[{0}]->{1}\r\n", msg.timestamp, msg.msg);
-            showMsg += msg.Data != null ? Function.ByteToHexStr(Calrebex.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
+            showMsg += msg.Data != null ? Function.ByteToHexStr(Tuya.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
             Dispatcher.InvokeAsync(() =>
             {
                 bleListmsg.Add(msg);
@@ -179,7 +179,7 @@ namespace DebugHelper.Common.View.Controls
         private void registerGateway(GateWayFrameMsg msg)
         {
             string showMsg = String.Format("[{0}]->{1}\r\n", msg.timestamp, msg.msg);
-            showMsg += msg.Data != null ? Function.ByteToHexStr(Calrebex.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
+            showMsg += msg.Data != null ? Function.ByteToHexStr(Tuya.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
             Dispatcher.InvokeAsync(() =>
             {
                 gatewaylistmsg.Add(msg);
@@ -190,7 +190,7 @@ namespace DebugHelper.Common.View.Controls
         private void registerWiFi(WiFiFrameMsg msg)
         {
             string showMsg = String.Format("[{0}]->{1}\r\n", msg.timestamp, msg.msg);
-            showMsg += msg.Data != null ? Function.ByteToHexStr(Calrebex.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
+            showMsg += msg.Data != null ? Function.ByteToHexStr(Tuya.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
             Dispatcher.InvokeAsync(() =>
             {
                 wifiFrameMsg.Add(msg);
@@ -201,7 +201,7 @@ namespace DebugHelper.Common.View.Controls
         private void registerNB(NBFrameMsg msg)
         {
             string showMsg = String.Format("[{0}]->{1}\r\n", msg.timestamp, msg.msg);
-            showMsg += msg.Data != null ? Function.ByteToHexStr(Calrebex.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
+            showMsg += msg.Data != null ? Function.ByteToHexStr(Tuya.Util.CommunicationHelper.ConvertFrameToBytes(msg.Data)) : Function.ByteToHexStr(msg.bareData);
             Dispatcher.InvokeAsync(() =>
             {
                 nbFrameMsg.Add(msg);
