@@ -1,9 +1,7 @@
 namespace DebugHelper.GateWay.Model
 {
-    using DebugHelper.Common.Core;
     using DebugHelper.Common.Enum;
     using DebugHelper.Common.Model;
-    using DebugHelper.GateWay.Res;
     using DebugHelper.GateWay.ViewModel;
     using GalaSoft.MvvmLight;
     using System.Collections.Generic;

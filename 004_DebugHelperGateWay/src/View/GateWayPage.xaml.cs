@@ -3,11 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using DebugHelper.Common;
-using DebugHelper.GateWayAdpter;
 using System.IO.Ports;
 using DebugHelper.GateWay.Model;
-using DebugHelper.Common.SundryClass;
-using DebugHelper.Common.LogInfo;
 using MahApps.Metro.Controls.Dialogs;
 using DebugHelper.Common.Help;
 
