@@ -60,7 +60,7 @@ namespace DebugHelper.GateWay.BLL
 
         public GateWayCloudBLL ()
         {
-            debugHelperType = DebugHelperType.GATEWAY_CLOUD;
+            debugHelperType = DebugHelperType.Gateway;
             portVer = new byte[1];
             framePattern = new GateWayFrame
             {
@@ -142,9 +142,9 @@ namespace DebugHelper.GateWay.BLL
                 GateWayFrameMsg frameMsg = new GateWayFrameMsg()
                 {
                     Data = null,
-                    state = DataState.DATA_OK,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
-                    msgType = MsgType.ERR,
+                    msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
                 };
                 SendToShowControl(frameMsg);
@@ -181,7 +181,7 @@ namespace DebugHelper.GateWay.BLL
             //ver:03下且CMD不为0x01
             if (frame.Version[0] == otherCmd && frame.CMD[0] != 0x01)
             {
-                DefaultSend(frame, DebugHelperType.GATEWAY_CLOUD);
+                DefaultSend(frame, DebugHelperType.Gateway);
                 return;
             }
 
@@ -340,7 +340,7 @@ namespace DebugHelper.GateWay.BLL
                     RecvSyncSubDev(frame);
                     break;
                 default:
-                    DefaultSend(frame, DebugHelperType.GATEWAY_CLOUD);
+                    DefaultSend(frame, DebugHelperType.Gateway);
                     break;
             }
         }
@@ -357,7 +357,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -369,7 +369,7 @@ namespace DebugHelper.GateWay.BLL
             // the status report waits for a valid reply.
             if (prdInfo == null)
             {
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 SendToShowControl(dataFrame);
                
                 return;
@@ -406,7 +406,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -437,7 +437,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -455,7 +455,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -482,7 +482,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -501,7 +501,7 @@ namespace DebugHelper.GateWay.BLL
             else
             {
                 dataFrame.msg += SingletonInfo.GetInstance().globalresdic["Tip_ConfModeErr"].ToString() + frame.Data[0].ToString("d");
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 SendToShowControl(dataFrame);
                 return;
             }
@@ -526,7 +526,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -544,7 +544,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -562,7 +562,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -586,7 +586,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -608,7 +608,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -618,7 +618,7 @@ namespace DebugHelper.GateWay.BLL
             if (heartbeatInfo == null || string.IsNullOrEmpty(heartbeatInfo.SubId))
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 SendToShowControl(dataFrame);
                 return;
             }
@@ -640,7 +640,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -678,7 +678,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -693,7 +693,7 @@ namespace DebugHelper.GateWay.BLL
             // and be the same length. Otherwise the frame is shown as an error and not forwarded.
             if (groupInfo == null || groupInfo.IdList == null || groupInfo.RetList == null || groupInfo.IdList.Count <= 0 || groupInfo.IdList.Count != groupInfo.RetList.Count)
             {
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 dataFrame.msg += SingletonInfo.GetInstance().globalresdic["Tip_AddGroupDataErr"].ToString();
             }
             else
@@ -709,7 +709,7 @@ namespace DebugHelper.GateWay.BLL
             SendToShowControl(dataFrame);
 
             // Only a validated group reply is passed on to the view model.
-            if (dataFrame.msgType != MsgType.ERR)
+            if (dataFrame.msgType != MsgType.Error)
             {
                 Messenger.Default.Send(groupInfo, AddGroupSubDevMsgId);
             }
@@ -724,7 +724,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -737,7 +737,7 @@ namespace DebugHelper.GateWay.BLL
             DevGroupInfo groupInfo = JsonConvert.DeserializeObject<DevGroupInfo>(recvJson);
             if (groupInfo == null || groupInfo.IdList == null || groupInfo.RetList == null || groupInfo.IdList.Count <= 0 || groupInfo.IdList.Count != groupInfo.RetList.Count)
             {
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 dataFrame.msg += SingletonInfo.GetInstance().globalresdic["Tip_DelGroupDataErr"].ToString();
             }
             else
@@ -752,7 +752,7 @@ namespace DebugHelper.GateWay.BLL
 
             SendToShowControl(dataFrame);
 
-            if (dataFrame.msgType != MsgType.ERR)
+            if (dataFrame.msgType != MsgType.Error)
             {
                 Messenger.Default.Send(groupInfo, DelGroupSubDevMsgId);
             }
@@ -767,7 +767,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -793,7 +793,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -817,7 +817,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -830,7 +830,7 @@ namespace DebugHelper.GateWay.BLL
             if (info == null || string.IsNullOrEmpty(info.Pid) || string.IsNullOrEmpty(info.Version) || info.IdList == null || info.IdList.Count <= 0)
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 SendToShowControl(dataFrame);
                 PortSever.SendData((byte)GateWayGroup.CMD_BATCH_ADD_SUB_DEV, (byte)0x01, out brsp, portVer);
                 return;
@@ -853,7 +853,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -871,7 +871,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -889,7 +889,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -907,7 +907,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -922,7 +922,7 @@ namespace DebugHelper.GateWay.BLL
             src[0] = (byte)DataModel.FuncResult.Key;
             // The second byte is the RSSI, raised to 0 if negative, on success. On failure it is
             // the error code.
-            src[1] = DataModel.FuncResult.Key == ResultType.SUCCESS ? (byte)(DataModel.RssiValue < 0 ? 0 : DataModel.RssiValue) : (byte)DataModel.FuncError.Key;
+            src[1] = DataModel.FuncResult.Key == ResultType.Success ? (byte)(DataModel.RssiValue < 0 ? 0 : DataModel.RssiValue) : (byte)DataModel.FuncError.Key;
             //发送0x21
             PortSever.SendData((byte)GateWayGroup.CMD_REPORT_FUNC_TEST, src, out brsp, portVer);
         }
@@ -936,7 +936,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -960,7 +960,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -985,7 +985,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -996,7 +996,7 @@ namespace DebugHelper.GateWay.BLL
             if (info == null || string.IsNullOrEmpty(info.SubId))
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 SendToShowControl(dataFrame);
                 PortSever.SendData((byte)GateWayGroup.CMD_LOCAL_DEL_SUB_DEV, (byte)0x01, out brsp, portVer);
                 return;
@@ -1018,7 +1018,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1041,11 +1041,11 @@ namespace DebugHelper.GateWay.BLL
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n";
                 dataFrame.msg += tip + SingletonInfo.GetInstance().globalresdic["Tip_UnkonwData"].ToString() + frame.Data[0].ToString("d");
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 resultType = 0x01;
             }
 
-            if (dataFrame.msgType != MsgType.ERR)
+            if (dataFrame.msgType != MsgType.Error)
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() + "\r\n";
                 // Data[1..2] is converted as the duration shown.
@@ -1065,7 +1065,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1088,7 +1088,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1108,7 +1108,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1117,7 +1117,7 @@ namespace DebugHelper.GateWay.BLL
             if (frame.Data == null)
             {
                 dataFrame.msg += SingletonInfo.GetInstance().globalresdic["Tip_DataIsNull"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
             }
             else
             {
@@ -1141,18 +1141,18 @@ namespace DebugHelper.GateWay.BLL
                         break;
                     default:
                         dataFrame.msg += SingletonInfo.GetInstance().globalresdic["Tip_UnkonwData"].ToString() + frame.Data[0].ToString("d");
-                        dataFrame.msgType = MsgType.ERR;
+                        dataFrame.msgType = MsgType.Error;
                         break;
                 }
 
-                if (dataFrame.msgType != MsgType.ERR)
+                if (dataFrame.msgType != MsgType.Error)
                 {
                     dataFrame.msg += str + everyTransLen + " Byte";
                 }
             }
             SendToShowControl(dataFrame);
 
-            if (dataFrame.msgType == MsgType.ERR)
+            if (dataFrame.msgType == MsgType.Error)
             {
                 return;
             }
@@ -1189,7 +1189,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1245,7 +1245,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             
@@ -1254,7 +1254,7 @@ namespace DebugHelper.GateWay.BLL
             if (frame.Data == null)
             {
                 dataFrame.msg += SingletonInfo.GetInstance().globalresdic["Tip_DataIsNull"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
             }
             else
             {
@@ -1277,18 +1277,18 @@ namespace DebugHelper.GateWay.BLL
                         break;
                     default:
                         dataFrame.msg += SingletonInfo.GetInstance().globalresdic["Tip_UnkonwData"].ToString() + frame.Data[0].ToString("d");
-                        dataFrame.msgType = MsgType.ERR;
+                        dataFrame.msgType = MsgType.Error;
                         break;
                 }
 
-                if (dataFrame.msgType != MsgType.ERR)
+                if (dataFrame.msgType != MsgType.Error)
                 {
                     dataFrame.msg += str + everyTransLen + " Byte";
                 }
             }
             SendToShowControl(dataFrame);
 
-            if (dataFrame.msgType == MsgType.ERR)
+            if (dataFrame.msgType == MsgType.Error)
             {
                 return;
             }
@@ -1327,7 +1327,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1387,7 +1387,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1397,7 +1397,7 @@ namespace DebugHelper.GateWay.BLL
             if (subDevInfo == null || string.IsNullOrEmpty(subDevInfo.SubId) || string.IsNullOrEmpty(subDevInfo.Ver))
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
             }
             else
             {
@@ -1421,7 +1421,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1435,7 +1435,7 @@ namespace DebugHelper.GateWay.BLL
             // 0x00.
             if (info == null || string.IsNullOrEmpty(info.SSID) || string.IsNullOrEmpty(info.Password) || string.IsNullOrEmpty(info.Token))
             {
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 result = 0x02;
             }
             else
@@ -1457,7 +1457,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1475,7 +1475,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1493,7 +1493,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1511,7 +1511,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1528,7 +1528,7 @@ namespace DebugHelper.GateWay.BLL
             else
             {
                 dataFrame.msg += SingletonInfo.GetInstance().globalresdic["Tip_UnkonwData"].ToString() + frame.Data[0].ToString("d");
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
             }
             SendToShowControl(dataFrame);
         }
@@ -1542,7 +1542,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1559,7 +1559,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1569,7 +1569,7 @@ namespace DebugHelper.GateWay.BLL
             if (info == null)
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
             }
             else
             {
@@ -1596,7 +1596,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1650,7 +1650,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1679,7 +1679,7 @@ namespace DebugHelper.GateWay.BLL
                 // An unknown time type replaces the whole message with an error and answers 0x01
                 // without parsing the DP data.
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["Cmd_ReportRecordTimeErr"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 SendToShowControl(dataFrame);
 
                 BaseRsp brsp;
@@ -1723,7 +1723,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1741,7 +1741,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1760,7 +1760,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1777,7 +1777,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1794,7 +1794,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1812,7 +1812,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1822,7 +1822,7 @@ namespace DebugHelper.GateWay.BLL
             if (addrInfo == null || string.IsNullOrEmpty(addrInfo.SubId))
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 SendToShowControl(dataFrame);
                 return;
             }
@@ -1842,7 +1842,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1859,7 +1859,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1876,7 +1876,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1886,7 +1886,7 @@ namespace DebugHelper.GateWay.BLL
             if (addrInfo == null || string.IsNullOrEmpty(addrInfo.SubId) || string.IsNullOrEmpty(addrInfo.GroupId))
             {
                 dataFrame.msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString();
-                dataFrame.msgType = MsgType.ERR;
+                dataFrame.msgType = MsgType.Error;
                 SendToShowControl(dataFrame);
                 return;
             }
@@ -1909,7 +1909,7 @@ namespace DebugHelper.GateWay.BLL
             GateWayFrameMsg dataFrame = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.DATA_OK,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -2067,15 +2067,15 @@ namespace DebugHelper.GateWay.BLL
 
             switch ((GroupAddDevResult)type)
             {
-                case GroupAddDevResult.SUCCESS:
+                case GroupAddDevResult.Success:
                     return SingletonInfo.GetInstance().globalresdic["Success"].ToString();
-                case GroupAddDevResult.OVER_GROUP_LIMIT:
+                case GroupAddDevResult.OverGroupLimit:
                     return SingletonInfo.GetInstance().globalresdic["Dict_OverGroupLimit"].ToString();
-                case GroupAddDevResult.SUB_DEV_TIMEOUT:
+                case GroupAddDevResult.SubDevTime:
                     return SingletonInfo.GetInstance().globalresdic["Dict_SubDevTime"].ToString();
-                case GroupAddDevResult.OUT_OF_RANGE:
+                case GroupAddDevResult.OutOfRange:
                     return SingletonInfo.GetInstance().globalresdic["Dict_OutOfRange"].ToString();
-                case GroupAddDevResult.WRITE_FILE_ERR:
+                case GroupAddDevResult.WriteFileErr:
                     return SingletonInfo.GetInstance().globalresdic["Dict_WriteFileErr"].ToString();
                 default:
                     return SingletonInfo.GetInstance().globalresdic["Dict_OtherErr"].ToString();

@@ -53,7 +53,7 @@ namespace DebugHelper.GateWay.BLL
         public GateWayMcuBLL()
         {
             gatewayMcuSever = new GateWayMcuSever();
-            rootDir = Path.Combine(CommonPara.TuyaDebugPath, "Wi-Fi", "Gateway");
+            rootDir = Path.Combine(CommonPara.CalrebexDebugPath, "Wi-Fi", "Gateway");
             if (!Directory.Exists(rootDir)) Directory.CreateDirectory(rootDir);
         }
         #endregion
@@ -108,7 +108,7 @@ namespace DebugHelper.GateWay.BLL
                 {
                     Data = frame,
                     msg = SingletonInfo.GetInstance().globalresdic["ModuleReceived"].ToString(),
-                    state = DataState.SerialPortData,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp()
                 };
                 Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -280,7 +280,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message4"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -317,14 +317,14 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_SetModelWorkStatus"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
 
             // QuickStart replies with an empty payload; custom mode sends the LED and reset-key
             // port/pin as 4 bytes in that order.
-            if (gatewayModuleWorkModel == ModuleWorkModel.QuickStart)
+            if (gatewayModuleWorkModel == ModuleWorkModel.MCUandModule)
             {
                 //快速启动模式
                 gatewayMcuSever.SendData<byte[], BaseRsp>((byte)0x02, null, out BaseRsp data1, Ver);
@@ -357,7 +357,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_ReportDevicesNetStatus"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -396,7 +396,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_ResetWifi"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -411,7 +411,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_DevicesEnterNet"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -427,7 +427,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_CloseDevicesEnterNet"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -457,7 +457,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_AddDevices"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -472,7 +472,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_DeleteDevices"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -493,7 +493,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_SubdevicesBeats"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // A heartbeat without a SubId is shown as an error and gets no reply. Unknown or
@@ -501,13 +501,13 @@ namespace DebugHelper.GateWay.BLL
             var ct = JsonConvert.DeserializeObject<HeartbeatInfo>(Encoding.Default.GetString(frame.Data));
             if (ct == null || string.IsNullOrEmpty(ct.SubId))
             {
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
                 Messenger.Default.Send(vm, "GateWayMCUShowMsg");
                 return;
             }
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
             var t = DataModel.subdevicesDPList.FirstOrDefault(p => p.subid == ct.SubId);
-            if (t == null || t.Status == NetConnectStatus.NotConnect)
+            if (t == null || t.Status == NetConnectStatus.Offline)
             {
                 CommonPara.Log.Info(CommonPara.DebugMcuName + "-心跳检测时，子设备：" + ct.SubId + " 未找到或处于离线状态");
                 return;
@@ -528,7 +528,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_GetStatus"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -549,7 +549,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_DPCmdIssuid"].ToString() + "\r\n" + IssuceStr,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -572,7 +572,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_GroupAddSubdevices"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -594,7 +594,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_GroupDeleteSubdevices"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -618,14 +618,14 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The frame must be 7 bytes: one status byte followed by 6 time bytes.
             if (frame.Data.Length != 7)
             {
                 vm.msg = SingletonInfo.GetInstance().globalresdic["WIFI_SysTimeLen"].ToString();
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
                 Messenger.Default.Send(vm, "GateWayMCUShowMsg");
                 return;
             }
@@ -634,7 +634,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 //获取失败
                 strRet = SingletonInfo.GetInstance().globalresdic["GateWay_GetTimeFail"].ToString();
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
             }
             else
             {
@@ -658,14 +658,14 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The frame must be 8 bytes: one status byte followed by 7 date bytes.
             if (frame.Data.Length != 8)
             {
                 vm.msg = SingletonInfo.GetInstance().globalresdic["WIFI_LocalTimeLen"].ToString();
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
                 Messenger.Default.Send(vm, "GateWayMCUShowMsg");
                 return;
             }
@@ -674,7 +674,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 //获取失败
                 strRet = SingletonInfo.GetInstance().globalresdic["GateWay_GetTimeFail"].ToString();
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
             }
             else
             {
@@ -708,7 +708,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_BatchAddSubDevices"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -722,7 +722,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_AddDevicesResult"].ToString() + " " + ConvertByteToString(frame.Data),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             var ct = JsonConvert.DeserializeObject<DevGroupInfo>(Encoding.Default.GetString(frame.Data));
@@ -730,7 +730,7 @@ namespace DebugHelper.GateWay.BLL
             // length, because results are paired with ids by position.
             if (ct == null || ct.IdList == null || ct.RetList == null || ct.IdList.Count <= 0 || ct.IdList.Count != ct.RetList.Count)
             {
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
                 Messenger.Default.Send(vm, "GateWayMCUShowMsg");
                 return;
             }
@@ -751,7 +751,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_ControlGroupIssuance"].ToString() + " " + ConvertByteToString(frame.Data),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -781,7 +781,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_WIFIFunctionTest"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -812,7 +812,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_GetWIFIStatus"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -831,7 +831,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_RestoreModule"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -854,7 +854,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_ReportRemovalStatus"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -894,7 +894,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_LocalDeleteDevices"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -930,7 +930,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_AllowOrCloseAddSubDevices"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -955,7 +955,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_GetModuleMemory"].ToString() + " " + data + "byte",
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -975,7 +975,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_GetSubDevicesList"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Bit 7 of byte 0 is a "more packets" flag, and the low 7 bits are the package number.
@@ -1009,7 +1009,7 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             vm.msg = SingletonInfo.GetInstance().globalresdic["GateWay_MCUStartUpgrade"].ToString();
@@ -1024,18 +1024,18 @@ namespace DebugHelper.GateWay.BLL
             gatewayMcuSever.SendData((byte)0x1d, GetTransLenType(DataModel.MainUpgradeEveryLen.Key), out BaseRsp data, Ver);
         }
         /// <summary>
-        /// Maps the chosen packet size to the wire code: 128 gives 0x01, 64 gives 0x02, 256 gives
-        /// 0x03. Any other choice sends 0x00.
+        /// Maps the chosen packet size to the wire code the module side reads: 512 gives 0x01,
+        /// 1024 gives 0x02, 128 gives 0x03. 256 sends 0x00.
         /// </summary>
         private byte GetTransLenType(GetPackageSize type)
         {
             switch (type)
             {
-                case GetPackageSize.Get64byte:
+                case GetPackageSize.Byte1024:
                     return 0x02;
-                case GetPackageSize.Get128byte:
+                case GetPackageSize.Byte512:
                     return 0x01;
-                case GetPackageSize.Get256byte:
+                case GetPackageSize.Byte128:
                     return 0x03;
                 default:
                     return 0x00;
@@ -1056,7 +1056,7 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             vm.msg = SingletonInfo.GetInstance().globalresdic["GateWay_MCUUpgradePackSend"].ToString();
@@ -1125,7 +1125,7 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Layout is [idLen][SubId bytes][4-byte file size]; the size is read right after the
@@ -1165,7 +1165,7 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             string sub_id = Encoding.Default.GetString(frame.Data.Skip(1).Take(frame.Data[0]).ToArray());
@@ -1233,7 +1233,7 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             var ct = JsonConvert.DeserializeObject<SubDevInfo>(Encoding.Default.GetString(frame.Data));
@@ -1255,7 +1255,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["ControlGroupIssuanceWithSubid"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -1271,15 +1271,15 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
-            vm.msgType = MsgType.MsgError;
+            vm.msgType = MsgType.Error;
             switch (frame.Data[0])
             {
                 case 0x00:
                     vm.msg = SingletonInfo.GetInstance().globalresdic["DataReceivedSuc"].ToString();
-                    vm.msgType = MsgType.MsgInfo;
+                    vm.msgType = MsgType.Default;
                     break;
                 case 0x01:
                     vm.msg = SingletonInfo.GetInstance().globalresdic["NotInNetwork"].ToString();
@@ -1302,7 +1302,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             var json = JsonConvert.DeserializeObject<SubDevDpStatusInfo>(Encoding.Default.GetString(frame.Data));
@@ -1316,13 +1316,13 @@ namespace DebugHelper.GateWay.BLL
             {
                 var vmsg = new GateWayFrameMsg()
                 {
-                    state = DataState.SerialPortData,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp()
                 };
                 if (!DataModel.cap_GatewayWithDP || DataModel.subdevicesDPList == null)
                 {
                     vmsg.msg = SingletonInfo.GetInstance().globalresdic["NoDpFuncAndNoDpInfo"].ToString();
-                    vmsg.msgType = MsgType.MsgError;
+                    vmsg.msgType = MsgType.Error;
                     Messenger.Default.Send(vmsg, "GateWayMCUShowMsg");
                     return;
                 }
@@ -1333,7 +1333,7 @@ namespace DebugHelper.GateWay.BLL
                 if (dev == null)
                 {
                     vmsg.msg = SingletonInfo.GetInstance().globalresdic["NoDpFuncAndNoDpInfo"].ToString();
-                    vmsg.msgType = MsgType.MsgError;
+                    vmsg.msgType = MsgType.Error;
                     Messenger.Default.Send(vmsg, "GateWayMCUShowMsg");
                     return;
                 }
@@ -1363,7 +1363,7 @@ namespace DebugHelper.GateWay.BLL
                 if (idList.Count > 0)
                 {
                     vmsg.msg = SingletonInfo.GetInstance().globalresdic["NoDpIdInfo"].ToString() + string.Join(",", idList.ToArray());
-                    vmsg.msgType = MsgType.MsgError;
+                    vmsg.msgType = MsgType.Error;
                     Messenger.Default.Send(vmsg, "GateWayMCUShowMsg");
                 }
             });
@@ -1376,7 +1376,7 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1387,7 +1387,7 @@ namespace DebugHelper.GateWay.BLL
             else
             {
                 vm.msg = SingletonInfo.GetInstance().globalresdic["UpdateSubDevNetStatusErr"].ToString();
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
             }
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
         }
@@ -1399,13 +1399,13 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] != 0x00)
             {
                 vm.msg = SingletonInfo.GetInstance().globalresdic["GetMacErr"].ToString();
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
             }
             else
             {
@@ -1422,13 +1422,13 @@ namespace DebugHelper.GateWay.BLL
             var vm = new GateWayFrameMsg()
             {
                 Data = frame,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] != 0x00)
             {
                 vm.msg = SingletonInfo.GetInstance().globalresdic["ReportFail"].ToString();
-                vm.msgType = MsgType.MsgError;
+                vm.msgType = MsgType.Error;
             }
             else
             {
@@ -1473,7 +1473,7 @@ namespace DebugHelper.GateWay.BLL
             // Single mode sends All=0 with the checked SubIds and updates only those local
             // entries; otherwise it sends All=1 and updates every sub-device.
             var time = new SubDevNetStatusInfo { State = (int)DataModel.NetConnectStatus };
-            if (DataModel.SelectedType == SelectType.Single)
+            if (DataModel.SelectedType == SelectType.NotAll)
             {
                 time.All = 0;
                 time.Cids = new List<string>();
@@ -1536,7 +1536,7 @@ namespace DebugHelper.GateWay.BLL
                 data.Add(0x01);
                 data.AddRange(GetTimeByte(DateTime.Now));
             }
-            else if (tType == GatewayDpTimeType.GmtTime)
+            else if (tType == GatewayDpTimeType.GreenTime)
             {
                 data.Add(0x02);
                 data.AddRange(GetTimeByte(DateTime.UtcNow));
@@ -1583,7 +1583,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_GetNetInfo"].ToString() + " netkey:" + netkey + ";appkey:" + appkey,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -1610,7 +1610,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_ApplicationNodeReply"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -1625,7 +1625,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_SynchronizationNewSubDevices"].ToString() + " " + ConvertByteToString(frame.Data),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -1649,7 +1649,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_AddDevices"].ToString() + " " + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -1672,7 +1672,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_GetSourceNode"].ToString() + " nodeid:" + str,
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -1694,7 +1694,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["GateWay_GetSubDevicesDevKey"].ToString() + " " + ConvertByteToString(frame.Data),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
@@ -1710,7 +1710,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["ModuleReceived"].ToString(),
-                state = DataState.SerialPortData,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");

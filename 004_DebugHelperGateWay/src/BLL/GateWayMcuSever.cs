@@ -32,7 +32,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 bareData = bytes,
                 msg = SingletonInfo.GetInstance().globalresdic["Message13"].ToString(),
-                state = DataState.WAIT,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(msg, "GateWayMCUShowMsg");
@@ -114,7 +114,7 @@ namespace DebugHelper.GateWay.BLL
                             "name: " + cmdInfo.DpCmd.DataItem.Name + "\r\n" +
                             "type: " + cmdInfo.DpCmd.DataItem.Property.Type + "\r\n" +
                             "value: " + cmdInfo.PropertyShow,
-                            state = DataState.WAIT,
+                            state = DataState.Send,
                             timestamp = Function.Gettimestamp()
                         };
                     }
@@ -124,7 +124,7 @@ namespace DebugHelper.GateWay.BLL
                         {
                             Data = sendFrame,
                             msg = SingletonInfo.GetInstance().globalresdic["GateWay_MCUReply"].ToString(),
-                            state = DataState.WAIT,
+                            state = DataState.Send,
                             timestamp = Function.Gettimestamp()
                         };
                     }
@@ -135,7 +135,7 @@ namespace DebugHelper.GateWay.BLL
                     {
                         Data = sendFrame,
                         msg = SingletonInfo.GetInstance().globalresdic["GateWay_MCUReply"].ToString(),
-                        state = DataState.WAIT,
+                        state = DataState.Send,
                         timestamp = Function.Gettimestamp()
                     };
                 }

@@ -31,7 +31,7 @@ namespace DebugHelper.GateWay.BLL
             {
                 bareData = bytes,
                 msg = SingletonInfo.GetInstance().globalresdic[messageShowId].ToString(),
-                state = DataState.WAIT,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp()
             };
             Messenger.Default.Send(msg, SendMessageId);
@@ -94,7 +94,7 @@ namespace DebugHelper.GateWay.BLL
                 GateWayFrameMsg msg = new GateWayFrameMsg
                 {
                     Data = sendFrame,
-                    state = DataState.WAIT,
+                    state = DataState.Send,
                     timestamp = Function.Gettimestamp(),
                     msg = SingletonInfo.GetInstance().globalresdic[messageShowId].ToString()
                 };

@@ -842,9 +842,9 @@ namespace DebugHelper.GateWay.Model
         public DpModel dpModel { get; set; }
 
         /// <summary>
-        /// A new entry reports NetConnectStatus.Starting until its status is assigned.
+        /// A new entry reports NetConnectStatus.Online until its status is assigned.
         /// </summary>
-        public NetConnectStatus Status { get; set; } = NetConnectStatus.Starting;
+        public NetConnectStatus Status { get; set; } = NetConnectStatus.Online;
     }
 
     /// <summary>

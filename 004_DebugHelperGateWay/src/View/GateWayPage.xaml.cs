@@ -5,7 +5,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DebugHelper.Common;
 using System.IO.Ports;
 using DebugHelper.GateWay.Model;
-using MahApps.Metro.Controls.Dialogs;
 using DebugHelper.Common.Help;
 
 namespace DebugHelper.GateWay.View

@@ -151,7 +151,7 @@ namespace DebugHelper.GateWay.ViewModel
             // The current selection's key is read before the list is rebuilt, so a language change
             // keeps the same choice with new display text. Before anything is selected it falls
             // back to UnBind, and to the first item if that key is missing from the new list.
-            DevNetStatus status= DataModel.DevNetStatus != null ? DataModel.DevNetStatus.Key : DevNetStatus.UnBind;
+            DevNetStatus status= DataModel.DevNetStatus != null ? DataModel.DevNetStatus.Key : DevNetStatus.None;
             DataModel.DevNetStatusList = GetDevNetStatusList();
             DataModel.DevNetStatus = DataModel.DevNetStatusList.FirstOrDefault(p => p.Key == status) == null ? DataModel.DevNetStatusList[0] : DataModel.DevNetStatusList.FirstOrDefault(p => p.Key == status);
         }
@@ -163,11 +163,11 @@ namespace DebugHelper.GateWay.ViewModel
             // The same keep-the-selection rule applies to both lists: the selected result type
             // (default Failure) and error type (default NoError) are read before the lists are
             // replaced, then selected again by key.
-            ResultType type = DataModel.FuncResult != null ? DataModel.FuncResult.Key : ResultType.Failure;
+            ResultType type = DataModel.FuncResult != null ? DataModel.FuncResult.Key : ResultType.Fail;
             DataModel.FuncResultList?.Clear();
             DataModel.FuncResultList = GetResultDataList();
             DataModel.FuncResult = DataModel.FuncResultList.FirstOrDefault(p => p.Key == type) == null ? DataModel.FuncResultList[0] : DataModel.FuncResultList.FirstOrDefault(p => p.Key == type);
-            FuncTestErrType errType = DataModel.FuncError != null ? DataModel.FuncError.Key : FuncTestErrType.NoError;
+            FuncTestErrType errType = DataModel.FuncError != null ? DataModel.FuncError.Key : FuncTestErrType.NoSsid;
             DataModel.FuncErrorList?.Clear();
             DataModel.FuncErrorList = GetFuncTestErrorDataList();
             DataModel.FuncError = DataModel.FuncErrorList.FirstOrDefault(p => p.Key == errType) == null ? DataModel.FuncErrorList[0] : DataModel.FuncErrorList.FirstOrDefault(p => p.Key == errType);
@@ -331,7 +331,7 @@ namespace DebugHelper.GateWay.ViewModel
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
 
-                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.GateWayCloud);
+                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.Gateway);
                 // Closing the selected port ends the test, so the Start/Stop button and function
                 // buttons go back to the stopped state.
                 Stop();//已选中的串口关闭，则结束测试

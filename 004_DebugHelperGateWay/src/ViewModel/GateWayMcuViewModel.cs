@@ -1,5 +1,4 @@
 using DebugHelper.Common;
-using DebugHelper.Common.CommonType;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
@@ -40,14 +39,14 @@ namespace DebugHelper.GateWay.ViewModel
             _gatewayMcuModel.Version = "0";
             gatewayMcuModel.ControlIsEnable = true;
             _gatewayMcuModel.gateWayNetConnectTypesList = new System.Collections.ObjectModel.ObservableCollection<NetConnectType>();
-            _gatewayMcuModel.gateWayNetConnectTypesList.Add(NetConnectType.SelectNone);
-            _gatewayMcuModel.gateWayNetConnectTypesList.Add(NetConnectType.WIFI);
-            _gatewayMcuModel.gateWayNetConnectTypesList.Add(NetConnectType.Module);
+            _gatewayMcuModel.gateWayNetConnectTypesList.Add(NetConnectType.Default);
+            _gatewayMcuModel.gateWayNetConnectTypesList.Add(NetConnectType.LowPower);
+            _gatewayMcuModel.gateWayNetConnectTypesList.Add(NetConnectType.Special);
             _gatewayMcuModel.gateWayNetPackageSizeList = new System.Collections.ObjectModel.ObservableCollection<GetPackageSize>();
-            _gatewayMcuModel.gateWayNetPackageSizeList.Add(GetPackageSize.Size32);
-            _gatewayMcuModel.gateWayNetPackageSizeList.Add(GetPackageSize.Size64);
-            _gatewayMcuModel.gateWayNetPackageSizeList.Add(GetPackageSize.Size128);
-            _gatewayMcuModel.gateWayNetPackageSizeList.Add(GetPackageSize.Size256);
+            _gatewayMcuModel.gateWayNetPackageSizeList.Add(GetPackageSize.Byte128);
+            _gatewayMcuModel.gateWayNetPackageSizeList.Add(GetPackageSize.Byte256);
+            _gatewayMcuModel.gateWayNetPackageSizeList.Add(GetPackageSize.Byte512);
+            _gatewayMcuModel.gateWayNetPackageSizeList.Add(GetPackageSize.Byte1024);
             _gatewayMcuModel.gatewayProkeyList = new System.Collections.ObjectModel.ObservableCollection<string>();
             _gatewayMcuModel.SubDevNetInfoList = new System.Collections.ObjectModel.ObservableCollection<SubDevNetInfoModel>();
             // The BLL gets the same model instance, so both work on the same collections. They
@@ -67,7 +66,7 @@ namespace DebugHelper.GateWay.ViewModel
         {
             // Re-running keeps the previously chosen size by key. The first run defaults to
             // Size64, and the fallback index 1 needs at least two entries.
-            var key = gatewayMcuModel.MainUpgradeEveryLen?.Key ?? GetPackageSize.Size64;
+            var key = gatewayMcuModel.MainUpgradeEveryLen?.Key ?? GetPackageSize.Byte256;
             gatewayMcuModel.MainUpgradeEveryLenList = GetEveryPackageSizeList(true);
             gatewayMcuModel.MainUpgradeEveryLen = gatewayMcuModel.MainUpgradeEveryLenList.FirstOrDefault(p => p.Key == key) ?? gatewayMcuModel.MainUpgradeEveryLenList[1];
         }
@@ -77,7 +76,7 @@ namespace DebugHelper.GateWay.ViewModel
         /// </summary>
         private void InitSubUpgradeEveryLen()
         {
-            var key = gatewayMcuModel.SubUpgradeEveryLen?.Key ?? GetPackageSize.Size64;
+            var key = gatewayMcuModel.SubUpgradeEveryLen?.Key ?? GetPackageSize.Byte256;
             gatewayMcuModel.SubUpgradeEveryLenList = GetEveryPackageSizeList(true);
             gatewayMcuModel.SubUpgradeEveryLen = gatewayMcuModel.SubUpgradeEveryLenList.FirstOrDefault(p => p.Key == key) ?? gatewayMcuModel.SubUpgradeEveryLenList[1];
         }
@@ -89,7 +88,7 @@ namespace DebugHelper.GateWay.ViewModel
         {
             // Re-running keeps the chosen type by key while the list is rebuilt. The first run
             // defaults to Wifi.
-            var type = gatewayMcuModel.SubDevType?.Key ?? SubDevType.Wifi;
+            var type = gatewayMcuModel.SubDevType?.Key ?? SubDevType.Other;
             gatewayMcuModel.SubDevTypeList = GetSubDevTypeList();
             gatewayMcuModel.SubDevType = gatewayMcuModel.SubDevTypeList.FirstOrDefault(p => p.Key == type) ?? gatewayMcuModel.SubDevTypeList[0];
 
@@ -112,7 +111,7 @@ namespace DebugHelper.GateWay.ViewModel
             {
                 // The settings are cloned so later changes by the sender do not affect this copy.
                 sendDataSetModel = Function.Clone(msg);
-                gatewayMcuModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.Enabled;
+                gatewayMcuModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.Enable;
             }, false);
             Messenger.Default.Register<List<byte[]>>(this, "GateWayMcuHexSend", (msg) =>
             {
@@ -636,7 +635,7 @@ namespace DebugHelper.GateWay.ViewModel
             // Acts only when the port that changed is the one this gateway uses.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                gatewayMcuBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.GateWayMcu);
+                gatewayMcuBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.Gateway);
                 Stop();
             }
         }
@@ -1145,15 +1144,15 @@ namespace DebugHelper.GateWay.ViewModel
                 gatewayMcuBLL.gatewayModuleWorkModel = gatewayMcuModel.gatewayMuduleWorkModel;
                 // Maps the selection to 0, 1 or 2. Any other value leaves the BLL's previous
                 // setting in place.
-                if (gatewayMcuModel.gatewayNetConnectType == NetConnectType.SelectNone)
+                if (gatewayMcuModel.gatewayNetConnectType == NetConnectType.Default)
                 {
                     gatewayMcuBLL.gateWayNetConnectType = 0;
                 }
-                else if (gatewayMcuModel.gatewayNetConnectType == NetConnectType.WIFI)
+                else if (gatewayMcuModel.gatewayNetConnectType == NetConnectType.LowPower)
                 {
                     gatewayMcuBLL.gateWayNetConnectType = 1;
                 }
-                else if (gatewayMcuModel.gatewayNetConnectType == NetConnectType.Module)
+                else if (gatewayMcuModel.gatewayNetConnectType == NetConnectType.Special)
                 {
                     gatewayMcuBLL.gateWayNetConnectType = 2;
                 }
