@@ -36,6 +36,7 @@ namespace DebugHelper.GateWay.View
         public GateWayCloudUC()
         {
             InitializeComponent();
+            DataContext = new GateWayCloudViewModel();
 
             // Handlers are registered at construction, before LoadedControl sets uiModel; a
             // message arriving earlier would dereference a null uiModel.
