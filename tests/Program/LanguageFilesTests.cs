@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Xunit;
+
+namespace DebugHelper.Tests.Program
+{
+    public class LanguageFilesTests
+    {
+        private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
+
+        [Fact]
+        public void BothLanguageFilesHoldEveryKeyTheCodeReads()
+        {
+            // CodeBase, not Location: the runner may load a shadow copy from a temporary folder.
+            var root = new FileInfo(new Uri(typeof(LanguageFilesTests).Assembly.CodeBase).LocalPath).Directory;
+            while (root != null && !File.Exists(Path.Combine(root.FullName, "DebugHelper.sln")))
+            {
+                root = root.Parent;
+            }
+            Assert.NotNull(root);
+
+            // Literal keys of globalresdic and of the local copies named resdic.
+            var lookup = new Regex("resdic\\s*\\[\\s*\"([^\"]+)\"\\s*\\]");
+            var codeKeys = root.EnumerateFiles("*.cs", SearchOption.AllDirectories)
+                .Where(f => !Regex.IsMatch(f.FullName, @"[\\/](obj|bin|\.git)[\\/]"))
+                .SelectMany(f => lookup.Matches(File.ReadAllText(f.FullName)).Cast<Match>())
+                .Select(m => m.Groups[1].Value)
+                .Distinct()
+                .ToList();
+            Assert.NotEmpty(codeKeys);
+
+            var zh = Keys(Path.Combine(root.FullName, "001_DebugHelper", "Language", "zh-cn.xaml"));
+            var en = Keys(Path.Combine(root.FullName, "001_DebugHelper", "Language", "en-us.xaml"));
+            Assert.Equal(zh.Count, zh.Distinct().Count());
+            Assert.Equal(zh.OrderBy(k => k), en.OrderBy(k => k));
+            Assert.Empty(codeKeys.Except(zh));
+        }
+
+        private static List<string> Keys(string file)
+        {
+            return XDocument.Load(file).Root.Elements()
+                .Select(e => (string)e.Attribute(Xaml + "Key"))
+                .ToList();
+        }
+    }
+}
