@@ -21,7 +21,8 @@ namespace DebugHelper.Tests.Helpers
 
         public static string RepositoryRoot()
         {
-            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(Language).Assembly.Location));
+            // CodeBase, not Location: the runner may load a shadow copy from a temporary folder.
+            var dir = new FileInfo(new System.Uri(typeof(Language).Assembly.CodeBase).LocalPath).Directory;
             while (!File.Exists(Path.Combine(dir.FullName, "DebugHelper.sln")))
                 dir = dir.Parent;
             return dir.FullName;

@@ -15,13 +15,7 @@ namespace DebugHelper.Tests.Program
         [Fact]
         public void BothLanguageFilesHoldEveryKeyTheCodeReads()
         {
-            // CodeBase, not Location: the runner may load a shadow copy from a temporary folder.
-            var root = new FileInfo(new Uri(typeof(LanguageFilesTests).Assembly.CodeBase).LocalPath).Directory;
-            while (root != null && !File.Exists(Path.Combine(root.FullName, "DebugHelper.sln")))
-            {
-                root = root.Parent;
-            }
-            Assert.NotNull(root);
+            var root = new DirectoryInfo(Helpers.Language.RepositoryRoot());
 
             // Literal keys of globalresdic and of the local copies named resdic.
             var lookup = new Regex("resdic\\s*\\[\\s*\"([^\"]+)\"\\s*\\]");
