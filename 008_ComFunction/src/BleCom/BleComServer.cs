@@ -139,13 +139,13 @@ namespace ComFunction.BleCom
                 SubCMD = subCmd
             };
 
-            // The callback runs once per received frame. A null frame is reported as a timeout,
+            // The callback runs once per received frame. A null frame keeps the wait going,
             // and a null handler stops after the first frame. Otherwise the handler's
             // ReceiveControl decides whether to keep listening, so the loop continues for as long
             // as the module keeps reporting key events.
             FrameHandler.SendWaitMultiFrame(frameSend, receiveRetryTimes, retryInterval, frameReceive, frame =>
             {
-                if (frame == null) return ReceiveControl.OutTime;
+                if (frame == null) return ReceiveControl.Continue;
                 if (handler == null) return ReceiveControl.Break;
                 // Each frame's payload is deserialized as UTF-8 JSON before it is passed to the
                 // handler.

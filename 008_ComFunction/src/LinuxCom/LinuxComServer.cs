@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Newtonsoft.Json;
-using TuyaSmart.PMS.Core.Config;
 using TuyaSmart.PMS.Models;
 using TuyaSmart.PMS.Models.CmdModels;
 using TuyaSmart.PMS.Modules;
@@ -122,9 +121,9 @@ namespace ComFunction.LinuxCom
                 // An empty wait keeps the loop going; the number of such waits is limited by
                 // receiveRetryTimes.
                 if (frame == null)
-                    return ReceiveControl.Retry;
+                    return ReceiveControl.Continue;
                 else if (handler == null)
-                    return ReceiveControl.BreakLoop;
+                    return ReceiveControl.Break;
 
                 // A new response object is built for every frame, so the handler must not expect
                 // the same instance across calls.

@@ -164,12 +164,12 @@ namespace ComFunction.WiFiCom
                     // retry budget runs out.
                     if (frameReceive == null)
                     {
-                        return ReceiveControl.RetryReceive;
+                        return ReceiveControl.Continue;
                     }
                     // With no handler, the first reply received ends the exchange without error.
                     if (handler == null)
                     {
-                        return ReceiveControl.BreakWithoutError;
+                        return ReceiveControl.Break;
                     }
                     // Each reply body is decoded as JSON before the handler sees it.
                     TRsp rsp = JsonConvert.DeserializeObject<TRsp>(CommunicationHelper.ConvertByteToString(frameReceive.Data));

@@ -2,9 +2,9 @@ using System;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using CalrebexSmart.PMS.Models;
-using CalrebexSmart.PMS.Modules;
-using CalrebexSmart.PMS.Utils;
+using TuyaSmart.PMS.Models;
+using TuyaSmart.PMS.Modules;
+using TuyaSmart.PMS.Utils;
 
 namespace ComFunction.ZigbeeCom
 {

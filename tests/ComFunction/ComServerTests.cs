@@ -1,0 +1,129 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using ComFunction.LinuxCom;
+using ComFunction.WiFiCom;
+using ComFunction.ZigbeeCom;
+using DebugHelper.Tests.Helpers;
+using Xunit;
+using Ble = ComFunction.BleCom;
+
+namespace DebugHelper.Tests.ComFunction
+{
+    /// <summary>The test plays the module on the far end of the null modem.</summary>
+    public class ComServerTests
+    {
+        /// <summary>55 AA, version 00, command, two-byte length, data, the sum of all before it.</summary>
+        private static byte[] Frame(byte cmd, params byte[] data)
+        {
+            var bytes = new List<byte> { 0x55, 0xAA, 0x00, cmd, (byte)(data.Length >> 8), (byte)data.Length };
+            bytes.AddRange(data);
+            bytes.Add((byte)bytes.Sum(b => b));
+            return bytes.ToArray();
+        }
+
+        /// <summary>The data of an extended frame: protocol type 01, the sub-command, then the body.</summary>
+        private static byte[] Ex(byte sub0, byte sub1, byte[] body) => new byte[] { 0x01, sub0, sub1 }.Concat(body).ToArray();
+
+        private static byte[] Json(string text) => Encoding.UTF8.GetBytes(text);
+
+        [Fact]
+        public async Task WiFiGetCountryCodeSendsTheCommandAndDecodesTheReply()
+        {
+            using (var m = new NullModem())
+            {
+                var server = new WiFiComServer();
+                Assert.True(server.Start(m.PortName, 9600));
+                var call = Task.Run(() => server.GetCountryCode(out var rsp) ? rsp : null);
+                Assert.Equal(new byte[] { 0x55, 0xAA, 0x00, 0x13, 0x00, 0x00, 0x12 }, m.Receive(7));
+                m.Send(Frame(0x13, Json("{\"ret\":true,\"country\":\"CN\"}")));
+                Assert.Equal("CN", (await call).Country);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task ZigbeeReadMacSendsJsonAndDecodesTheReply()
+        {
+            using (var m = new NullModem())
+            {
+                var server = new ZigbeeComServer();
+                Assert.True(server.Start(m.PortName, 9600));
+                var call = Task.Run(() => server.ReadMAC(out var rsp) ? rsp : null);
+                byte[] request = Frame(0x01, Json("{\"mac\":\"read\"}"));
+                Assert.Equal(request, m.Receive(request.Length));
+                m.Send(Frame(0x01, Json("{\"mac\":\"A4C138000001\"}")));
+                Assert.Equal("A4C138000001", (await call).MAC);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task BleColorLampSendsAnExtendedFrameWhoseLengthCountsProtocolTypeAndSubCommand()
+        {
+            using (var m = new NullModem())
+            {
+                var server = new Ble.BleComServer();
+                Assert.True(server.Start(m.PortName, 9600));
+                var lamp = new Ble.TestColorMixingLampReq { R = 1, G = 2, B = 3, Brightness = 4, ColorTemperature = 5 };
+                var call = Task.Run(() => server.TestColorMixingLamp(lamp, out var rsp) ? rsp : null);
+                Assert.Equal(new byte[] { 0x55, 0xAA, 0x00, 0xF0, 0x00, 0x08, 0x01, 0x00, 0x0A, 1, 2, 3, 4, 5, 0x11 }, m.Receive(15));
+                m.Send(Frame(0xF0, Ex(0x00, 0x0A, Json("{\"ret\":true}"))));
+                Assert.True((await call).Ret);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task LinuxSwitchTestModeDecodesTheReply()
+        {
+            using (var m = new NullModem())
+            {
+                var server = new LinuxComServer();
+                Assert.True(server.Start(m.PortName, 9600));
+                var call = Task.Run(() => server.SwitchTestMode(out var rsp) ? rsp : null);
+                Assert.Equal(Frame(0x00), m.Receive(7));
+                m.Send(Frame(0x00, Json("{\"comProtocol\":\"2.0\",\"deviceType\":\"ipc\",\"writeMac\":true}")));
+                var rsp = await call;
+                Assert.Equal("ipc", rsp.DeviceType);
+                Assert.True(rsp.WriteMac);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task RepliesToAnotherCommandOrSubCommandAreIgnored()
+        {
+            using (var m = new NullModem())
+            {
+                var server = new WiFiComServer();
+                Assert.True(server.Start(m.PortName, 9600));
+                var call = Task.Run(() => server.SetSnValueMode(new SetSnValueReq { Sn = "A1" }, out var rsp) ? rsp : null);
+                byte[] request = Frame(0xF0, Ex(0x00, 0x0F, Json("{\"sn\":\"A1\"}")));
+                Assert.Equal(request, m.Receive(request.Length));
+                m.Send(Frame(0xF0, Ex(0x00, 0x10, Json("{\"ret\":false}"))));
+                m.Send(Frame(0x13, Json("{\"ret\":false}")));
+                m.Send(Frame(0xF0, Ex(0x00, 0x0F, Json("{\"ret\":true}"))));
+                Assert.True((await call).Ret);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void AReplyThatNeverComesGivesFalseInTheTimeAsked()
+        {
+            using (var m = new NullModem())
+            {
+                var server = new WiFiComServer();
+                Assert.True(server.Start(m.PortName, 9600));
+                var watch = Stopwatch.StartNew();
+                Assert.False(server.GetMacAndMuid(out var rsp, 3, 100));
+                Assert.Null(rsp);
+                Assert.InRange(watch.ElapsedMilliseconds, 250, 2000);
+                server.Stop();
+            }
+        }
+    }
+}
