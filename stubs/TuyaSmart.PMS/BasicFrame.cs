@@ -1,67 +1,41 @@
 // Stands in for the outside production-test serial library (not in the repository, not served): the
-// frames that ComFunction's servers send and wait for.
+// frames that ComFunction's servers send and wait for, laid out for the serial-frame stand-in
+// (stubs/Tuya), which writes them and cuts them from the line.
 using System;
-using System.Collections.Generic;
 using System.Linq;
+using Tuya.Module;
+using Tuya.Util;
 
 namespace TuyaSmart.PMS.Models
 {
     /// <summary>
     /// Header (55 AA), version, command, a two-byte big-endian length, the data (as many bytes as the
-    /// length says) and a checksum: the sum of all the bytes before it, modulo 256. As a template to
-    /// wait for, a frame matches every frame whose fields equal those set on it.
+    /// length says) and a checksum: the sum of all the bytes before it, modulo 256.
     /// </summary>
     public class BasicFrame
     {
+        [FrameFormat(FieldIndex = 0, Length = 2)]
         public byte[] Header { get; set; }
 
+        [FrameFormat(FieldIndex = 1, Length = 1)]
         public byte[] Version { get; set; }
 
+        [FrameFormat(FieldIndex = 2, Length = 1)]
         public byte[] CMD { get; set; }
 
+        [FrameFormat(FieldIndex = 3, Length = 2)]
         public byte[] DataLength { get; set; }
 
+        [FrameFormat(FieldIndex = 4, LengthBy = nameof(DataLength))]
         public byte[] Data { get; set; }
 
-        /// <summary>The fields in the order they go on the line.</summary>
-        internal virtual byte[][] Fields => new[] { Header, Version, CMD, DataLength, Data };
+        [FrameFormat(FieldIndex = 5, Length = 1, FieldType = FrameFieldType.CheckSum)]
+        public byte[] CheckSum => Sum(this);
 
-        /// <summary>The frame on the line: the fields that are set, then the checksum.</summary>
-        internal byte[] ToBytes()
+        internal static byte[] Sum(object frame)
         {
-            var bytes = Fields.Where(f => f != null).SelectMany(f => f).ToList();
-            bytes.Add(Checksum(bytes, bytes.Count));
-            return bytes.ToArray();
-        }
-
-        internal static byte Checksum(IList<byte> bytes, int count)
-        {
-            int sum = 0;
-            for (int i = 0; i < count; i++)
-                sum += bytes[i];
-            return (byte)sum;
-        }
-
-        /// <summary>Every field set on this template is equal in the frame.</summary>
-        internal bool Matches(BasicFrame frame)
-        {
-            return frame != null && Fields.Zip(frame.Fields, (wanted, got) => wanted == null || got != null && wanted.SequenceEqual(got)).All(equal => equal);
-        }
-
-        /// <summary>
-        /// A frame of this template's kind read from a whole frame cut from the line (checksum
-        /// checked); null when it does not fit the kind.
-        /// </summary>
-        internal virtual BasicFrame Read(byte[] frame)
-        {
-            return new BasicFrame
-            {
-                Header = frame.Take(2).ToArray(),
-                Version = new[] { frame[2] },
-                CMD = new[] { frame[3] },
-                DataLength = new[] { frame[4], frame[5] },
-                Data = frame.Skip(6).Take(frame.Length - 7).ToArray()
-            };
+            byte[] bytes = frame.ConvertFrameToBytes(FrameFieldType.Func).ToArray();
+            return new[] { CommunicationHelper.Sumcheck(bytes, bytes.Length) };
         }
     }
 
@@ -69,29 +43,33 @@ namespace TuyaSmart.PMS.Models
     /// A frame whose data begins with a protocol type (one byte) and a sub-command (two bytes); the
     /// length counts them.
     /// </summary>
-    public class BasicFrameEx : BasicFrame
+    public class BasicFrameEx
     {
+        [FrameFormat(FieldIndex = 0, Length = 2)]
+        public byte[] Header { get; set; }
+
+        [FrameFormat(FieldIndex = 1, Length = 1)]
+        public byte[] Version { get; set; }
+
+        [FrameFormat(FieldIndex = 2, Length = 1)]
+        public byte[] CMD { get; set; }
+
+        [FrameFormat(FieldIndex = 3, Length = 2)]
+        public byte[] DataLength { get; set; }
+
+        [FrameFormat(FieldIndex = 4, Length = 1)]
         public byte[] ProtocolType { get; set; }
 
+        [FrameFormat(FieldIndex = 5, Length = 2)]
         public byte[] SubCMD { get; set; }
 
-        internal override byte[][] Fields => new[] { Header, Version, CMD, DataLength, ProtocolType, SubCMD, Data };
+        [FrameFormat(FieldIndex = 6, LengthBy = nameof(BodyLength))]
+        public byte[] Data { get; set; }
 
-        internal override BasicFrame Read(byte[] frame)
-        {
-            BasicFrame basic = base.Read(frame);
-            if (basic.Data.Length < 3)
-                return null;
-            return new BasicFrameEx
-            {
-                Header = basic.Header,
-                Version = basic.Version,
-                CMD = basic.CMD,
-                DataLength = basic.DataLength,
-                ProtocolType = new[] { basic.Data[0] },
-                SubCMD = new[] { basic.Data[1], basic.Data[2] },
-                Data = basic.Data.Skip(3).ToArray()
-            };
-        }
+        [FrameFormat(FieldIndex = 7, Length = 1, FieldType = FrameFieldType.CheckSum)]
+        public byte[] CheckSum => BasicFrame.Sum(this);
+
+        /// <summary>The length of Data: DataLength less the protocol type and the sub-command.</summary>
+        public byte[] BodyLength => CommunicationHelper.CalculateLength(Math.Max(0, (DataLength[0] << 8 | DataLength[1]) - 3), 2);
     }
 }

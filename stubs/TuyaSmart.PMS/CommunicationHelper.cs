@@ -9,10 +9,7 @@ namespace TuyaSmart.PMS.Utils
         /// <summary>The length as a big-endian number of size bytes: (300, 2) gives 01 2C.</summary>
         public static byte[] CalculateLength(int length, int size)
         {
-            var bytes = new byte[size];
-            for (int i = size - 1; i >= 0; i--, length >>= 8)
-                bytes[i] = (byte)length;
-            return bytes;
+            return Tuya.Util.CommunicationHelper.CalculateLength(length, size);
         }
 
         /// <summary>The bytes read as UTF-8 text (the modules answer in JSON).</summary>

@@ -7,6 +7,7 @@ using ComFunction.LinuxCom;
 using ComFunction.WiFiCom;
 using ComFunction.ZigbeeCom;
 using DebugHelper.Tests.Helpers;
+using TuyaSmart.PMS.Modules;
 using Xunit;
 using Ble = ComFunction.BleCom;
 
@@ -29,13 +30,21 @@ namespace DebugHelper.Tests.ComFunction
 
         private static byte[] Json(string text) => Encoding.UTF8.GetBytes(text);
 
+        private static T Open<T>(NullModem m) where T : CommunicationServer, new()
+        {
+            var server = new T();
+            server.ConnectEntity.PortName = m.PortName;
+            server.ConnectEntity.BaudRate = 9600;
+            Assert.True(server.Start());
+            return server;
+        }
+
         [Fact]
         public async Task WiFiGetCountryCodeSendsTheCommandAndDecodesTheReply()
         {
             using (var m = new NullModem())
             {
-                var server = new WiFiComServer();
-                Assert.True(server.Start(m.PortName, 9600));
+                var server = Open<WiFiComServer>(m);
                 var call = Task.Run(() => server.GetCountryCode(out var rsp) ? rsp : null);
                 Assert.Equal(new byte[] { 0x55, 0xAA, 0x00, 0x13, 0x00, 0x00, 0x12 }, m.Receive(7));
                 m.Send(Frame(0x13, Json("{\"ret\":true,\"country\":\"CN\"}")));
@@ -49,8 +58,7 @@ namespace DebugHelper.Tests.ComFunction
         {
             using (var m = new NullModem())
             {
-                var server = new ZigbeeComServer();
-                Assert.True(server.Start(m.PortName, 9600));
+                var server = Open<ZigbeeComServer>(m);
                 var call = Task.Run(() => server.ReadMAC(out var rsp) ? rsp : null);
                 byte[] request = Frame(0x01, Json("{\"mac\":\"read\"}"));
                 Assert.Equal(request, m.Receive(request.Length));
@@ -65,8 +73,7 @@ namespace DebugHelper.Tests.ComFunction
         {
             using (var m = new NullModem())
             {
-                var server = new Ble.BleComServer();
-                Assert.True(server.Start(m.PortName, 9600));
+                var server = Open<Ble.BleComServer>(m);
                 var lamp = new Ble.TestColorMixingLampReq { R = 1, G = 2, B = 3, Brightness = 4, ColorTemperature = 5 };
                 var call = Task.Run(() => server.TestColorMixingLamp(lamp, out var rsp) ? rsp : null);
                 Assert.Equal(new byte[] { 0x55, 0xAA, 0x00, 0xF0, 0x00, 0x08, 0x01, 0x00, 0x0A, 1, 2, 3, 4, 5, 0x11 }, m.Receive(15));
@@ -81,8 +88,7 @@ namespace DebugHelper.Tests.ComFunction
         {
             using (var m = new NullModem())
             {
-                var server = new LinuxComServer();
-                Assert.True(server.Start(m.PortName, 9600));
+                var server = Open<LinuxComServer>(m);
                 var call = Task.Run(() => server.SwitchTestMode(out var rsp) ? rsp : null);
                 Assert.Equal(Frame(0x00), m.Receive(7));
                 m.Send(Frame(0x00, Json("{\"comProtocol\":\"2.0\",\"deviceType\":\"ipc\",\"writeMac\":true}")));
@@ -94,12 +100,29 @@ namespace DebugHelper.Tests.ComFunction
         }
 
         [Fact]
+        public async Task KeyEventsGoToTheHandlerUntilItBreaks()
+        {
+            using (var m = new NullModem())
+            {
+                var server = Open<ZigbeeComServer>(m);
+                var keys = new List<int>();
+                var call = Task.Run(() => server.KeyTest(rsp => { keys.Add(rsp.KeyID); return keys.Count == 2 ? ReceiveControl.Break : ReceiveControl.Continue; }));
+                Assert.Equal(Frame(0x0A, 0x00), m.Receive(8));
+                m.Send(Frame(0x0A, Json("{\"keyID\":1}")));
+                m.Send(Frame(0x0A, Json("{\"keyID\":2}")));
+                m.Send(Frame(0x0A, Json("{\"keyID\":3}")));
+                Assert.True(await call);
+                Assert.Equal(new[] { 1, 2 }, keys);
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public async Task RepliesToAnotherCommandOrSubCommandAreIgnored()
         {
             using (var m = new NullModem())
             {
-                var server = new WiFiComServer();
-                Assert.True(server.Start(m.PortName, 9600));
+                var server = Open<WiFiComServer>(m);
                 var call = Task.Run(() => server.SetSnValueMode(new SetSnValueReq { Sn = "A1" }, out var rsp) ? rsp : null);
                 byte[] request = Frame(0xF0, Ex(0x00, 0x0F, Json("{\"sn\":\"A1\"}")));
                 Assert.Equal(request, m.Receive(request.Length));
@@ -116,8 +139,7 @@ namespace DebugHelper.Tests.ComFunction
         {
             using (var m = new NullModem())
             {
-                var server = new WiFiComServer();
-                Assert.True(server.Start(m.PortName, 9600));
+                var server = Open<WiFiComServer>(m);
                 var watch = Stopwatch.StartNew();
                 Assert.False(server.GetMacAndMuid(out var rsp, 3, 100));
                 Assert.Null(rsp);
