@@ -4,7 +4,6 @@ using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
 using DebugHelper.Common.Model.Protocol;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;

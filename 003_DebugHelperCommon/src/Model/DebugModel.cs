@@ -1,5 +1,4 @@
 using DebugHelper.Common.Enum;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System.Dynamic;

@@ -1,7 +1,6 @@
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using System;

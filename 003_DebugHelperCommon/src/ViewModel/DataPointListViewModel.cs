@@ -1,6 +1,5 @@
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;

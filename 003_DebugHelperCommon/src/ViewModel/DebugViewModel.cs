@@ -106,7 +106,7 @@ namespace DebugHelper.Common.ViewModel
                 else
                     cmds[cmds.Length - 1] = (num_sum + 1).ToString("X2");
             }
-            else if (debugModel.exceptionModel == ExceptionModel.ex_Head)//修改帧头异常处理
+            else if (debugModel.exceptionModel == ExceptionModel.ex_Header)//修改帧头异常处理
             {
                 cmds[0] = "77";
             }

@@ -103,7 +103,7 @@ namespace DebugHelper.Common.ViewModel
         /// </summary>
         Byte GetCmd()
         {
-            if (dpUseType == DpUseType.Normal)
+            if (dpUseType == DpUseType.Default)
             {
                 if (DpModel.ReportType.Key == ReportModel.AsyncModel)//异步
                 {
@@ -125,7 +125,7 @@ namespace DebugHelper.Common.ViewModel
                     return passiveCmd;
                 }
             }
-            if (DpModel.DpType.Key == DpTransParentType.NoRecordType)
+            if (DpModel.DpType.Key == DpDataType.Normal)
             {
                 return NoRecordCmd;
             }
@@ -154,14 +154,14 @@ namespace DebugHelper.Common.ViewModel
         List<Byte> GetTimeData()
         {
             var dataList = new List<byte> { };
-            if (dpUseType == DpUseType.Normal || DpModel.DpType.Key == DpTransParentType.NoRecordType)
+            if (dpUseType == DpUseType.Default || DpModel.DpType.Key == DpDataType.Normal)
             {
                 return dataList;
             }
             if (dpUseType == DpUseType.ZigBeeApartmentDoorLock)
             {
                 // Flag byte 0 for no time and 1 otherwise; the UTC bytes follow either way.
-                dataList.Add(DpModel.TimeType.Key == ZigBeeDoorLockDpTimeType.None ? (byte)0 : (byte)1);
+                dataList.Add(DpModel.TimeType.Key == DpTimeType.GetWay ? (byte)0 : (byte)1);
                 dataList.AddRange(Function.CalculateUTC(DateTime.Now));
             }
             else if (dpUseType == DpUseType.WiFiDoorLock)
@@ -172,7 +172,7 @@ namespace DebugHelper.Common.ViewModel
                     dataList.Add(0x00);
                     time = DateTime.Now;
                 }
-                else if (DpModel.WiFiDoorLockTimeType.Key == WiFiDoorLockDpTimeType.LocalTime)
+                else if (DpModel.WiFiDoorLockTimeType.Key == WiFiDoorLockDpTimeType.Local)
                 {
                     dataList.Add(0x01);
                     time = DateTime.Now.ToLocalTime();
@@ -193,7 +193,7 @@ namespace DebugHelper.Common.ViewModel
             }
             else if (dpUseType == DpUseType.BleDoorLock || dpUseType == DpUseType.BleSinglePoint)
             {
-                if (DpModel.BleDoorLockTimeType.Key == BleDoorLockDpTimeType.ModuleTime)
+                if (DpModel.BleDoorLockTimeType.Key == BleDoorLockDpTimeType.ModuleReport)
                 {
                     dataList.Add(0x01);
                 }
@@ -231,7 +231,7 @@ namespace DebugHelper.Common.ViewModel
             }
             else if (dpUseType == DpUseType.Gateway)
             {
-                if (DpModel.GatewayTimeType.Key == GatewayDpTimeType.None)
+                if (DpModel.GatewayTimeType.Key == GatewayDpTimeType.NoTime)
                 {
                     dataList.Add(0x00);
                     // Flag plus six zero bytes keeps this block at 7 bytes, like the dated

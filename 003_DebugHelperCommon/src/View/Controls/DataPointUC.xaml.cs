@@ -148,7 +148,7 @@ namespace DebugHelper.Common.View.Controls
             DataPointVM.DPModel.DPCmdInfoList.Clear();
             DataPointVM.DPModel.TxtCmd = "";
 
-            var modelNew = model != null ? model.Clone() : null;
+            var modelNew = model != null ? Function.Clone(model) : null;
             if (modelNew == null)
             {
                 CommonPara.Log.Warn("装载上报控件数据时，数据为空");
@@ -203,14 +203,14 @@ namespace DebugHelper.Common.View.Controls
                 tempPid = item.DataPoint?.Pro_Key;
 
                 //缓存dp
-                item.DataPoint = model.DataPoint?.Clone();
+                item.DataPoint = Function.Clone(model.DataPoint);
             }
             else
             {
                 //如果不在列表中则插入
                 SubDevTempDpModel temp = new SubDevTempDpModel()
                 {
-                    SubId = model.SubId, DataPoint = model.DataPoint?.Clone()
+                    SubId = model.SubId, DataPoint = Function.Clone(model.DataPoint)
                 };
                 DataPointVM.DPModel.DevIdList.Insert(0,
                     new ComboBoxInfoModel<string>() {Key = model.SubId, DisplayName = model.SubId});
@@ -280,7 +280,7 @@ namespace DebugHelper.Common.View.Controls
                     //子设备DP
                     var temp = new SubDevTempDpModel()
                     {
-                        SubId = p.SubId, DataPoint = p.DataPoint?.Clone()
+                        SubId = p.SubId, DataPoint = Function.Clone(p.DataPoint)
                     };
                     dpCacheList.Add(temp);
                 });
