@@ -55,7 +55,7 @@ namespace DebugHelper.Common.Help
         /// </summary>
         public static string UserDataPath()
         {
-            // Paths are built by string concatenation, and the folder is not created here.
+            // Paths are built by string concatenation; SaveSettingFile creates the folder.
             return System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + @"\SampleVendor" + @"\SVDEBUG";
         }
         /// <summary>
@@ -73,8 +73,8 @@ namespace DebugHelper.Common.Help
 
         public static void SaveSettingFile(string str)
         {
-            // FileMode.Create truncates any existing file, and the directory must already exist or
-            // the call throws.
+            // FileMode.Create truncates any existing file; the folder is created when missing.
+            Directory.CreateDirectory(UserDataPath());
             using (System.IO.FileStream fs = new System.IO.FileStream(SettingPath(), System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
             {
                 using (System.IO.StreamWriter sw = new System.IO.StreamWriter(fs))
