@@ -5,7 +5,9 @@ using log4net.Appender;
 using log4net.Layout;
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 using System.IO;
+using Tuya.Module;
 
 namespace DebugHelper.Common
 {
@@ -94,6 +96,37 @@ namespace DebugHelper.Common
         {
             DebugMcuName = type + "-MCU";
             DebugCloudName = type + "-Cloud";
+        }
+
+        /// <summary>
+        /// 已启动的通信服务（页面的MCU端、云端），Function.Connect先在其中找同一串口的服务
+        /// </summary>
+        internal static readonly List<CommunicationServer> CommunicationServers = new List<CommunicationServer>();
+
+        /// <summary>
+        /// 登记已启动的通信服务
+        /// </summary>
+        public static void SetCommunicationServer(CommunicationServer server)
+        {
+            lock (CommunicationServers)
+            {
+                if (!CommunicationServers.Contains(server))
+                {
+                    CommunicationServers.Add(server);
+                }
+            }
+        }
+
+        /// <summary>
+        /// 停止并清除所有登记的通信服务（切换调试页面时）
+        /// </summary>
+        public static void StopCommunicationServer()
+        {
+            lock (CommunicationServers)
+            {
+                CommunicationServers.ForEach(p => p.Stop());
+                CommunicationServers.Clear();
+            }
         }
 
         /// <summary>

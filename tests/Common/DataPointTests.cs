@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using DebugHelper.Common.BLL;
@@ -15,10 +16,7 @@ namespace DebugHelper.Tests.Common
     {
         private readonly DataPointBLL bll = new DataPointBLL();
 
-        public DataPointTests()
-        {
-            TestLanguage.Load();
-        }
+        private readonly IDictionary language = TestLanguage.Load();
 
         private static DpModel ImportSchema()
         {
@@ -51,12 +49,12 @@ namespace DebugHelper.Tests.Common
             // a value DP carries 4 bytes; this one has 1
             string text = bll.GetDpShowText(new byte[] { 2, 2, 0, 1, 5 }, schema, ref isCorrect);
             Assert.False(isCorrect);
-            Assert.StartsWith("DP parse error: ", text);
+            Assert.StartsWith(language["DpDataAnalysisException"].ToString(), text);
 
             // type byte 9 is no DP type
             text = bll.GetDpShowText(new byte[] { 1, 9, 0, 1, 1 }, schema, ref isCorrect);
             Assert.False(isCorrect);
-            Assert.Equal("bad DP type: 0", text);
+            Assert.Equal(language["DpDataError"] + ": 0", text);
         }
 
         [Fact]

@@ -41,12 +41,12 @@ namespace DebugHelper.Tests.Common
             Assert.Equal(new byte[] { 0x65, 0xED, 0x78, 0x36 }, utc);
             Assert.Equal("2024-03-10 09:07:02", Function.ByteToDateTimeStr(utc));
 
-            TestLanguage.Load();
+            string sunday = TestLanguage.Load()["Sunday"].ToString();
             var bll = new BaseDataBLL();
             // years count from 2000; Sunday is day 7
             byte[] date = bll.GetDateByte(time);
             Assert.Equal(new byte[] { 24, 3, 10, 9, 7, 2, 7 }, date);
-            Assert.Equal("2024-03-10 09:07:02  Sun", bll.GetDateStr(date));
+            Assert.Equal("2024-03-10 09:07:02  " + sunday, bll.GetDateStr(date));
 
             // a zone west of Greenwich (-5:00 is -500) reads back negative
             Assert.Equal(-500, Function.Byte2int(Function.Int2ByteArray(-500)));

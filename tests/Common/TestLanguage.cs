@@ -1,24 +1,27 @@
 using System.Collections;
 using DebugHelper.Common.Help;
+using DebugHelper.Tests.Helpers;
 
 namespace DebugHelper.Tests.Common
 {
     /// <summary>
-    /// Fills the program's language dictionary with the few texts the tested code reads.
+    /// Fills the program's language dictionary from its English language file; texts the file
+    /// does not hold (yet) get a stand-in text.
     /// </summary>
     internal static class TestLanguage
     {
-        public static void Load()
+        public static IDictionary Load()
         {
-            SingletonInfo.GetInstance().globalresdic = new Hashtable
+            Hashtable table = Language.Load("en-us");
+            foreach (string key in new[] { "DpDataNull", "DpDataError", "DpDataAnalysisException", "TitleUnknown", "Sunday" })
             {
-                { "DpDataNull", "no data" },
-                { "DpDataError", "bad DP type" },
-                { "DpDataAnalysisException", "DP parse error: " },
-                { "TitleUnknown", "unknown" },
-                { "Sunday", "Sun" },
-                { "Monday", "Mon" }
-            };
+                if (!table.ContainsKey(key))
+                {
+                    table[key] = key;
+                }
+            }
+            SingletonInfo.GetInstance().globalresdic = table;
+            return table;
         }
     }
 }

@@ -21,7 +21,8 @@ namespace DebugHelper.Tests.Helpers
 
         public static string RepositoryRoot()
         {
-            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(Language).Assembly.Location));
+            // BaseDirectory, not the assembly location: the runner may run a shadow copy elsewhere.
+            var dir = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "DebugHelper.sln")))
                 dir = dir.Parent;
             return dir.FullName;

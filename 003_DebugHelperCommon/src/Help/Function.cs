@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -8,6 +9,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
 using System.Xml.Serialization;
+using Tuya.Module;
 
 namespace DebugHelper.Common.Help
 {
@@ -100,7 +102,7 @@ namespace DebugHelper.Common.Help
         /// <summary>
         /// 每个字节两位大写十六进制加一个空格，如"55 AA 00 "
         /// </summary>
-        public static string ByteToHexStr(byte[] bytes)
+        public static string ByteToHexStr(IEnumerable<byte> bytes)
         {
             var sb = new StringBuilder();
             if (bytes != null)
@@ -334,6 +336,24 @@ namespace DebugHelper.Common.Help
         }
 
         #endregion
+
+        /// <summary>
+        /// 串口上已登记的T型服务；没有时新建一个，由调用方Start打开串口并登记
+        /// </summary>
+        public static T Connect<T>(string portName, int baudRate) where T : CommunicationServer, new()
+        {
+            lock (CommonPara.CommunicationServers)
+            {
+                T server = CommonPara.CommunicationServers.OfType<T>().FirstOrDefault(p => p.ConnectEntity.PortName == portName);
+                if (server == null)
+                {
+                    server = new T();
+                    server.ConnectEntity.PortName = portName;
+                }
+                server.ConnectEntity.BaudRate = baudRate;
+                return server;
+            }
+        }
 
         /// <summary>
         /// 含有该键的应用资源字典（当前语言字典）
