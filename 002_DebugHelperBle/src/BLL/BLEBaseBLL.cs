@@ -33,7 +33,7 @@ namespace DebugHelper.Ble.BLL
         public BLEBaseBLL()
         {
             //根目录，不存在则创建
-            this.rootDir = System.IO.Path.Combine(CommonPara.TuyaDebugPath, "BLE");
+            this.rootDir = System.IO.Path.Combine(CommonPara.CalrebexDebugPath, "BLE");
             if (!System.IO.Directory.Exists(rootDir))
                 System.IO.Directory.CreateDirectory(this.rootDir);
 

@@ -53,7 +53,7 @@ namespace DebugHelper.GateWay.BLL
         public GateWayMcuBLL()
         {
             gatewayMcuSever = new GateWayMcuSever();
-            rootDir = Path.Combine(CommonPara.TuyaDebugPath, "Wi-Fi", "Gateway");
+            rootDir = Path.Combine(CommonPara.CalrebexDebugPath, "Wi-Fi", "Gateway");
             if (!Directory.Exists(rootDir)) Directory.CreateDirectory(rootDir);
         }
         #endregion

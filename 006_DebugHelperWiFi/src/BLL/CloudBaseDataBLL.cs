@@ -34,7 +34,7 @@ namespace DebugHelper.WiFi.BLL
         /// </summary>
         public CloudBaseDataBLL()
         {
-            rootDir = Path.Combine(CommonPara.TuyaDebugPath, "Wi-Fi");
+            rootDir = Path.Combine(CommonPara.CalrebexDebugPath, "Wi-Fi");
             generalDir = Path.Combine(rootDir, "GeneralProtocol");
             if (!Directory.Exists(rootDir))    //判断目录是否存在
             {
