@@ -9,6 +9,7 @@ using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Msg;
 using DebugHelper.GateWay.BLL;
 using DebugHelper.GateWay.Model;
+using DebugHelper.Tests.Common;
 using DebugHelper.Tests.Helpers;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
@@ -26,11 +27,10 @@ namespace DebugHelper.Tests.GateWay
         private readonly GateWayCloudBLL bll = new GateWayCloudBLL();
         private readonly string token = "GateWayCloudShowMsg" + Guid.NewGuid();
         private readonly List<GateWayFrameMsg> shown = new List<GateWayFrameMsg>();
-        private readonly Hashtable text = Language.Load("zh-cn");
+        private readonly IDictionary text = TestLanguage.Load();
 
         public GateWayCloudTests()
         {
-            SingletonInfo.GetInstance().globalresdic = text;
             bll.DataModel = new GateWayCloudModel
             {
                 Version = "0",

@@ -10,6 +10,7 @@ using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Msg;
 using DebugHelper.GateWay.BLL;
 using DebugHelper.GateWay.Model;
+using DebugHelper.Tests.Common;
 using DebugHelper.Tests.Helpers;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
@@ -28,11 +29,10 @@ namespace DebugHelper.Tests.GateWay
         private readonly GateWayMcuBLL bll;
         private readonly List<GateWayFrameMsg> shown = new List<GateWayFrameMsg>();
         private readonly List<string> strings = new List<string>();
-        private readonly Hashtable text = Language.Load("zh-cn");
+        private readonly IDictionary text = TestLanguage.Load();
 
         public GateWayMcuTests()
         {
-            SingletonInfo.GetInstance().globalresdic = text;
             CommonPara.CalrebexDebugPath = Path.Combine(Path.GetTempPath(), "gateway-tests");
             bll = new GateWayMcuBLL();
             bll.DataModel = new GateWayMcuModel
