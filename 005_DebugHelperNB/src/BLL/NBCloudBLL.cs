@@ -1,12 +1,10 @@
 using DebugHelper.Common;
 using DebugHelper.Common.BLL;
-using DebugHelper.Common.CommonPara;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
 using DebugHelper.Common.Model.Protocol;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;

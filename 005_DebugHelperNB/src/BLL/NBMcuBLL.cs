@@ -3,18 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using Tuya.Module;
 using Tuya.Util;
-using DebugHelper.Compoment;
 using DebugHelper.Common;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using GalaSoft.MvvmLight.Messaging;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Common.Data;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.BLL;
 using DebugHelper.Common.Model.Protocol;
-using DebugHelper.Model;
 using DebugHelper.NB.Model;
 
 namespace DebugHelper.NB.BLL

@@ -1,5 +1,4 @@
 using DebugHelper.Common;
-using DebugHelper.Common.Attribute;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
