@@ -127,9 +127,9 @@ namespace DebugHelper.NB.BLL
                 var baseMsg = new NBFrameMsg()
                 {
                     Data = null,
-                    state = Common.Enum.DataState.正确帧,
+                    state = Common.Enum.DataState.Receive,
                     timestamp = Function.Gettimestamp(),
-                    msgType = Common.Enum.MsgType.Warn,
+                    msgType = Common.Enum.MsgType.Waring,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
                 };
 
@@ -221,7 +221,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -246,7 +246,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -263,7 +263,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -285,7 +285,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -297,7 +297,7 @@ namespace DebugHelper.NB.BLL
             baseMsg.msg = baseMsg.msg + "\r\n" + dptext + "\r\n";
             if (!isJsonCorrect)
             {
-                baseMsg.msgType = Common.Enum.MsgType.Warn;
+                baseMsg.msgType = Common.Enum.MsgType.Waring;
             }
 
             SendToShowControl(baseMsg);
@@ -319,7 +319,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -347,7 +347,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -365,7 +365,7 @@ namespace DebugHelper.NB.BLL
             baseMsg.msg = baseMsg.msg + "\r\n" + dptext + "\r\n";
             if (!isJsonCorrect)
             {
-                baseMsg.msgType = Common.Enum.MsgType.Warn;
+                baseMsg.msgType = Common.Enum.MsgType.Waring;
             }
 
             SendToShowControl(baseMsg);
@@ -384,7 +384,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -401,7 +401,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -430,7 +430,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -457,7 +457,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -478,7 +478,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -492,7 +492,7 @@ namespace DebugHelper.NB.BLL
             {
                 Ret = 0x00;
                 baseMsg.msg = baseMsg.msg + "\r\n" + SingletonInfo.GetInstance().globalresdic["HeartbeatIntervalValueErr"].ToString();
-                baseMsg.msgType = Common.Enum.MsgType.Warn;
+                baseMsg.msgType = Common.Enum.MsgType.Waring;
             }
             else
             {
@@ -518,7 +518,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 

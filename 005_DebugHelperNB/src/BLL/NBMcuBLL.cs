@@ -90,7 +90,7 @@ namespace DebugHelper.NB.BLL
             {
                 // The frame is rebuilt into bytes only for the log line.
                 byte[] bytes = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.Len | FrameFieldType.Version | FrameFieldType.Cmd | FrameFieldType.Data).ToArray();
-                CommonPara.Log.Info(CommonPara.DebugMcuName + "-接收的串口数据为：" + bytes.ByteToHexStr());
+                CommonPara.Log.Info(CommonPara.DebugMcuName + "-接收的串口数据为：" + Function.ByteToHexStr(bytes));
                 DataAnalysis(frame);
             }
             catch (Exception e)
@@ -161,7 +161,7 @@ namespace DebugHelper.NB.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message12"].ToString(),
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
 
@@ -184,7 +184,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg msg = new NBFrameMsg
             {
                 Data = frame,
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
 
@@ -220,7 +220,7 @@ namespace DebugHelper.NB.BLL
 
             BaseRsp res;
             //发送报告模块状态应答帧
-            PortSever.SendData(0x02, null, out res, portVer);
+            PortSever.SendData(0x02, (byte[])null, out res, portVer);
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace DebugHelper.NB.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
 
@@ -250,7 +250,7 @@ namespace DebugHelper.NB.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
 
@@ -266,7 +266,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg msg = new NBFrameMsg
             {
                 Data = frame,
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
             if (frame.Data[0] == 0x01) //正常
@@ -298,7 +298,7 @@ namespace DebugHelper.NB.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
 
@@ -314,7 +314,7 @@ namespace DebugHelper.NB.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
             // GetDpShowText clears b when the data points can't be read against DataPointInfo; the
@@ -332,7 +332,7 @@ namespace DebugHelper.NB.BLL
             BaseRsp res;
             // The 0x09 reply goes out even when the data points failed to decode, so the module
             // always gets its acknowledgement.
-            PortSever.SendData(0x09, null, out res, portVer);
+            PortSever.SendData(0x09, (byte[])null, out res, portVer);
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg msg = new NBFrameMsg
             {
                 Data = frame,
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
             if (frame.Data[0] != 0x01)//表示失败
@@ -372,7 +372,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg msg = new NBFrameMsg
             {
                 Data = frame,
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
             if (frame.Data[0] != 0x01) //失败
@@ -403,7 +403,7 @@ namespace DebugHelper.NB.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
 
@@ -419,7 +419,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg msg = new NBFrameMsg
             {
                 Data = frame,
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
 
@@ -448,7 +448,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg msg = new NBFrameMsg
             {
                 Data = frame,
-                state = DataState.发送,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp(),
             };
 
@@ -482,19 +482,19 @@ namespace DebugHelper.NB.BLL
         public void ResetModule()
         {
             BaseRsp res;
-            PortSever.SendData(0x03, null, out res, portVer);
+            PortSever.SendData(0x03, (byte[])null, out res, portVer);
         }
 
         public void GetLocalTime()
         {
             BaseRsp res;
-            PortSever.SendData(0x06, null, out res, portVer);
+            PortSever.SendData(0x06, (byte[])null, out res, portVer);
         }
 
         public void GetGreenTime()
         {
             BaseRsp res;
-            PortSever.SendData(0x10, null, out res, portVer);
+            PortSever.SendData(0x10, (byte[])null, out res, portVer);
         }
         /// <summary>
         /// 0x0B： 查询信号强度
@@ -502,7 +502,7 @@ namespace DebugHelper.NB.BLL
         public void QueryNetStrength()
         {
             BaseRsp res;
-            PortSever.SendData(0x0B, null, out res, portVer);
+            PortSever.SendData(0x0B, (byte[])null, out res, portVer);
         }
 
         /// <summary>
@@ -511,7 +511,7 @@ namespace DebugHelper.NB.BLL
         public void QueryBindingStatus()
         {
             BaseRsp res;
-            PortSever.SendData(0xBB, null, out res, portVer);
+            PortSever.SendData(0xBB, (byte[])null, out res, portVer);
         }
 
         /// <summary>
@@ -561,7 +561,7 @@ namespace DebugHelper.NB.BLL
         {
             // Real-time reports use command 0x05 and every other type uses 0x08, the stored,
             // reliable report.
-            byte cmd = dType == DpDataType.realtime? (byte)0x05: (byte)0x08;
+            byte cmd = dType == DpDataType.Normal? (byte)0x05: (byte)0x08;
             if (data is DPCmdInfo)
             {
                 DPCmdInfo dpInfo = data as DPCmdInfo;
@@ -579,7 +579,7 @@ namespace DebugHelper.NB.BLL
         private byte[] GetReportByte(byte[] bytes, DpDataType dType)
         {
             // Real-time data goes out unchanged; stored data gets a 7-byte prefix.
-            if (dType == DpDataType.realtime)
+            if (dType == DpDataType.Normal)
             {
                 return bytes;
             }

@@ -27,7 +27,7 @@ namespace DebugHelper.NB.BLL
             {
                 bareData = bytes,
                 msg = SingletonInfo.GetInstance().globalresdic[messageShowId].ToString(),
-                state = DataState.Request,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -93,7 +93,7 @@ namespace DebugHelper.NB.BLL
                 NBFrameMsg nBDataComponent = new NBFrameMsg()
                 {
                     Data = reqFrame,
-                    state = DataState.Request,
+                    state = DataState.Send,
                     timestamp = Function.Gettimestamp()
                 };
 

@@ -212,7 +212,7 @@ namespace DebugHelper.NB.ViewModel
             // 注册发送数据集其他信息
             Messenger.Default.Register<SendDataSetModel>(this, MessengerCmd.SendDataSetModelInfo, (msg) =>
             {
-                sendDataSetModel = msg.Clone<SendDataSetModel>();
+                sendDataSetModel = Function.Clone(msg);
             });
 
             // 切换语言
@@ -352,7 +352,7 @@ namespace DebugHelper.NB.ViewModel
 
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.NBCloud);
+                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.NB);
                 Stop();
             }
 
