@@ -1,12 +1,10 @@
 using DebugHelper.Common;
 using DebugHelper.Common.BLL;
-using DebugHelper.Common.CommonPara;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
 using DebugHelper.Common.Model.Protocol;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
@@ -129,9 +127,9 @@ namespace DebugHelper.NB.BLL
                 var baseMsg = new NBFrameMsg()
                 {
                     Data = null,
-                    state = Common.Enum.DataState.正确帧,
+                    state = Common.Enum.DataState.Receive,
                     timestamp = Function.Gettimestamp(),
-                    msgType = Common.Enum.MsgType.Warn,
+                    msgType = Common.Enum.MsgType.Waring,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
                 };
 
@@ -223,7 +221,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -248,7 +246,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -265,7 +263,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -287,7 +285,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -299,7 +297,7 @@ namespace DebugHelper.NB.BLL
             baseMsg.msg = baseMsg.msg + "\r\n" + dptext + "\r\n";
             if (!isJsonCorrect)
             {
-                baseMsg.msgType = Common.Enum.MsgType.Warn;
+                baseMsg.msgType = Common.Enum.MsgType.Waring;
             }
 
             SendToShowControl(baseMsg);
@@ -321,7 +319,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -349,7 +347,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -367,7 +365,7 @@ namespace DebugHelper.NB.BLL
             baseMsg.msg = baseMsg.msg + "\r\n" + dptext + "\r\n";
             if (!isJsonCorrect)
             {
-                baseMsg.msgType = Common.Enum.MsgType.Warn;
+                baseMsg.msgType = Common.Enum.MsgType.Waring;
             }
 
             SendToShowControl(baseMsg);
@@ -386,7 +384,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -403,7 +401,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -432,7 +430,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -459,7 +457,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -480,7 +478,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -494,7 +492,7 @@ namespace DebugHelper.NB.BLL
             {
                 Ret = 0x00;
                 baseMsg.msg = baseMsg.msg + "\r\n" + SingletonInfo.GetInstance().globalresdic["HeartbeatIntervalValueErr"].ToString();
-                baseMsg.msgType = Common.Enum.MsgType.Warn;
+                baseMsg.msgType = Common.Enum.MsgType.Waring;
             }
             else
             {
@@ -520,7 +518,7 @@ namespace DebugHelper.NB.BLL
             NBFrameMsg baseMsg = new NBFrameMsg()
             {
                 Data = frame,
-                state = Common.Enum.DataState.正确帧,
+                state = Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
