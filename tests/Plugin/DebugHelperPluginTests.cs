@@ -44,7 +44,7 @@ namespace DebugHelper.Tests.Plugin
             Assert.Equal(JTokenType.Integer, line["Timestamp"].Type);
             Assert.InRange((long)line["Timestamp"], before, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
-            var coreMods = line["CoreMods"].ToDictionary(mod => (string)mod[0], mod => (string)mod[1]);
+            var coreMods = line["CoreMods"].GroupBy(mod => (string)mod[0]).ToDictionary(g => g.Key, g => (string)g.First()[1]);
             Assert.Equal(GetType().Assembly.GetName().Version.ToString(), coreMods["DebugHelper.Tests"]);
             Assert.False(coreMods.ContainsKey(typeof(DebugHelperPlugin).Assembly.GetName().Name));
             foreach (string left in new[] { "mscorlib", "System", "BepInEx", "UnityEngine", "com.rlabrecque.steamworks.net" })
