@@ -902,7 +902,7 @@ namespace DebugHelper.ZigBee.BLL
             // This 0x00 becomes the second byte once the operation code is inserted at index 0.
             // The length field then goes after both.
             content.Add(0x00);
-            content.AddRange(Function.Int2ByteArray(Convert.ToInt32(model.TuyaNo)));
+            content.AddRange(Function.Int2ByteArray(Convert.ToInt32(model.CalrebexNo)));
             content.AddRange(Function.Int2ByteArray(Convert.ToInt32(model.ServerNO)));
             content.AddRange(Function.Int2ByteArray(Convert.ToInt32(model.ClockfactoryNO)));
             switch (type)

@@ -373,7 +373,7 @@ namespace DebugHelper.ZigBee.BLL
                         Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["OffsetOut"].ToString(), MessengerCmd.SendCommonMessageShow);
                         return;
                     }
-                    zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+                    zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
                     OtaFirmwarePid = Encoding.Default.GetString(Data.Take(8).ToArray());
                     OtaUpgradeVer = Function.GetVersionByByte(Data[8]);
                     //检查获取到的分包数据大小以及偏移值合法性
@@ -465,7 +465,7 @@ namespace DebugHelper.ZigBee.BLL
                 // A wake frame (command 0x00, sent without the version check) goes before most
                 // commands this class sends, with a 20 ms pause in most places. This seems to give
                 // the module time to wake before the real command arrives.
-                zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out BaseRsp rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+                zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out BaseRsp rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
                 Thread.Sleep(20);
                 Messenger.Default.Send(OtaUpgradeVer, "ZigbeeMcuDoorClockShowMsg_Ver");
                 Messenger.Default.Send(OtaFirmwarePid, "ZigbeeMcuDoorClockShowMsg_pid");
@@ -533,7 +533,7 @@ namespace DebugHelper.ZigBee.BLL
             //动态密码解锁成功后，电子锁端需要上报开锁记录
             if (frame.Data[0] == 0x00)
             {
-                zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+                zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
                 Thread.Sleep(20);
                 List<byte> lockrecord = new List<byte>();
                 lockrecord.Add(0x01);
@@ -708,7 +708,7 @@ namespace DebugHelper.ZigBee.BLL
         /// </summary>
         public void ConfigModular()
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp1, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp1, Ver, Function.GetSeq(), ActiveWakeUp: true);
             zigbeeMcuSever.SendData(0x03, (byte)0x01, out BaseRsp rsp, Ver, Function.GetSeq());
         }
 
@@ -719,7 +719,7 @@ namespace DebugHelper.ZigBee.BLL
         {
             byte[] byts = frame.Data;
 
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp1, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp1, Ver, Function.GetSeq(), ActiveWakeUp: true);
 
             Thread.Sleep(20);
 
@@ -753,7 +753,7 @@ namespace DebugHelper.ZigBee.BLL
                     // 8, a 4-byte start time at 10, an end time at 14, a one-time flag at 18, and
                     // a 6-byte passcode at 19. A notice shorter than 25 bytes makes the flag read
                     // at 18 throw.
-                    tmppasswordadd.tuyaNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
+                    tmppasswordadd.calrebexNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
                     tmppasswordadd.ServerNO = Function.Byte2int(byts.Skip(6).Take(2).ToArray()).ToString();
                     tmppasswordadd.ClockfactoryNO = Function.Byte2int(byts.Skip(8).Take(2).ToArray()).ToString();
                     tmppasswordadd.Startingtime = Function.ByteToDateTime(byts.Skip(10).Take(4).ToArray());
@@ -776,7 +776,7 @@ namespace DebugHelper.ZigBee.BLL
                     //通知临时密码删除
                     var tmppassworddelnotice = new TmpPassword();
                     tmppassworddelnotice.ID = SingletonInfo.GetInstance().tmppasswordcount.ToString();
-                    tmppassworddelnotice.tuyaNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
+                    tmppassworddelnotice.calrebexNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
                     tmppassworddelnotice.ServerNO = Function.Byte2int(byts.Skip(6).Take(2).ToArray()).ToString();
                     tmppassworddelnotice.ClockfactoryNO = Function.Byte2int(byts.Skip(8).Take(2).ToArray()).ToString();
                     tmppassworddelnotice.Passcodestatus = Enum.TmpPasswordStatus.Del;
@@ -792,7 +792,7 @@ namespace DebugHelper.ZigBee.BLL
                     //通知临时密码更改
                     var tmppasswordmodifynotice = new TmpPassword();
                     tmppasswordmodifynotice.ID = SingletonInfo.GetInstance().tmppasswordcount.ToString();
-                    tmppasswordmodifynotice.tuyaNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
+                    tmppasswordmodifynotice.calrebexNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
                     tmppasswordmodifynotice.ServerNO = Function.Byte2int(byts.Skip(6).Take(2).ToArray()).ToString();
                     tmppasswordmodifynotice.ClockfactoryNO = Function.Byte2int(byts.Skip(8).Take(2).ToArray()).ToString();
                     tmppasswordmodifynotice.Startingtime = Function.ByteToDateTime(byts.Skip(10).Take(4).ToArray());
@@ -812,7 +812,7 @@ namespace DebugHelper.ZigBee.BLL
                     //临时密码冻结
                     var tmppasswordfreeze = new TmpPassword();
                     tmppasswordfreeze.ID = SingletonInfo.GetInstance().tmppasswordcount.ToString();
-                    tmppasswordfreeze.tuyaNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
+                    tmppasswordfreeze.calrebexNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
                     tmppasswordfreeze.ServerNO = Function.Byte2int(byts.Skip(6).Take(2).ToArray()).ToString();
                     tmppasswordfreeze.ClockfactoryNO = Function.Byte2int(byts.Skip(8).Take(2).ToArray()).ToString();
                     tmppasswordfreeze.Passcodestatus = Enum.TmpPasswordStatus.Freeze;
@@ -828,7 +828,7 @@ namespace DebugHelper.ZigBee.BLL
                     //临时密码解冻
                     var tmppasswordunfreeze = new TmpPassword();
                     tmppasswordunfreeze.ID = SingletonInfo.GetInstance().tmppasswordcount.ToString();
-                    tmppasswordunfreeze.tuyaNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
+                    tmppasswordunfreeze.calrebexNO = Function.Byte2int(byts.Skip(4).Take(2).ToArray()).ToString();
                     tmppasswordunfreeze.ServerNO = Function.Byte2int(byts.Skip(6).Take(2).ToArray()).ToString();
                     tmppasswordunfreeze.ClockfactoryNO = Function.Byte2int(byts.Skip(8).Take(2).ToArray()).ToString();
                     tmppasswordunfreeze.Passcodestatus = Enum.TmpPasswordStatus.UnFreeze;
@@ -849,7 +849,7 @@ namespace DebugHelper.ZigBee.BLL
                     bytes_remotepasswordadd.Add(0x01);
                     bytes_remotepasswordadd[3] = 0x07;
                     zigbeeMcuSever.SendData(0x08, byts, out BaseRsp rsp9, Ver, Function.GetSeq());
-                    zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp10, Ver, Function.GetSeq(), isIgnoreVer: true);
+                    zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp10, Ver, Function.GetSeq(), ActiveWakeUp: true);
                     Thread.Sleep(20);
                     List<byte> lockrecord = new List<byte>();
                     lockrecord.Add(0x01);
@@ -870,7 +870,7 @@ namespace DebugHelper.ZigBee.BLL
                     remotepassworddelete.Add(0x01);
                     remotepassworddelete.Add(0x01);
                     zigbeeMcuSever.SendData(0x08, remotepassworddelete.ToArray(), out BaseRsp rsp11, Ver, seq);
-                    zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp12, Ver, Function.GetSeq(), isIgnoreVer: true);
+                    zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp12, Ver, Function.GetSeq(), ActiveWakeUp: true);
                     Thread.Sleep(20);
                     List<byte> dynamiclockrecord = new List<byte>();
                     dynamiclockrecord.Add(0x26);
@@ -879,7 +879,7 @@ namespace DebugHelper.ZigBee.BLL
                     dynamiclockrecord.Add(0x01);
                     dynamiclockrecord.Add(0x01);
                     zigbeeMcuSever.SendData(0x08, dynamiclockrecord.ToArray(), out BaseRsp rsp13, Ver, Function.GetSeq());
-                    zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp14, Ver, Function.GetSeq(), isIgnoreVer: true);
+                    zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp14, Ver, Function.GetSeq(), ActiveWakeUp: true);
                     Thread.Sleep(20);
                     List<byte> lockrecord_dynamiclockrecord = new List<byte>();
                     lockrecord_dynamiclockrecord.Add(0x01);
@@ -901,7 +901,7 @@ namespace DebugHelper.ZigBee.BLL
         /// </summary>
         public void ResetModular()
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
             zigbeeMcuSever.SendData(0x03, (byte)0x00, out BaseRsp rsp1, Ver, Function.GetSeq());
         }
         /// <summary>
@@ -909,7 +909,7 @@ namespace DebugHelper.ZigBee.BLL
         /// </summary>
         public void TimeSynchronization()
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             zigbeeMcuSever.SendData<BaseReq, BaseRsp>(0x24, null, out BaseRsp rsp1, Ver, Function.GetSeq());
         }
@@ -918,7 +918,7 @@ namespace DebugHelper.ZigBee.BLL
         /// </summary>
         public void FunctionTest()
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             zigbeeMcuSever.SendData(0x09, (byte)0x0F, out BaseRsp rsp1, Ver, Function.GetSeq());
         }
@@ -927,14 +927,14 @@ namespace DebugHelper.ZigBee.BLL
         /// </summary>
         public void WakeUpModule()
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
         }
         /// <summary>
         /// 模块联网状态
         /// </summary>
         public void ModuleNetwork()
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             zigbeeMcuSever.SendData<object, BaseRsp>(0x02, null, out BaseRsp rsp1, Ver, Function.GetSeq());
         }
@@ -953,7 +953,7 @@ namespace DebugHelper.ZigBee.BLL
         /// <param name="ID"></param>
         public void OrdinaryPasswordUnlock(string ID)
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             List<byte> lockrecord = new List<byte>();
             lockrecord.Add(0x01);
@@ -983,7 +983,7 @@ namespace DebugHelper.ZigBee.BLL
         /// <param name="AdminpassList"></param>
         public void DynamicPasswordUnlock(string dynamicpass,List<string> AdminpassList)
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             List<byte> bytes = new List<byte>();
             bytes.AddRange(Function.CalculateUTC(DateTime.UtcNow));
@@ -1014,7 +1014,7 @@ namespace DebugHelper.ZigBee.BLL
         /// <param name="ID"></param>
         public void RemotePasswordUnlock(string ID)
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             //自主下发远程密码开锁通知，普通密码开锁通知
             List<byte> bytes = new List<byte>();
@@ -1023,8 +1023,8 @@ namespace DebugHelper.ZigBee.BLL
             bytes.Add(0x00);
             bytes.Add(0x01);
             bytes.Add(0x01);
-            zigbeeMcuSever.SendData(0x05, bytes.ToArray(), out BaseRsp rst, Ver, SingletonInfo.GetInstance().seqremoteopen, isIgnoreVer: false);
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp1, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData(0x05, bytes.ToArray(), out BaseRsp rst, Ver, SingletonInfo.GetInstance().seqremoteopen, ActiveWakeUp: false);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp1, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             List<byte> commonbytes = new List<byte>();
             commonbytes.Add(0x26);
@@ -1033,7 +1033,7 @@ namespace DebugHelper.ZigBee.BLL
             commonbytes.Add(0x01);
             commonbytes.Add(0x01);
             zigbeeMcuSever.SendData(0x05, commonbytes.ToArray(), out BaseRsp commonrst, Ver, Function.GetSeq());
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp2, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp2, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             List<byte> lockrecord = new List<byte>();
             lockrecord.Add(0x01);
@@ -1052,7 +1052,7 @@ namespace DebugHelper.ZigBee.BLL
         /// <param name="ID"></param>
         public void TmpPasswordUnlock(string ID)
         {
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             //临时密码开锁记录通知
             List<byte> lockrecord = new List<byte>();
@@ -1067,7 +1067,7 @@ namespace DebugHelper.ZigBee.BLL
             zigbeeMcuSever.SendData(0x23, lockrecord.ToArray(), out BaseRsp rst, Ver, Function.GetSeq());
 
             //临时密码开锁通知
-            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp1, Ver, Function.GetSeq(), isIgnoreVer: true);
+            zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out var rsp1, Ver, Function.GetSeq(), ActiveWakeUp: true);
             Thread.Sleep(20);
             List<byte> bytes = new List<byte>();
             bytes.Add(0x26);

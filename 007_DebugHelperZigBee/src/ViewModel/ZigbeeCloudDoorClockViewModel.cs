@@ -662,12 +662,12 @@ namespace DebugHelper.ZigBee.ViewModel
                         new DispatcherSynchronizationContext(Application.Current.Dispatcher));
                     SynchronizationContext.Current.Post(pl =>
                     {
-                        // A report with status null00 is an add. It is skipped only when an entry
+                        // A report with status Add is an add. It is skipped only when an entry
                         // matches on all four of Passcode, tuyaNO, ServerNO and ClockfactoryNO, so
                         // the same slot with a different passcode adds a second row.
-                        if (msg.Passcodestatus == TmpPasswordStatus.null00)
+                        if (msg.Passcodestatus == TmpPasswordStatus.Add)
                         {
-                            if (ListTmpPass.Any(m => m.Passcode == msg.Passcode && m.tuyaNO == msg.tuyaNO && m.ServerNO == msg.ServerNO && m.ClockfactoryNO == msg.ClockfactoryNO))
+                            if (ListTmpPass.Any(m => m.Passcode == msg.Passcode && m.calrebexNO == msg.calrebexNO && m.ServerNO == msg.ServerNO && m.ClockfactoryNO == msg.ClockfactoryNO))
                             {
                             }
                             else
@@ -683,7 +683,7 @@ namespace DebugHelper.ZigBee.ViewModel
                             TmpPassword deles = null;
                             foreach (TmpPassword item in ListTmpPass)
                             {
-                                if (item.tuyaNO == msg.tuyaNO && item.ServerNO == msg.ServerNO && item.ClockfactoryNO == msg.ClockfactoryNO)
+                                if (item.calrebexNO == msg.calrebexNO && item.ServerNO == msg.ServerNO && item.ClockfactoryNO == msg.ClockfactoryNO)
                                 {
                                     deles = item;
                                     break;
@@ -703,7 +703,7 @@ namespace DebugHelper.ZigBee.ViewModel
                             // Passcodestatus is left as it was.
                             foreach (TmpPassword item in ListTmpPass)
                             {
-                                if (item.tuyaNO == msg.tuyaNO)
+                                if (item.calrebexNO == msg.calrebexNO)
                                 {
                                     item.ClockfactoryNO = msg.ClockfactoryNO;
                                     item.Isdisposable = msg.Isdisposable;
@@ -1005,10 +1005,10 @@ namespace DebugHelper.ZigBee.ViewModel
         private void CreateTmpPassword()
         {
             // The row is added locally before the BLL sends it, so it appears even if the device
-            // never reports it back. A later null00 report with the same four keys is then skipped
+            // never reports it back. A later Add report with the same four keys is then skipped
             // as a duplicate.
             TmpPassword tmppwd = new TmpPassword();
-            tmppwd.tuyaNO = _tmppasswordTuyaNo.ToString();
+            tmppwd.calrebexNO = _tmppasswordTuyaNo.ToString();
             _tmppasswordTuyaNo++;
             // ServerNO is always "1" for passwords created here.
             tmppwd.ServerNO = "1";
@@ -1041,7 +1041,7 @@ namespace DebugHelper.ZigBee.ViewModel
                         orgpassword = item; break;
                     }
                 }
-                modifpassword.tuyaNO = orgpassword.tuyaNO;
+                modifpassword.calrebexNO = orgpassword.calrebexNO;
                 modifpassword.ServerNO = orgpassword.ServerNO;
                 modifpassword.ID = Selectedtmppass.ID;
                 modifpassword.ClockfactoryNO = InputFactoryNo;
@@ -1090,7 +1090,7 @@ namespace DebugHelper.ZigBee.ViewModel
             freezepassword.ServerNO = selectfreezepassword.ServerNO;
             freezepassword.Startingtime = selectfreezepassword.Startingtime;
             freezepassword.Terminaltime = selectfreezepassword.Terminaltime;
-            freezepassword.tuyaNO = selectfreezepassword.tuyaNO;
+            freezepassword.calrebexNO = selectfreezepassword.calrebexNO;
             zigbeeCloudDoorClockBll.FreezeTmpPassword(selectfreezepassword);
             // Removing and re-adding moves the frozen row to the end of the list and makes the
             // selected reference stale.
@@ -1116,7 +1116,7 @@ namespace DebugHelper.ZigBee.ViewModel
             unfreezepassword.ServerNO = selectpassword.ServerNO;
             unfreezepassword.Startingtime = selectpassword.Startingtime;
             unfreezepassword.Terminaltime = selectpassword.Terminaltime;
-            unfreezepassword.tuyaNO = selectpassword.tuyaNO;
+            unfreezepassword.calrebexNO = selectpassword.calrebexNO;
 
             zigbeeCloudDoorClockBll.UnFreezeTmpPassword(selectpassword);
             ListTmpPass.Remove(selectpassword);
@@ -1267,7 +1267,7 @@ namespace DebugHelper.ZigBee.ViewModel
         /// </summary>
         private int _tmppasswordCount;//临时密码计数
         /// <summary>
-        /// Source of TmpPassword.tuyaNO, the key that Modify reports match on.
+        /// Source of TmpPassword.calrebexNO, the key that Modify reports match on.
         /// </summary>
         private int _tmppasswordTuyaNo;//临时密码计数
         private ComboboxInfoModel m_combboxItemNetState;
