@@ -85,7 +85,7 @@ namespace DebugHelper.ZigBee.BLL
         /// </summary>
         public void SetFramePattern(byte[] ver)
         {
-            this.debugHelperType = DebugHelperType.ZIGBEE;
+            this.debugHelperType = DebugHelperType.ZigBee;
             this.Ver = ver;
             this.framePattern = new ZigbeeFrame()
             {
@@ -143,9 +143,9 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg errorMsg = new ZigbeeFrameMsg()
             {
                 Data = null,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
-                msgType = MsgType.Fail,
+                msgType = MsgType.Error,
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() + "\r\n" + error
             };
             this.SendToShowControl(errorMsg);
@@ -171,9 +171,9 @@ namespace DebugHelper.ZigBee.BLL
                 ZigbeeFrameMsg errorMsg = new ZigbeeFrameMsg()
                 {
                     Data = null,
-                    state = DataState.Recieve,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
-                    msgType = MsgType.Fail,
+                    msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
                 };
                 this.SendToShowControl(errorMsg);
@@ -291,7 +291,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg wakeInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -320,7 +320,7 @@ namespace DebugHelper.ZigBee.BLL
             }
             else
             {
-                wakeInfo.msgType = MsgType.Fail;
+                wakeInfo.msgType = MsgType.Error;
                 wakeInfo.msg = SingletonInfo.GetInstance().globalresdic["ZigBee_WakeErr"].ToString();
                 this.SendToShowControl(wakeInfo);
             }
@@ -336,7 +336,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg pro_Version = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             //获取产品信息任何
@@ -361,7 +361,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg netState = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             netState.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -380,7 +380,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg configModule = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             configModule.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -400,7 +400,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString(),
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             this.SendToShowControl(cmd);
@@ -416,7 +416,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString(),
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // 显示数据点
@@ -427,7 +427,7 @@ namespace DebugHelper.ZigBee.BLL
             report.msg += "\r\n" + dpMsg + "\r\n";
             if (!isDp)
             {
-                report.msgType = MsgType.Fail;
+                report.msgType = MsgType.Error;
             }
 
             this.SendToShowControl(report);
@@ -446,7 +446,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg notice = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             //显示通知类型
@@ -500,7 +500,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg dynamicInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message18"].ToString()
             };
@@ -531,7 +531,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg offLineInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["OffLinePasswordOpen"].ToString()
             };
@@ -562,7 +562,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString(),
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             this.SendToShowControl(cmd);
@@ -579,7 +579,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg queryInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             queryInfo.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() + " MCU_Ver:" + Function.GetVersionByByte(frame.Data[0]);
@@ -595,7 +595,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg queryInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             //Pid
@@ -644,7 +644,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg resultInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             resultInfo.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() + " PID:" + Encoding.Default.GetString(frame.Data.Skip(1).Take(8).ToArray()) + ",UpgradeVer:" + Function.GetVersionByByte(frame.Data[9]) + ",Status:" + (frame.Data[0] == 0 ? SingletonInfo.GetInstance().globalresdic["Success"].ToString() : SingletonInfo.GetInstance().globalresdic["Fail"].ToString());
@@ -663,7 +663,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg otaInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             otaInfo.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() +
@@ -681,7 +681,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg reportInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             reportInfo.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -696,7 +696,7 @@ namespace DebugHelper.ZigBee.BLL
             reportInfo.msg += "\r\n" + dpMsg + "\r\n";
             if (!isDp)
             {
-                reportInfo.msgType = MsgType.Fail;
+                reportInfo.msgType = MsgType.Error;
             }
 
             this.SendToShowControl(reportInfo);
@@ -714,7 +714,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg otaInfo = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             otaInfo.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -739,9 +739,9 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFMEx"].ToString(),
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
-                msgType = MsgType.Fail
+                msgType = MsgType.Error
             };
             this.SendToShowControl(cmdInfo);
         }
@@ -1054,7 +1054,7 @@ namespace DebugHelper.ZigBee.BLL
             this.CloudSever.SendData(0, (byte[])null, out wakeRsp, Ver, new byte[] { 0x55, 0xaa }, null, 10, 5, true);
 
             // 命令字
-            var cmd = dType == DpDataType.TIMELY ? (byte)0x04 : (byte)0x23;
+            var cmd = dType == DpDataType.Normal ? (byte)0x04 : (byte)0x23;
             if (data is DPCmdInfo)
             {
                 // 发送
@@ -1077,13 +1077,13 @@ namespace DebugHelper.ZigBee.BLL
         /// <returns></returns>
         private byte[] GetReportByte(byte[] bytes, DpDataType dType, DpTimeType tType)
         {
-            if (dType == DpDataType.TIMELY)
+            if (dType == DpDataType.Normal)
             {
                 return bytes;
             }
 
             // 历史数据
-            var resList = new List<byte>() { tType == DpTimeType.FIXED ? (byte)0x00 : (byte)0x01 };
+            var resList = new List<byte>() { tType == DpTimeType.GetWay ? (byte)0x00 : (byte)0x01 };
             resList.AddRange(Function.CalculateUTC(DateTime.Now));
             resList.AddRange(bytes);
             return resList.ToArray();

@@ -375,7 +375,7 @@ namespace DebugHelper.ZigBee.BLL
                     var cmddetail = new List<byte>();
                     cmddetail.Add(p.OperationId);
                     cmddetail.Add(0x00);
-                    cmddetail.AddRange(Function.Int2ByteArray(Convert.ToInt32(p.CalrebexNO)));
+                    cmddetail.AddRange(Function.Int2ByteArray(Convert.ToInt32(p.TuyaNO)));
                     cmddetail.AddRange(Function.Int2ByteArray(Convert.ToInt32(p.ServerNO)));
                     cmddetail.AddRange(Function.Int2ByteArray(Convert.ToInt32(p.ClockfactoryNO)));
                     cmddetail.Add((byte)p.State.Key);
@@ -526,7 +526,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             //唤醒成功
@@ -547,7 +547,7 @@ namespace DebugHelper.ZigBee.BLL
             }
             else
             {
-                showMsg.msgType = MsgType.Receive; 
+                showMsg.msgType = MsgType.Default; 
                 showMsg.msg = SingletonInfo.GetInstance().globalresdic["ZigBee_WakeErr"].ToString();
                 SendToShowControl(showMsg);
             }
@@ -564,7 +564,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message12"].ToString(),
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(showMsg);
@@ -590,7 +590,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             var strStatus = "Unknown";
@@ -664,7 +664,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             //配置成功
@@ -691,7 +691,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message20"].ToString() ,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(showMsg);
@@ -712,7 +712,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -774,7 +774,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             var strStatus = "";
@@ -857,7 +857,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -917,7 +917,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -962,7 +962,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -981,7 +981,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -999,7 +999,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1114,7 +1114,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1132,7 +1132,7 @@ namespace DebugHelper.ZigBee.BLL
             }
             else
             {
-                showMsg.msgType = MsgType.Receive;
+                showMsg.msgType = MsgType.Default;
                 showMsg.msg = SingletonInfo.GetInstance().globalresdic["OtaContentReqFail"].ToString() ;
             }
 
@@ -1181,7 +1181,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1193,7 +1193,7 @@ namespace DebugHelper.ZigBee.BLL
             }
             else
             {
-                showMsg.msgType = MsgType.Receive;
+                showMsg.msgType = MsgType.Default;
                 showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportUpgradeResultFail"].ToString();
             }
 
@@ -1209,7 +1209,7 @@ namespace DebugHelper.ZigBee.BLL
             var showMsg = new ZigbeeFrameMsg
             {
                 Data = frame,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             var resdic = SingletonInfo.GetInstance().globalresdic;
@@ -1269,7 +1269,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message1"].ToString() ,
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(showMsg);
@@ -1285,9 +1285,9 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.Recieve,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
-                msgType = MsgType.Receive
+                msgType = MsgType.Default
             };
             SendToShowControl(showMsg);
         }
@@ -1387,7 +1387,7 @@ namespace DebugHelper.ZigBee.BLL
         {
             TempPwdManagementModel model = new TempPwdManagementModel();
             model.OperationId = frame.Data[0];
-            model.CalrebexNO = Function.Byte2int(frame.Data.Skip(4).Take(2).ToArray()).ToString();
+            model.TuyaNO = Function.Byte2int(frame.Data.Skip(4).Take(2).ToArray()).ToString();
             model.ServerNO = Function.Byte2int(frame.Data.Skip(6).Take(2).ToArray()).ToString();
             model.ClockfactoryNO = Function.Byte2int(frame.Data.Skip(8).Take(2).ToArray()).ToString();
             model.StatrTimeStr = Function.ByteToDateTimeStr(frame.Data.Skip(10).Take(4).ToArray());
@@ -1403,7 +1403,7 @@ namespace DebugHelper.ZigBee.BLL
         {
             TempPwdManagementModel model = new TempPwdManagementModel();
             model.OperationId = frame.Data[0];
-            model.CalrebexNO = Function.Byte2int(frame.Data.Skip(4).Take(2).ToArray()).ToString();
+            model.TuyaNO = Function.Byte2int(frame.Data.Skip(4).Take(2).ToArray()).ToString();
             model.ServerNO = Function.Byte2int(frame.Data.Skip(6).Take(2).ToArray()).ToString();
             model.ClockfactoryNO = Function.Byte2int(frame.Data.Skip(8).Take(2).ToArray()).ToString();
             Messenger.Default.Send(model, TempPwdManageUCInitId);
@@ -1520,7 +1520,7 @@ namespace DebugHelper.ZigBee.BLL
 
             // Send5300 data goes out under command 0x05 with no changes. Any other type goes under
             // 0x23, with a time-type byte and the local time put in front of it.
-            var cmd = dType == DpDataType.Send5300 ? (byte)0x05 : (byte)0x23;
+            var cmd = dType == DpDataType.Normal ? (byte)0x05 : (byte)0x23;
             if (data is DPCmdInfo)
             {
                 var dpCmdInfo = data as DPCmdInfo;
@@ -1538,14 +1538,14 @@ namespace DebugHelper.ZigBee.BLL
 
         private byte[] GetReportByte(byte[] bytes, DpDataType dType, DpTimeType tType)
         {
-            if (dType == DpDataType.Send5300)
+            if (dType == DpDataType.Normal)
             {
                 return bytes;
             }
 
             // The first byte is 0x00 for UTC and 0x01 otherwise, but the timestamp is always
             // computed from DateTime.Now.
-            List<byte> list = new List<byte>() { (tType == DpTimeType.UTC ? (byte)0x00 : (byte)0x01) };
+            List<byte> list = new List<byte>() { (tType == DpTimeType.GetWay ? (byte)0x00 : (byte)0x01) };
             list.AddRange(Function.CalculateUTC(DateTime.Now));
             list.AddRange(bytes);
             return list.ToArray();

@@ -109,7 +109,7 @@ namespace DebugHelper.ZigBee.BLL
                     Data = null,
                     state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
-                    msgType = MsgType.Err,
+                    msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
                 };
                 SendToShowControl(zigbeeFrameMsg);
@@ -274,7 +274,7 @@ namespace DebugHelper.ZigBee.BLL
             // A successful parse is acknowledged with 0x01 under the same command byte.
             if (!result)
             {
-                zigbeeFrameMsg.msgType = MsgType.Err;
+                zigbeeFrameMsg.msgType = MsgType.Error;
             }
 
             SendToShowControl(zigbeeFrameMsg);
@@ -298,7 +298,7 @@ namespace DebugHelper.ZigBee.BLL
             bool isErrSignalStrength = frame.Data[0] < 11 || frame.Data[0] > 26;
             if (isErrSignalStrength)
             {
-                zigbeeFrameMsg.msgType = MsgType.Err;
+                zigbeeFrameMsg.msgType = MsgType.Error;
                 zigbeeFrameMsg.msg += "\r\n" + SingletonInfo.GetInstance().globalresdic["Cmd_ChannelValueOut"];
             }
 
@@ -317,7 +317,7 @@ namespace DebugHelper.ZigBee.BLL
                 // On a conforming result the second byte is the configured RSSI, or 0 when that is
                 // empty. Otherwise it is the chosen error code. A non-numeric RssiValue makes
                 // int.Parse throw, and values above 255 are truncated by the byte cast.
-                bytes[1] = (DataModel.FuncResult.Key == ResultType.符合) ? String.IsNullOrEmpty(DataModel.RssiValue) ? (byte)0 : (byte)int.Parse(DataModel.RssiValue) : (byte)DataModel.FuncError.Key;
+                bytes[1] = (DataModel.FuncResult.Key == ResultType.Success) ? String.IsNullOrEmpty(DataModel.RssiValue) ? (byte)0 : (byte)int.Parse(DataModel.RssiValue) : (byte)DataModel.FuncError.Key;
             }
             PortSever.SendData(0x08, bytes, out BaseRsp _, portVer, frame.SerialNumber);
         }
@@ -431,7 +431,7 @@ namespace DebugHelper.ZigBee.BLL
             else
             {
                 zigbeeFrameMsg.msg = SingletonInfo.GetInstance().globalresdic["OtaUpgradeNotifyErr"].ToString();
-                zigbeeFrameMsg.msgType = MsgType.Err;
+                zigbeeFrameMsg.msgType = MsgType.Error;
             }
             SendToShowControl(zigbeeFrameMsg);
         }
@@ -458,7 +458,7 @@ namespace DebugHelper.ZigBee.BLL
             // The status defaults to 0x01 with an error style. Only the final branch, reached
             // after every check passes, switches to 0x00 and success.
             byte ret = 0x01;
-            zigbeeFrameMsg.msgType = MsgType.Err;
+            zigbeeFrameMsg.msgType = MsgType.Error;
             //校验pid
             if (pid != DataModel.Pid)
             {
@@ -482,7 +482,7 @@ namespace DebugHelper.ZigBee.BLL
             }
             else//校验通过
             {
-                zigbeeFrameMsg.msgType = MsgType.Succ;
+                zigbeeFrameMsg.msgType = MsgType.Success;
                 ret = 0x00;
             }
             SendToShowControl(zigbeeFrameMsg);
@@ -530,7 +530,7 @@ namespace DebugHelper.ZigBee.BLL
             zigbeeFrameMsg.msg = SingletonInfo.GetInstance().globalresdic["Cmd_OtaUpgradeResult"].ToString();
             zigbeeFrameMsg.msg += " \r\nResult: ";
             var errMsg = "";
-            zigbeeFrameMsg.msgType = MsgType.Err;
+            zigbeeFrameMsg.msgType = MsgType.Error;
             // Only a zero result whose PID and version match the loaded upgrade counts as success.
             // The reply byte below applies the same three conditions.
             if (result != 0)
@@ -552,7 +552,7 @@ namespace DebugHelper.ZigBee.BLL
                 }
                 else
                 {
-                    zigbeeFrameMsg.msgType = MsgType.Succ;
+                    zigbeeFrameMsg.msgType = MsgType.Success;
                 }
             }
             zigbeeFrameMsg.msg += ", Pid: " + pid + ", UpgradeVer: " + upgradeVer;

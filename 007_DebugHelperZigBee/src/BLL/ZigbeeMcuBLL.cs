@@ -12,7 +12,6 @@ using DebugHelper.Common.Model.Msg;
 using DebugHelper.Common.BLL;
 using DebugHelper.Common.Enum;
 using DebugHelper.ZigBee.Model;
-using CommonDataForm;
 using DebugHelper.ZigBee.BLL;
 using Tuya.Util;
 using DebugHelper.Common.Help;
@@ -731,7 +730,7 @@ namespace DebugHelper.ZigBee.BLL
         public bool ReportCmd(object data, DpDataType dType, int tType, string devId)
         {
             //根据上报模式切换上报指令
-            byte cmd = DataModel.Reportmode == ReportMode.Legacy ? (byte)0x06 : (byte)0x05;
+            byte cmd = DataModel.Reportmode == ReportMode.Active ? (byte)0x06 : (byte)0x05;
             
             // A DPCmdInfo is passed along with its bytes. Any other non-byte-array object becomes
             // null through the as cast.

@@ -183,7 +183,7 @@ namespace DebugHelper.ZigBee.BLL
                 {
                     Data = frame,
                     msg = SingletonInfo.GetInstance().globalresdic["Message20"].ToString(),
-                    state = DataState.Normal,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp()
                 };
                 SendToShowControl(frameMsg);
@@ -214,7 +214,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = (frame.Data[0] == 0x01) ? SingletonInfo.GetInstance().globalresdic["SWUS"].ToString() : SingletonInfo.GetInstance().globalresdic["SWUF"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(frameMsg);
@@ -229,7 +229,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message1"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(frameMsg);
@@ -245,7 +245,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame, 
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(frameMsg);
@@ -259,7 +259,7 @@ namespace DebugHelper.ZigBee.BLL
             var frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -309,7 +309,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["OTAverReq"].ToString()
             };
@@ -338,7 +338,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["OTAUpdateNotification"].ToString()
             };
@@ -439,7 +439,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -487,7 +487,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -510,7 +510,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -560,7 +560,7 @@ namespace DebugHelper.ZigBee.BLL
             ZigbeeFrameMsg frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // A wake frame whose sequence bytes are 0x55 0xAA is answered with the same bytes. Any
@@ -595,7 +595,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message12"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(frameMsg);
@@ -615,7 +615,7 @@ namespace DebugHelper.ZigBee.BLL
             var frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -662,7 +662,7 @@ namespace DebugHelper.ZigBee.BLL
             var frameMsg = new ZigbeeFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])

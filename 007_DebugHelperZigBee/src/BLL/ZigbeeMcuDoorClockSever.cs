@@ -1,6 +1,4 @@
 using DebugHelper.Common;
-using DebugHelper.Common.CommonPara;
-using DebugHelper.Common.CommonPara.Model;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
@@ -45,7 +43,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 bareData = bytes,
                 msg = SingletonInfo.GetInstance().globalresdic["Message13"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp()
             };
             // The UI is told before the send, so the frame is shown even when the write then
@@ -142,7 +140,7 @@ namespace DebugHelper.ZigBee.BLL
                 ZigbeeFrameMsg zigbeeFrameMsg = new ZigbeeFrameMsg()
                 {
                     Data = sendFrame,
-                    state = DataState.Normal,
+                    state = DataState.Send,
                     timestamp = Function.Gettimestamp()
                 };
 

@@ -21,7 +21,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 bareData = bytes,
                 msg = Common.Help.SingletonInfo.GetInstance().globalresdic["Message5"].ToString(),
-                state = Common.Enum.DataState.SendData,
+                state = Common.Enum.DataState.Send,
                 timestamp = Common.Help.Function.Gettimestamp()
             };
             Messenger.Default.Send(zigbeeFrameMsg, "ZigbeeMcuShowMsg");
@@ -98,7 +98,7 @@ namespace DebugHelper.ZigBee.BLL
                 Common.Model.Msg.ZigbeeFrameMsg zigbeeFrameMsg = new Common.Model.Msg.ZigbeeFrameMsg()
                 {
                     Data = sendFrame,
-                    state = Common.Enum.DataState.SendData,
+                    state = Common.Enum.DataState.Send,
                     timestamp = Common.Help.Function.Gettimestamp()
                 };
                 if (cmdInfo!=null)

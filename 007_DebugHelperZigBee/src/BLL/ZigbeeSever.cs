@@ -1,14 +1,10 @@
 using DebugHelper.Common;
 using DebugHelper.Common.BLL;
-using DebugHelper.Common.CommonPara;
-using DebugHelper.Common.CommonPara.Model;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
-using DebugHelper.Common.HelpClass.Handle.Package.PackageFrame;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
@@ -32,7 +28,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 bareData = bytes,
                 msg = SingletonInfo.GetInstance().globalresdic[messageShowId].ToString(),
-                state = DataState.Normal,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp()
             };
             // The message id and text key come from the base class, so the same code serves MCU
@@ -105,7 +101,7 @@ namespace DebugHelper.ZigBee.BLL
                 ZigbeeFrameMsg zigbeeFrameMsg = new ZigbeeFrameMsg()
                 {
                     Data = sendFrame,
-                    state = DataState.Normal,
+                    state = DataState.Send,
                     timestamp = Function.Gettimestamp()
                 };
 

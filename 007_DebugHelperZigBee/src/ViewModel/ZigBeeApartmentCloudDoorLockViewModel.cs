@@ -16,8 +16,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using DebugHelper.ZigBee.ViewModel;
 using DebugHelper.ZigBee.Enum;
-using DebugHelper.Common.Json;
-using DebugHelper.Common.Log;
 using DebugHelper.ZigBee.Model;
 
 namespace DebugHelper.ZigBee.ViewModel
@@ -486,7 +484,7 @@ namespace DebugHelper.ZigBee.ViewModel
             // the session keeps running.
             if (names.Contains(this.serialPortModel.ComPortName.Text))
             {
-                doorLockBll.CloseSerialPort(this.serialPortModel.ComPortName.Text, DebugHelperType.CloudDoorLock);
+                doorLockBll.CloseSerialPort(this.serialPortModel.ComPortName.Text, DebugHelperType.ZigBee);
                 Stop();
             }
         }

@@ -120,7 +120,7 @@ namespace DebugHelper.ZigBee.ViewModel
                 // A clone is kept so later changes to the sender's object do not alter the
                 // settings held here.
                 this.sendDataSetModel = Function.Clone(msg);
-                LockModel.IsShowTest = this.sendDataSetModel.TestFuncStatus == EnabledState.Enabled;
+                LockModel.IsShowTest = this.sendDataSetModel.TestFuncStatus == EnabledState.Enable;
             });
             Messenger.Default.Register<List<byte[]>>(this, HexSendMessageId, (msg) => { this.SendHexCmd(msg); });
 
@@ -380,7 +380,7 @@ namespace DebugHelper.ZigBee.ViewModel
             // port and ends the session.
             if (names.Contains(this.serialPortModel.ComPortName.Text))
             {
-                this.doorLockBll.CloseSerialPort(this.serialPortModel.ComPortName.Text, DebugHelperType.ZigBeeApartmentDoorLock);
+                this.doorLockBll.CloseSerialPort(this.serialPortModel.ComPortName.Text, DebugHelperType.ZigBee);
                 Stop();
             }
         }

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using DebugHelper.Common.CustomControl.MainShow;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.ZigBee.BLL;
@@ -12,8 +11,6 @@ using DebugHelper.ZigBee.Model;
 using DebugHelper.Common.ViewModel;
 using DebugHelper.Common.Model;
 using DebugHelper.Common;
-using DebugHelper.Common.CustomControl.Dp;
-using DebugHelper.Common.CustomControl;
 
 namespace DebugHelper.ZigBee.ViewModel
 {
@@ -57,8 +54,8 @@ namespace DebugHelper.ZigBee.ViewModel
         private void InitModuleNetStatus()
         {
             // Keeps the chosen network state when the list is rebuilt; the first call has no
-            // selection and starts at NoJoin.
-            ModuleNetStatus current = DataModel.DevNetStatus?.Key ?? ModuleNetStatus.NoJoin;
+            // selection and starts at NotConnected.
+            ModuleNetStatus current = DataModel.DevNetStatus?.Key ?? ModuleNetStatus.NotConnected;
             DataModel.DevNetStatusList = GetModuleNetStatusList();
             DataModel.DevNetStatus = DataModel.DevNetStatusList.FirstOrDefault(p => p.Key == current) ?? DataModel.DevNetStatusList[0];
         }
@@ -66,8 +63,8 @@ namespace DebugHelper.ZigBee.ViewModel
         private void InitFuncTestData()
         {
             // Keeps the previously selected result across a rebuild; on first call FuncResult is
-            // null, so it falls back to ResultType.None.
-            ResultType resultType = DataModel.FuncResult?.Key ?? ResultType.None;
+            // null, so it falls back to ResultType.Fail.
+            ResultType resultType = DataModel.FuncResult?.Key ?? ResultType.Fail;
             DataModel.FuncResultList = GetResultDataList();
             // The lists are rebuilt (for example after a language change), so the old item is
             // re-found by key; if the key is absent the first entry is taken, and an empty list
@@ -79,7 +76,7 @@ namespace DebugHelper.ZigBee.ViewModel
 
         private void InitFuncTestErrorData()
         {
-            FuncTestErrType type = DataModel.FuncError?.Key ?? FuncTestErrType.Physical;
+            FuncTestErrType type = DataModel.FuncError?.Key ?? FuncTestErrType.NoSsid;
             DataModel.FuncErrorList = GetFuncTestErrorDataList();
             DataModel.FuncError = DataModel.FuncErrorList.FirstOrDefault(p => p.Key == type) ?? DataModel.FuncErrorList[0];
         }

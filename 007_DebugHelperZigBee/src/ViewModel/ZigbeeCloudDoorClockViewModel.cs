@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using DebugHelper.Common.CustomException;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.ViewModel;
@@ -429,7 +428,7 @@ namespace DebugHelper.ZigBee.ViewModel
             Lbldynamicpassword = "";
 
             // These two counters are reset together and incremented together in CreateTmpPassword,
-            // so a new password's ID and tuyaNO both start at "0" and normally match.
+            // so a new password's ID and calrebexNO both start at "0" and normally match.
             _tmppasswordCount = 0;//临时密码个数计数
             _tmppasswordTuyaNo = 0;//临时密码numberID计数
 
@@ -556,7 +555,7 @@ namespace DebugHelper.ZigBee.ViewModel
                           {
                               BeginTime = Selectedtmppass.Startingtime;
                               EndTime = Selectedtmppass.Terminaltime;
-                              Disposable = Selectedtmppass.Isdisposable ? Isdisposable.True : Isdisposable.False;
+                              Disposable = Selectedtmppass.Isdisposable ? Isdisposable.Disposable : Isdisposable.Nodisposable;
                               InputTmpPassword = Selectedtmppass.Passcode;
                               InputFactoryNo = Selectedtmppass.ClockfactoryNO;
                           }, null);
@@ -663,7 +662,7 @@ namespace DebugHelper.ZigBee.ViewModel
                     SynchronizationContext.Current.Post(pl =>
                     {
                         // A report with status Add is an add. It is skipped only when an entry
-                        // matches on all four of Passcode, tuyaNO, ServerNO and ClockfactoryNO, so
+                        // matches on all four of Passcode, calrebexNO, ServerNO and ClockfactoryNO, so
                         // the same slot with a different passcode adds a second row.
                         if (msg.Passcodestatus == TmpPasswordStatus.Add)
                         {
@@ -677,7 +676,7 @@ namespace DebugHelper.ZigBee.ViewModel
                         }
                         else if (msg.Passcodestatus == TmpPasswordStatus.Del)
                         {
-                            // Delete matches on tuyaNO, ServerNO and ClockfactoryNO only, not
+                            // Delete matches on calrebexNO, ServerNO and ClockfactoryNO only, not
                             // Passcode, and removes just the first match. When nothing matches,
                             // deles stays null and nothing is removed.
                             TmpPassword deles = null;
@@ -698,7 +697,7 @@ namespace DebugHelper.ZigBee.ViewModel
                         }
                         else if (msg.Passcodestatus == TmpPasswordStatus.Modify)
                         {
-                            // Modify matches on tuyaNO alone and overwrites every matching entry
+                            // Modify matches on calrebexNO alone and overwrites every matching entry
                             // in place, even entries whose ServerNO or lock ID differ.
                             // Passcodestatus is left as it was.
                             foreach (TmpPassword item in ListTmpPass)
@@ -740,7 +739,7 @@ namespace DebugHelper.ZigBee.ViewModel
             {
                 // The port is closed through the BLL first. Stop then resets the session state and
                 // the buttons.
-                zigbeeCloudDoorClockBll.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.ZigbeeMcu);
+                zigbeeCloudDoorClockBll.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.ZigBee);
                 Stop();
             }
         }
@@ -888,7 +887,7 @@ namespace DebugHelper.ZigBee.ViewModel
             ZigMcuModel.DataPointPath = dataPointPath;
             try
             {
-                dataPoint = dataPointPath.JsonDiserialData<DpModel>();
+                dataPoint = Function.JsonDiserialData<DpModel>(dataPointPath);
             }
             catch (Exception e)
             {
@@ -1015,7 +1014,7 @@ namespace DebugHelper.ZigBee.ViewModel
             tmppwd.ClockfactoryNO = InputFactoryNo;
             tmppwd.Startingtime = BeginTime;
             tmppwd.Terminaltime = EndTime;
-            tmppwd.Isdisposable = Disposable.Equals(Isdisposable.True) ? true : false;
+            tmppwd.Isdisposable = Disposable.Equals(Isdisposable.Disposable) ? true : false;
             tmppwd.Passcode = InputTmpPassword;
             tmppwd.ID = _tmppasswordCount.ToString();
             _tmppasswordCount++;
@@ -1031,7 +1030,7 @@ namespace DebugHelper.ZigBee.ViewModel
             try
             {
                 // Matching is by ID. When no row has the selected ID, orgpassword stays an empty
-                // new object, so its empty tuyaNO and ServerNO are copied and the Remove below
+                // new object, so its empty calrebexNO and ServerNO are copied and the Remove below
                 // removes nothing.
                 TmpPassword modifpassword = new TmpPassword(); TmpPassword orgpassword = new TmpPassword();
                 foreach (TmpPassword item in ListTmpPass)
@@ -1047,7 +1046,7 @@ namespace DebugHelper.ZigBee.ViewModel
                 modifpassword.ClockfactoryNO = InputFactoryNo;
                 modifpassword.Startingtime = BeginTime;
                 modifpassword.Terminaltime = EndTime;
-                modifpassword.Isdisposable = Disposable.Equals(Isdisposable.True) ? true : false;
+                modifpassword.Isdisposable = Disposable.Equals(Isdisposable.Disposable) ? true : false;
                 modifpassword.Passcode = InputTmpPassword;
                 // The request goes to the BLL before the list changes. The edited entry is a new
                 // object added at the end, so the row moves to the bottom of the list.

@@ -92,7 +92,7 @@ namespace DebugHelper.ZigBee.ViewModel
                 // Cloned so that later changes by the sender do not alter the send settings held
                 // here.
                 sendDataSetModel = Function.Clone(msg);
-                ZigMcuModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.Opened;
+                ZigMcuModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.Enable;
             });
             Messenger.Default.Register<List<byte[]>>(this, "ZigbeeMcuDoorClockHexSend", msg =>
             {
@@ -298,7 +298,7 @@ namespace DebugHelper.ZigBee.ViewModel
             // Only acts when the removed port list contains the port this view is using.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                zigbeeMcuDoorClockBll.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.ZigbeeMcuDoorClock);
+                zigbeeMcuDoorClockBll.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.ZigBee);
                 Stop();
             }
         }
@@ -959,7 +959,7 @@ namespace DebugHelper.ZigBee.ViewModel
             zigbeeMcuDoorClockBll.zigbeeMcuSever.SendData<dynamic, BaseRsp>(0x00, null, out var rsp, zigbeeMcuDoorClockBll.Ver, Function.GetSeq());
 
             // The report mode picks the command byte: 0x05 for SendData, 0x08 otherwise.
-            var mode = ZigMcuModel.Reportmode == ReportMode.SendData ? (byte)0x05 : (byte)0x08;
+            var mode = ZigMcuModel.Reportmode == ReportMode.Active ? (byte)0x05 : (byte)0x08;
 
             // For these data point ids the report goes out as command 0x23: a leading 0x01, the
             // current UTC time, then the data point bytes.
@@ -1012,7 +1012,7 @@ namespace DebugHelper.ZigBee.ViewModel
             // Merged frames get the same 0x00 lead-in and use the same mode byte as single
             // reports.
             zigbeeMcuDoorClockBll.zigbeeMcuSever.SendData<dynamic, BaseRsp>(0x00, null, out var rsp, zigbeeMcuDoorClockBll.Ver, Function.GetSeq());
-            byte mode = ZigMcuModel.Reportmode == ReportMode.SendData ? (byte)0x05 : (byte)0x08;
+            byte mode = ZigMcuModel.Reportmode == ReportMode.Active ? (byte)0x05 : (byte)0x08;
             zigbeeMcuDoorClockBll.zigbeeMcuSever.SendData(mode, DpCmdBytes, out BaseRsp rsp1, zigbeeMcuDoorClockBll.Ver,
                 Function.GetSeq(), null, 10, 5, false);
         }
@@ -1027,9 +1027,9 @@ namespace DebugHelper.ZigBee.ViewModel
             // Reports are dropped while the port is closed.
             if (!zigbeeMcuDoorClockBll.zigbeeMcuSever.ConnectEntity.IsOpen)
                 return;
-            if (sendDataSetModel?.DataSendmode == DataSendMode.OneTime)
+            if (sendDataSetModel?.DataSendmode == DataSendMode.Single)
             {
-                if (sendDataSetModel?.Dataformat == DataFormat.NormalStruct)
+                if (sendDataSetModel?.Dataformat == Common.Enum.DataFormat.Subsection)
                 {
                     // Segmented one-time sends go out on a worker task, one data point per frame,
                     // with IntervalTime in milliseconds between them.
@@ -1074,7 +1074,7 @@ namespace DebugHelper.ZigBee.ViewModel
 
                 }
             }
-            else if (sendDataSetModel?.DataSendmode == DataSendMode.Period)
+            else if (sendDataSetModel?.DataSendmode == DataSendMode.Timing)
             {
                 new Task(() =>
                 {
@@ -1117,11 +1117,11 @@ namespace DebugHelper.ZigBee.ViewModel
                 return;
             if (!zigbeeMcuDoorClockBll.zigbeeMcuSever.ConnectEntity.IsOpen)
                 return;
-            if (sendDataSetModel?.DataSendmode == DataSendMode.OneTime)
+            if (sendDataSetModel?.DataSendmode == DataSendMode.Single)
             {
                 zigbeeMcuDoorClockBll.SendData(msg);
             }
-            else if (sendDataSetModel?.DataSendmode == DataSendMode.Period)
+            else if (sendDataSetModel?.DataSendmode == DataSendMode.Timing)
             {
                 new Task(() =>
                 {

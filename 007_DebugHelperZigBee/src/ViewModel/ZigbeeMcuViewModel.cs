@@ -71,10 +71,10 @@ namespace DebugHelper.ZigBee.ViewModel
             });
             Messenger.Default.Register<SendDataSetModel>(this, MessengerCmd.SendDataSetModelInfo, (msg) =>
             {
-                sendDataSetModel = msg.Clone();
+                sendDataSetModel = Function.Clone(msg);
                 // The test button's visibility follows the test-function switch in the latest
                 // settings message.
-                ZigMcuModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.ENABLE;
+                ZigMcuModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.Enable;
 
             });
 
@@ -168,7 +168,7 @@ namespace DebugHelper.ZigBee.ViewModel
             // names lists the ports that changed. Only ours closes the session.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                zigbeeMcuBll.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.Zigbee_Mcu);
+                zigbeeMcuBll.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.ZigBee);
                 Stop();
             }
         }
