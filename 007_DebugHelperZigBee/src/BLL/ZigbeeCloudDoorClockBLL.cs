@@ -360,7 +360,7 @@ namespace DebugHelper.ZigBee.BLL
             });
         }
 
-        private void Reply<T>(ZigbeeFrame frame, T data)
+        private void Reply(ZigbeeFrame frame, params byte[] data)
         {
             zigbeeCloudSever.SendData(frame.CMD[0], data, out BaseRsp _, Ver, frame.SerialNumber);
         }
