@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,10 +26,10 @@ namespace DebugHelper.Tests.ZigBee
             "{\"Pro_Key\":\"lockpid1\",\"Dp_Data\":[{\"id\":38,\"code\":\"unlock\",\"name\":\"Unlock\",\"mode\":\"ro\",\"type\":\"obj\",\"property\":{\"type\":\"bool\"}}," +
             "{\"id\":2,\"code\":\"unlock_password\",\"name\":\"Password\",\"mode\":\"ro\",\"type\":\"obj\",\"property\":{\"type\":\"value\",\"min\":0,\"max\":999,\"step\":1}}]}");
 
-        /// <summary>The program's language dictionary; a text the file does not hold reads as its key.</summary>
+        /// <summary>The program's language dictionary, as the BLLs read their texts.</summary>
         public static void LoadLanguage()
         {
-            SingletonInfo.GetInstance().globalresdic = new KeyFallback(Language.Load("en-us"));
+            SingletonInfo.GetInstance().globalresdic = Language.Load("en-us");
         }
 
         public static byte[] Frame(byte version, byte cmd, byte[] seq, params byte[] data)
@@ -71,19 +70,6 @@ namespace DebugHelper.Tests.ZigBee
         public static byte[] Seq(byte[] frame) => new[] { frame[3], frame[4] };
 
         public static byte[] Data(byte[] frame) => frame.Skip(8).Take(frame.Length - 9).ToArray();
-
-        private class KeyFallback : Hashtable
-        {
-            public KeyFallback(IDictionary entries) : base(entries)
-            {
-            }
-
-            public override object this[object key]
-            {
-                get => base[key] ?? key;
-                set => base[key] = value;
-            }
-        }
     }
 
     /// <summary>What a BLL sends to a message area (a messenger token).</summary>
