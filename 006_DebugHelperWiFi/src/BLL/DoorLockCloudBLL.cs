@@ -57,7 +57,13 @@ namespace DebugHelper.WiFi.BLL
         /// <summary>
         /// OTA升级二进制数据
         /// </summary>
-        public byte[] OtaBinByte;
+        public byte[] OtaBinByte { get => otaFileBytes; set => otaFileBytes = value; }
+
+        /// <summary>
+        /// 实时数据（0x05）、记录数据（0x08）上报的应答命令字
+        /// </summary>
+        private const byte DP_CMD_TYPE_ATTR_SEND = 0x05;
+        private const byte DP_CMD_TYPE_RECORD_SEND = 0x08;
 
         public DoorLockCloudBLL()
         {
@@ -279,7 +285,7 @@ namespace DebugHelper.WiFi.BLL
             this.SendToShowControl(msg);
 
             BaseRsp rsp;
-            CloudSever.SendData(DP_CMD_TYPE_ATTR_SEND, 0x00, out rsp, ProtocolVer);
+            CloudSever.SendData(DP_CMD_TYPE_ATTR_SEND, (byte)0x00, out rsp, ProtocolVer);
         }
 
         /// <summary>
@@ -321,7 +327,7 @@ namespace DebugHelper.WiFi.BLL
             this.SendToShowControl(msg);
 
             BaseRsp rsp;
-            CloudSever.SendData(DP_CMD_TYPE_RECORD_SEND, 0x00, out rsp, ProtocolVer);
+            CloudSever.SendData(DP_CMD_TYPE_RECORD_SEND, (byte)0x00, out rsp, ProtocolVer);
         }
 
         /// <summary>
@@ -534,8 +540,7 @@ namespace DebugHelper.WiFi.BLL
             this.everyPackageSize = int.Parse(this.CloudModel.EveryPackageSize);
 
             BaseRsp rsp;
-            // The start request sends the total size as 4 bytes taken from otaFileBytes, not from
-            // OtaBinByte, which TransOtaFile later sends.
+            // The start request sends the total size of the image that TransOtaFile later sends.
             CloudSever.SendData(0x0D, Function.Int32toByte(otaFileBytes.Length), out rsp, ProtocolVer);
         }
 

@@ -1,6 +1,5 @@
 using DebugHelper.Common;
 using DebugHelper.Common.BLL;
-using DebugHelper.Common.CommonPara;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
@@ -32,7 +31,7 @@ namespace DebugHelper.WiFi.BLL
 
         public LowPowerCloudModel DataModel;
 
-        public byte[] OtaBinByte;
+        public byte[] OtaBinByte { get => otaFileBytes; set => otaFileBytes = value; }
 
         /// <summary>
         /// 传输数据包
@@ -310,8 +309,7 @@ namespace DebugHelper.WiFi.BLL
             everyPackageSize = int.Parse(DataModel.EveryPackageSize);
 
             BaseRsp rspData;
-            // Announces the upgrade by sending the 4-byte image length from otaFileBytes;
-            // TransOtaFile later sends OtaBinByte, so both must hold the same image.
+            // Announces the upgrade by sending the 4-byte length of the image TransOtaFile sends.
             PortSever.SendData(0x0D, Function.Int32toByte(otaFileBytes.Length), out rspData, ProtocolVer);
         }
 

@@ -6,7 +6,6 @@ using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Utils;
 using DebugHelper.WiFi.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

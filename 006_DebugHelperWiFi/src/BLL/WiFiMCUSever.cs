@@ -1,7 +1,6 @@
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Common.Model.MsgDataController;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;

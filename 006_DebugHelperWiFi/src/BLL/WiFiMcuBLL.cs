@@ -1,4 +1,3 @@
-using DebugHelper.BLL;
 using DebugHelper.Common;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;

@@ -5,7 +5,6 @@ using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Common.Properties;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;

@@ -1,6 +1,5 @@
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Model;
-using DebugHelper.Utils;
 using System.Collections.ObjectModel;
 
 namespace DebugHelper.WiFi.Model

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DebugHelper.Common;
 using GalaSoft.MvvmLight.Messaging;
-using DebugHelper.Utils;
 
 namespace DebugHelper.WiFi.View
 {

@@ -1,5 +1,4 @@
 using DebugHelper.Common;
-using DebugHelper.Common.CustomDialog.DialogViews;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Enum;

@@ -1,5 +1,3 @@
-using DebugHelper.Common.CommonView;
-using DebugHelper.Common.CommonView.UC;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
@@ -7,7 +5,6 @@ using DebugHelper.Common;
 using DebugHelper.Common.ViewModel;
 using DebugHelper.WiFi.BLL;
 using DebugHelper.WiFi.Model;
-using DebugHelper.WiFi.View.UC;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight;
