@@ -34,7 +34,7 @@ namespace DebugHelper.WiFi.BLL
         /// </summary>
         public CloudBaseDataBLL()
         {
-            rootDir = Path.Combine(CommonPara.TuyaDebugPath, "Wi-Fi");
+            rootDir = Path.Combine(CommonPara.CalrebexDebugPath, "Wi-Fi");
             generalDir = Path.Combine(rootDir, "GeneralProtocol");
             if (!Directory.Exists(rootDir))    //判断目录是否存在
             {
@@ -69,7 +69,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message19"].ToString() + " PID:" + proInfo?.Pid + ",Version:" + proInfo?.Ver
         };
@@ -94,7 +94,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -110,7 +110,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -129,7 +129,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -148,7 +148,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -167,7 +167,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -198,7 +198,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -207,7 +207,7 @@ namespace DebugHelper.WiFi.BLL
             List<byte> data = new List<byte>();
             // The success frame is 0x01 followed by the signal strength, and the failure frame is
             // 0x00 followed by the error code. Both are always two bytes long.
-            if (model.FuncResult.Key == ResultType.Yes)
+            if (model.FuncResult.Key == ResultType.Success)
             {
                 data.Add(0x01);
                 // An empty signal value is sent as 0. A negative value entered by the user is cast
@@ -232,7 +232,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -250,7 +250,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -268,7 +268,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -277,7 +277,7 @@ namespace DebugHelper.WiFi.BLL
             List<byte> data = new List<byte>();
             // This uses the same two-byte layout as the 0x07 reply, but here only an explicit No
             // result takes the error branch.
-            if (model.RssiQueryResult.Key == ResultType.No)
+            if (model.RssiQueryResult.Key == ResultType.Fail)
             {
                 data.Add(0x00);
                 data.Add((byte)model.RssiQueryError.Key);
@@ -299,7 +299,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -316,7 +316,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -360,7 +360,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -411,7 +411,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -426,9 +426,9 @@ namespace DebugHelper.WiFi.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFMEx"].ToString(),
-                state = DataState.Receiving,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
-                msgType = MsgType.ERROR
+                msgType = MsgType.Error
             };
             SendToShowControl(msg);
         }

@@ -67,7 +67,7 @@ namespace DebugHelper.WiFi.BLL
 
         public DoorLockCloudBLL()
         {
-            debugHelperType = DebugHelperType.WiFiDoorLockCloud;
+            debugHelperType = DebugHelperType.WiFi;
         }
 
         /// <summary>
@@ -131,9 +131,9 @@ namespace DebugHelper.WiFi.BLL
                         WiFiFrameMsg msg = new WiFiFrameMsg
                         {
                             Data = null,
-                            state = DataState.Arrived,
+                            state = DataState.Receive,
                             timestamp = Function.Gettimestamp(),
-                            msgType = MsgType.Fail,
+                            msgType = MsgType.Error,
                             msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
                         };
                         SendToShowControl(msg);
@@ -266,20 +266,20 @@ namespace DebugHelper.WiFi.BLL
             var msg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
 
             bool isUnknowDp = false;
-            string dpValHint = dataPointBLL.GetDpShowText(frame.Data, DataPoint, out isUnknowDp);
+            string dpValHint = dataPointBLL.GetDpShowText(frame.Data, DataPoint, ref isUnknowDp);
             msg.msg += ("\r\n" + dpValHint + "\r\n");
             // Unknown data points are marked as failed so they are highlighted. The
             // acknowledgement is sent anyway.
-            if (isUnknowDp)
+            if (!isUnknowDp)
             {
                 //如果存在未知DP，则高亮显示
-                msg.msgType = MsgType.Fail;
+                msg.msgType = MsgType.Error;
             }
 
             this.SendToShowControl(msg);
@@ -297,7 +297,7 @@ namespace DebugHelper.WiFi.BLL
             var msg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -316,12 +316,12 @@ namespace DebugHelper.WiFi.BLL
             bool isUnknowDp = false;
             // The first 7 data bytes are the time-type byte and six time fields, so only the bytes
             // after them are decoded as data points.
-            string dpValHint = dataPointBLL.GetDpShowText(frame.Data.Skip(7).Take(frame.Data.Length-7).ToArray(), this.DataPoint, out isUnknowDp);
+            string dpValHint = dataPointBLL.GetDpShowText(frame.Data.Skip(7).Take(frame.Data.Length-7).ToArray(), this.DataPoint, ref isUnknowDp);
             msg.msg += ("\r\n" + dpValHint + "\r\n");
-            if (isUnknowDp)
+            if (!isUnknowDp)
             {
                 //如果存在未知DP，则高亮显示
-                msg.msgType = MsgType.Fail;
+                msg.msgType = MsgType.Error;
             }
 
             this.SendToShowControl(msg);
@@ -339,7 +339,7 @@ namespace DebugHelper.WiFi.BLL
             var greentime = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -375,7 +375,7 @@ namespace DebugHelper.WiFi.BLL
             var pwd = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -383,7 +383,7 @@ namespace DebugHelper.WiFi.BLL
 
             this.SendToShowControl(pwd);
 
-            Messenger.Default.Send(TempPwdGroupType.SingleTempPassword, this.CloudModel.CloudTempPwdControlName);
+            Messenger.Default.Send(TempPwdGroupType.Single, this.CloudModel.CloudTempPwdControlName);
         }
 
         /// <summary>
@@ -395,7 +395,7 @@ namespace DebugHelper.WiFi.BLL
             var dpCheck = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -417,7 +417,7 @@ namespace DebugHelper.WiFi.BLL
             var pwdGroup = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -425,7 +425,7 @@ namespace DebugHelper.WiFi.BLL
 
             this.SendToShowControl(pwdGroup);
 
-            Messenger.Default.Send(TempPwdGroupType.GroupTempPassword, this.CloudModel.CloudTempPwdControlName);
+            Messenger.Default.Send(TempPwdGroupType.Multi, this.CloudModel.CloudTempPwdControlName);
         }
 
         /// <summary>
@@ -437,7 +437,7 @@ namespace DebugHelper.WiFi.BLL
             var pwdGroup = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -445,7 +445,7 @@ namespace DebugHelper.WiFi.BLL
 
             this.SendToShowControl(pwdGroup);
 
-            Messenger.Default.Send(TempPwdGroupType.ScheduleTempPassword, this.CloudModel.CloudTempPwdControlName);
+            Messenger.Default.Send(TempPwdGroupType.Schedule, this.CloudModel.CloudTempPwdControlName);
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace DebugHelper.WiFi.BLL
             var dpCache = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -485,7 +485,7 @@ namespace DebugHelper.WiFi.BLL
             var dpCache = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -500,7 +500,7 @@ namespace DebugHelper.WiFi.BLL
             var sn = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Arrived,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -655,7 +655,7 @@ namespace DebugHelper.WiFi.BLL
             List<byte> schedule = new List<byte>();
             int scheduleNum = 0;
 
-            var pwdInfos = model.PwdType == TempPwdGroupType.GroupTempPassword ? model.PwdList.ToList() : model.PwdScheduleList.ToList();
+            var pwdInfos = model.PwdType == TempPwdGroupType.Multi ? model.PwdList.ToList() : model.PwdScheduleList.ToList();
             foreach (var item in pwdInfos)
             {
                 // Unchecked rows, and rows without a password or number, are skipped. They add no
@@ -701,7 +701,7 @@ namespace DebugHelper.WiFi.BLL
 
                     num++;
 
-                    if (model.PwdType == TempPwdGroupType.ScheduleTempPassword)
+                    if (model.PwdType == TempPwdGroupType.Schedule)
                     {
                         if (item.ScheduleList == null)
                         {
@@ -756,7 +756,7 @@ namespace DebugHelper.WiFi.BLL
                     // The common password length goes in only when at least one entry was added,
                     // because lenJudge is still -1 when nothing was added.
                     data.Insert(2, (byte)lenJudge);
-                    if (model.PwdType == TempPwdGroupType.ScheduleTempPassword)
+                    if (model.PwdType == TempPwdGroupType.Schedule)
                     {
                         // Schedule requests carry one more zero byte after the length. This field
                         // is only added when there is at least one entry.
@@ -765,7 +765,7 @@ namespace DebugHelper.WiFi.BLL
                 }
             }
 
-            byte dp = model.PwdType == TempPwdGroupType.GroupTempPassword ? (byte)0x13 : (byte)0x14;
+            byte dp = model.PwdType == TempPwdGroupType.Multi ? (byte)0x13 : (byte)0x14;
             BaseRsp rsp;
             CloudSever.SendData(dp, data.ToArray(), out rsp, ProtocolVer);
         }
@@ -787,15 +787,15 @@ namespace DebugHelper.WiFi.BLL
         {
             try
             {
-                if (model.PwdType == TempPwdGroupType.SingleTempPassword)
+                if (model.PwdType == TempPwdGroupType.Single)
                 {
                     this.SendSingleTempPwd(model);
                 }
-                else if (model.PwdType == TempPwdGroupType.GroupTempPassword)
+                else if (model.PwdType == TempPwdGroupType.Multi)
                 {
                     this.SendMultiTempPwd(model);
                 }
-                else if (model.PwdType == TempPwdGroupType.ScheduleTempPassword)
+                else if (model.PwdType == TempPwdGroupType.Schedule)
                 {
                     this.SendMultiTempPwd(model);
                 }

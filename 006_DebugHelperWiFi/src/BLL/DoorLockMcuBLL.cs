@@ -173,7 +173,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message12"].ToString(),
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(message);
@@ -194,7 +194,7 @@ namespace DebugHelper.WiFi.BLL
             var message = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The status byte selects the text for states 0 to 5. Any other value is shown as
@@ -239,7 +239,7 @@ namespace DebugHelper.WiFi.BLL
             var message = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -250,7 +250,7 @@ namespace DebugHelper.WiFi.BLL
             var message = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -262,7 +262,7 @@ namespace DebugHelper.WiFi.BLL
             var message = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -274,7 +274,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg result = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Any status other than 1 is shown as a failed time query, and the time bytes are not
@@ -294,7 +294,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RecvFuncTestMsg"].ToString()
             };
@@ -351,7 +351,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             message.msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString() + ": ";
@@ -381,7 +381,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -402,7 +402,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             message.msg = SingletonInfo.GetInstance().globalresdic["FirmwareUpgradeReq"].ToString();
@@ -438,7 +438,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Status 1 carries the signal strength in Data[1]. Status 0 with a value of 0 means
@@ -472,7 +472,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Cmd_RecvStartUpgrade"].ToString() + "\r\n"
             };
@@ -497,7 +497,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Cmd_RevvTransUpgradeFile"].ToString()
             };
@@ -523,7 +523,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] != 1)
@@ -541,7 +541,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] != 1)
@@ -564,7 +564,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msgType = MsgType.Error
             };
@@ -596,7 +596,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             List<TempPwdModel> list = new List<TempPwdModel>();
@@ -621,7 +621,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
                     // 22, so its number byte is Data[25].
                     int offset = i * (15 + pwdLen);
                     TempPwdModel model = new TempPwdModel();
-                    model.TempPwdType = TempPwdGroupType.ril_type;
+                    model.TempPwdType = TempPwdGroupType.Multi;
                     // The password number is shown as 900 plus the raw byte, so a byte of 5 is
                     // shown as "905".
                     model.PasswordNo = (900 + frame.Data[offset + 3]).ToString();
@@ -652,7 +652,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The message starts as an error. Only status 1 marks it as a success, and the list
@@ -698,7 +698,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             for (int i = 4; i < frame.Data.Length; i++)
             {
                 TempPwdModel model = new TempPwdModel();
-                model.TempPwdType = TempPwdGroupType.schedule_type;
+                model.TempPwdType = TempPwdGroupType.Schedule;
                 model.ScheduleList = new List<ScheduleModel>();
                 model.PasswordNo = (900 + frame.Data[i]).ToString();
                 model.EffectiveTimes = frame.Data[++i];
@@ -742,7 +742,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -758,7 +758,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -790,7 +790,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             WiFiFrameMsg message = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -808,7 +808,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.Suc,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msgType = MsgType.Error
             };
@@ -912,11 +912,11 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
         {
             byte dp = (byte)WiFiDoorLockCommand_SEND.GET_CLOUD_PWD_SEND;
             // Any other type uses the single cloud password request.
-            if (type == TempPwdGroupType.ril_type)
+            if (type == TempPwdGroupType.Multi)
             {
                 dp = (byte)WiFiDoorLockCommand_SEND.GET_CLOUD_PWD_MULTI_SEND;
             }
-            else if (type == TempPwdGroupType.schedule_type)
+            else if (type == TempPwdGroupType.Schedule)
             {
                 dp = (byte)WiFiDoorLockCommand_SEND.SCHEDULE_TEMP_PWD_SEND;
             }
@@ -1015,7 +1015,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
         public bool ReportCmd(object data, DpDataType dType, int tType,string devId)
         {
             byte cType = (byte)WiFiDoorLockCommand_SEND.REPORT_REALTIME_STATUS_SEND;
-            if (dType != DpDataType.CmdData)
+            if (dType != DpDataType.Normal)
             {
                 // Commands other than CmdData are sent as raw command 8 and carry a time stamp
                 // from GetReportByte.
@@ -1026,7 +1026,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             {
                 var cm = data as DPCmdInfo;
 
-                return this.McuSever.SendData<byte[], BaseRsp>((byte)cType, GetReportByte(cm.DpCmdBytes, dType, (WiFiDoorLockDpTimeType)tType), out backDataInfo, ProtocolVer, dpCmdInfo: cm);
+                return this.McuSever.SendData<byte[], BaseRsp>((byte)cType, GetReportByte(cm.DpCmdBytes, dType, (WiFiDoorLockDpTimeType)tType), out backDataInfo, ProtocolVer, cmdInfo: cm);
             }
             else
             {
@@ -1036,7 +1036,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
         }
         byte[] GetReportByte(byte[] bytes, DpDataType dType, WiFiDoorLockDpTimeType tType)
         {
-            if (dType == DpDataType.CmdData)
+            if (dType == DpDataType.Normal)
             {
                 // Plain command data is sent unchanged, with no time header.
                 return bytes;
@@ -1044,14 +1044,14 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             List<byte> result = new List<byte>();
 
             DateTime time;
-            if (tType == WiFiDoorLockDpTimeType.UTCTime)
+            if (tType == WiFiDoorLockDpTimeType.None)
             {
                 // The first byte is the time type: 0 is UTC, 1 is local and 2 is converted by
                 // LocalToGreenwishTime. It is followed by 6 time bytes and then the dp bytes.
                 result.Add(0);
                 time = DateTime.Now;
             }
-            else if (tType == WiFiDoorLockDpTimeType.LocalTime)
+            else if (tType == WiFiDoorLockDpTimeType.Local)
             {
                 result.Add(1);
                 time = DateTime.Now;

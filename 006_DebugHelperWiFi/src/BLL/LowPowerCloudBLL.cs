@@ -44,7 +44,7 @@ namespace DebugHelper.WiFi.BLL
 
         public LowPowerCloudBLL()
         {
-            debugHelperType = DebugHelperType.LowPowerWiFi;
+            debugHelperType = DebugHelperType.WiFi;
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace DebugHelper.WiFi.BLL
                 var model = new WiFiFrameMsg
                 {
                     Data = null,
-                    state = DataState.Sending,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
                     msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
@@ -209,7 +209,7 @@ namespace DebugHelper.WiFi.BLL
         /// <param name="frame"></param>
         private void RecvRealTimeDataReport(WiFiFrame frame)
         {
-            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Sending, timestamp = Function.Gettimestamp() }; ;
+            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Receive, timestamp = Function.Gettimestamp() }; ;
             model.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
             var state = false;
             var msg = dataPointBLL.GetDpShowText(frame.Data, DataPoint, ref state);
@@ -234,7 +234,7 @@ namespace DebugHelper.WiFi.BLL
         /// <param name="frame"></param>
         private void RecvRecordDataReport(WiFiFrame frame)
         {
-            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Sending, timestamp = Function.Gettimestamp() }; ;
+            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Receive, timestamp = Function.Gettimestamp() }; ;
             model.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
 
             if(frame.Data[0] == 0x01)
@@ -265,7 +265,7 @@ namespace DebugHelper.WiFi.BLL
         /// </summary>
         private void RecvGetDpCache(WiFiFrame frame)
         {
-            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Sending, timestamp = Function.Gettimestamp() }; ;
+            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Receive, timestamp = Function.Gettimestamp() }; ;
             model.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
 
             SendToShowControl(model);

@@ -101,7 +101,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message12"].ToString(),
-                state = DataState.Allow,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(msg);
@@ -122,7 +122,7 @@ namespace DebugHelper.WiFi.BLL
             var msg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Allow,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // An empty Data array throws here, and the error ends up in the catch block of
@@ -165,7 +165,7 @@ namespace DebugHelper.WiFi.BLL
             var msg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Allow,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -196,7 +196,7 @@ namespace DebugHelper.WiFi.BLL
             var msg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Allow,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Cmd_RecvStartUpgrade"].ToString() + "\r\n";
@@ -218,7 +218,7 @@ namespace DebugHelper.WiFi.BLL
             var msg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.Allow,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Cmd_RevvTransUpgradeFile"].ToString()
             };
@@ -332,20 +332,20 @@ namespace DebugHelper.WiFi.BLL
         {
             // Only RawType goes out as a plain status report. All other types use the record-type
             // command and get the time prefix.
-            var cmdType = dType == DpDataType.RawType ? DataLowPowerCmdType.ReportDataStatus : DataLowPowerCmdType.ReportRecordingType;
+            var cmdType = dType == DpDataType.Normal ? DataLowPowerCmdType.ReportDataStatus : DataLowPowerCmdType.ReportRecordingType;
             if (data is DPCmdInfo)
             {
                 var sdata = data as DPCmdInfo;
                 // The DPCmdInfo is passed along with the frame so the send call can link it to the
                 // command.
-                return PortSever.SendData<byte[], BaseRsp>((int)cmdType, GetReportByte(sdata.DpCmdBytes, dType, (WiFiLowPowerDpTimeType)tType), out BaseRsp rspInfo, ProtocolVer, sdata);
+                return PortSever.SendData<byte[], BaseRsp>((byte)cmdType, GetReportByte(sdata.DpCmdBytes, dType, (WiFiLowPowerDpTimeType)tType), out BaseRsp rspInfo, ProtocolVer, sdata);
             }
-            else return PortSever.SendData<byte[], BaseRsp>((int)cmdType, GetReportByte(data as byte[], dType, (WiFiLowPowerDpTimeType)tType), out BaseRsp rspInfo, ProtocolVer);
+            else return PortSever.SendData<byte[], BaseRsp>((byte)cmdType, GetReportByte(data as byte[], dType, (WiFiLowPowerDpTimeType)tType), out BaseRsp rspInfo, ProtocolVer);
         }
 
         private byte[] GetReportByte(byte[] bytes, DpDataType dType, WiFiLowPowerDpTimeType tType)
         {
-            if (dType == DpDataType.RawType)
+            if (dType == DpDataType.Normal)
             {
                 return bytes;
             }
@@ -355,7 +355,7 @@ namespace DebugHelper.WiFi.BLL
                 // bytes), then the DP bytes unchanged.
                 List<byte> dest = new List<byte>();
                 // Relative time is sent as 0x01. Every other time type is sent as 0x00.
-                byte type = tType == WiFiLowPowerDpTimeType.Relative ? (byte)0x01 : (byte)0x00;
+                byte type = tType == WiFiLowPowerDpTimeType.WithLocalTime ? (byte)0x01 : (byte)0x00;
                 var now = System.DateTime.Now;
                 dest.Add(type);
                 // The frame has one byte per field and the year is stored as an offset from 2000,

@@ -67,7 +67,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -82,7 +82,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -97,7 +97,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -114,9 +114,9 @@ namespace DebugHelper.WiFi.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
-                msgType = MsgType.业务
+                msgType = MsgType.Error
             };
             SendToShowControl(frameMsg);
         }
@@ -129,7 +129,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             frameMsg.msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString() + ": ";
@@ -161,7 +161,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Data[0] == 1 means the module returned a valid time. Any other value is shown as a
@@ -170,7 +170,7 @@ namespace DebugHelper.WiFi.BLL
             if (frame.Data[0] != 1)
             {
                 frameMsg.msg = SingletonInfo.GetInstance().globalresdic["WIFI_LocalTimeFailed"].ToString();
-                frameMsg.msgType = MsgType.业务;
+                frameMsg.msgType = MsgType.Error;
                 SendToShowControl(frameMsg);
             }
             else
@@ -185,7 +185,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             frameMsg.msg = SingletonInfo.GetInstance().globalresdic["RecvFuncTestMsg"].ToString();
@@ -206,7 +206,7 @@ namespace DebugHelper.WiFi.BLL
                 {
                     frameMsg.msg += SingletonInfo.GetInstance().globalresdic["Unknown"].ToString();
                 }
-                frameMsg.msgType = MsgType.业务;
+                frameMsg.msgType = MsgType.Error;
                 SendToShowControl(frameMsg);
             }
             else
@@ -221,7 +221,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             frameMsg.msg = SingletonInfo.GetInstance().globalresdic["FirmwareUpgradeReq"].ToString();
@@ -259,7 +259,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // On success Data[1] is appended unchanged as the signal-strength number.
@@ -281,7 +281,7 @@ namespace DebugHelper.WiFi.BLL
                 {
                     frameMsg.msg = SingletonInfo.GetInstance().globalresdic["QueryRssiFail"].ToString();
                 }
-                frameMsg.msgType = MsgType.业务;
+                frameMsg.msgType = MsgType.Error;
                 SendToShowControl(frameMsg);
             }
         }
@@ -291,7 +291,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg frameMsg = new WiFiFrameMsg
             {
                 Data = frame,
-                state = DataState.正常,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -299,7 +299,7 @@ namespace DebugHelper.WiFi.BLL
             // and marks it as business type. Status 1 keeps the default text.
             if (frame.Data[0] != 1)
             {
-                frameMsg.msgType = MsgType.业务;
+                frameMsg.msgType = MsgType.Error;
                 frameMsg.msg = SingletonInfo.GetInstance().globalresdic["DpCacheFail"].ToString();
             }
             SendToShowControl(frameMsg);

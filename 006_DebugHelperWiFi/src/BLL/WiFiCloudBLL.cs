@@ -161,7 +161,7 @@ namespace DebugHelper.WiFi.BLL
                 var msg = new WiFiFrameMsg()
                 {
                     Data = null,
-                    state = DataState.Common,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
                     msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
@@ -315,7 +315,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString(),
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(wifiMsg);
@@ -340,7 +340,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message19"].ToString()+"\r\n"
             };
@@ -364,7 +364,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()+"\r\n";
@@ -397,7 +397,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -413,7 +413,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -430,7 +430,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Only 0x00 and 0x01 are accepted. Anything else, or no data, is shown as an error and
@@ -456,7 +456,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -479,7 +479,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["GateWay_MCUStartUpgrade"].ToString();
@@ -539,7 +539,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -589,7 +589,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -611,7 +611,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -633,7 +633,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // With no memory size set, zero is reported.
@@ -650,7 +650,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -670,7 +670,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() + "\r\n";
@@ -708,7 +708,7 @@ namespace DebugHelper.WiFi.BLL
         {
             var data = new List<byte>();
             // A failure reply is always two bytes: 0x00, then the chosen error code.
-            if (DataModel.SendWeatherResult.Key == ResultType.Failure)
+            if (DataModel.SendWeatherResult.Key == ResultType.Fail)
             {
                 data.Add(0x00);
                 data.Add((byte)DataModel.SendWeatherErr.Key);
@@ -779,7 +779,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -795,7 +795,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -822,7 +822,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -844,7 +844,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -864,7 +864,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -881,7 +881,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()+"\r\n";
@@ -899,7 +899,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Header: 2 bytes of stream id, then a 4-byte offset. The file data starts at byte 6.
@@ -942,7 +942,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()+"\r\n";
@@ -960,7 +960,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -988,7 +988,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1005,7 +1005,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1034,7 +1034,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1080,7 +1080,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1096,7 +1096,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1113,7 +1113,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Header: version (1 byte), session (2), sub-map (1), mode (1), offset (4). The map
@@ -1159,7 +1159,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1217,7 +1217,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();

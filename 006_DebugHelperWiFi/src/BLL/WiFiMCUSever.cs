@@ -30,7 +30,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 bareData = bytes,
                 msg = Common.Help.SingletonInfo.GetInstance().globalresdic["Message13"].ToString(),
-                state = Common.Enum.DataState.Good,
+                state = Common.Enum.DataState.Send,
                 timestamp = Common.Help.Function.Gettimestamp()
             };
 
@@ -96,7 +96,7 @@ namespace DebugHelper.WiFi.BLL
                 {
                     Data = requestFrame,
                     msg = string.IsNullOrEmpty(text) ? Common.Help.SingletonInfo.GetInstance().globalresdic["Message13"].ToString() : text,
-                    state = Common.Enum.DataState.Good,
+                    state = Common.Enum.DataState.Send,
                     timestamp = Common.Help.Function.Gettimestamp()
                 };
 

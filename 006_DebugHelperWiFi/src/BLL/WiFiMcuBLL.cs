@@ -108,7 +108,7 @@ namespace DebugHelper.WiFi.BLL
         /// </summary>
         public void FuncTest()
         {
-            if ((int)(DataModel.FuncTestType.Key) == (int)FuncTestType.Default)
+            if ((int)(DataModel.FuncTestType.Key) == (int)FuncTestType.ScanSpecifiedRoutes)
             {
 
                 string strData = SingletonInfo.GetInstance().globalresdic["WiFiTestTX"].ToString();
@@ -674,7 +674,7 @@ namespace DebugHelper.WiFi.BLL
                         WiFiFrameMsg msg = new WiFiFrameMsg()
                         {
                             msg = SingletonInfo.GetInstance().globalresdic["StatusEscalationTimeOut"].ToString(),
-                            state = DataState.Error,
+                            state = DataState.Receive,
                             timestamp = Function.Gettimestamp(),
                             msgType = MsgType.Error
                         };
@@ -733,7 +733,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = title,
                 msgType = MsgType.Error
@@ -875,7 +875,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
             };
@@ -906,7 +906,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
             };
@@ -964,13 +964,13 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
             };
             SendToShowControl(msg);
 
-            if (ModuleWorkModel == ModuleWorkModel.MODULAR)//模组模式
+            if (ModuleWorkModel == ModuleWorkModel.MCUandModule)//模组模式
             {
                 string txStr = SingletonInfo.GetInstance().globalresdic["WIFI_RpWifiModeCo"].ToString();
                 WiFiMcuSever.SendData<byte[], BaseRsp>(0x02, null, out BaseRsp rsp, SendProtocolVer, txStr);
@@ -1004,12 +1004,12 @@ namespace DebugHelper.WiFi.BLL
             }
 
             //非模组模式，无需上报
-            if (ModuleWorkModel != ModuleWorkModel.MODULAR)
+            if (ModuleWorkModel != ModuleWorkModel.MCUandModule)
             {
                 WiFiFrameMsg noNeedMsg = new WiFiFrameMsg()
                 {
                     Data = frame,
-                    state = DataState.Success,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
                     msg = SingletonInfo.GetInstance().globalresdic["WIFI_NoNeedRp"].ToString(),
                     msgType = MsgType.Error
@@ -1022,7 +1022,7 @@ namespace DebugHelper.WiFi.BLL
                 WiFiFrameMsg msg = new WiFiFrameMsg()
                 {
                     Data = frame,
-                    state = DataState.Success,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
                     msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
                 };
@@ -1071,7 +1071,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["WIFI_RstOK"].ToString()
             };
@@ -1088,7 +1088,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["WIFI_RstCsOK"].ToString()
             };
@@ -1103,7 +1103,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString();
@@ -1191,7 +1191,7 @@ namespace DebugHelper.WiFi.BLL
                 WiFiFrameMsg msg = new WiFiFrameMsg()
                 {
                     Data = frame,
-                    state = DataState.Success,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
                     msgType = MsgType.Error
                 };
@@ -1216,7 +1216,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msgType = MsgType.Error
             };
@@ -1241,7 +1241,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msgType = MsgType.Error
             };
@@ -1352,7 +1352,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
             };
@@ -1454,7 +1454,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -1488,7 +1488,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
             };
@@ -1526,7 +1526,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
             };
@@ -1588,7 +1588,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1620,7 +1620,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1682,7 +1682,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
             };
@@ -1701,7 +1701,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] == 0x01)
@@ -1740,7 +1740,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             int memory = (frame.Data[0] << 24) | (frame.Data[1] << 16) | (frame.Data[2] << 8) | frame.Data[3];
@@ -1771,7 +1771,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] == 0x01)
@@ -1797,7 +1797,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["WIFI_WtOpenReturn"].ToString();
@@ -1831,7 +1831,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -1847,7 +1847,7 @@ namespace DebugHelper.WiFi.BLL
             if (len < 4)
             {
                 msg.msg = SingletonInfo.GetInstance().globalresdic["WIFI_WtRvEmpty"].ToString();
-                msg.msgType = MsgType.Undefined;
+                msg.msgType = MsgType.Default;
                 SendToShowControl(msg);
                 return;
             }
@@ -1959,7 +1959,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] == 0x00)
@@ -1988,7 +1988,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             string outputRssi = "";
@@ -2021,7 +2021,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["WIFI_StopHeartOK"].ToString();
@@ -2042,7 +2042,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -2075,7 +2075,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -2112,7 +2112,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msgType = MsgType.Error;
@@ -2157,7 +2157,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -2191,7 +2191,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msgType = MsgType.Error;
@@ -2227,7 +2227,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             switch (frame.Data[0])
@@ -2268,7 +2268,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msgType = MsgType.Error;
@@ -2297,7 +2297,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] != 0x00)
@@ -2327,7 +2327,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             string resultCmd;
@@ -2374,7 +2374,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -2404,7 +2404,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] == 0x00)
@@ -2432,7 +2432,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString() + "  ";
@@ -2454,7 +2454,7 @@ namespace DebugHelper.WiFi.BLL
             WiFiFrameMsg msg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RvData"].ToString()
             };
@@ -2521,7 +2521,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msgType = MsgType.Error
             };

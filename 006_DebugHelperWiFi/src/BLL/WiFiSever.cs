@@ -32,7 +32,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 bareData = bytes,
                 msg = SingletonInfo.GetInstance().globalresdic[this.messageShowId].ToString(),
-                state = DataState.Good,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -100,7 +100,7 @@ namespace DebugHelper.WiFi.BLL
                 WiFiFrameMsg msg = new WiFiFrameMsg()
                 {
                     Data = requestFrame,
-                    state = DataState.Good,
+                    state = DataState.Send,
                     timestamp = Function.Gettimestamp()
                 };
 

@@ -173,7 +173,7 @@ namespace DebugHelper.WiFi.Model
         /// <summary>
         /// 选择的类型(默认为周期类型)
         /// </summary>
-        private SelectType _selectedType = SelectType.Loop;
+        private SelectType _selectedType = SelectType.All;
 
         /// <summary>
         /// 当前MCU配置的模组SN

@@ -78,7 +78,7 @@ namespace DebugHelper.WiFi.View
             // Filling an ObservableCollection bound to a DataGrid must happen on the UI thread.
             Dispatcher.Invoke(() => {
                 var data = DataContext as DoorLockMcuViewModel;
-                if (list[0].TempPwdType == TempPwdGroupType.TempPwd_Table)
+                if (list[0].TempPwdType == TempPwdGroupType.Multi)
                 {
                     // The collection is cleared and refilled in place so the existing binding
                     // keeps its instance; a new one is made only when none exists.
@@ -92,7 +92,7 @@ namespace DebugHelper.WiFi.View
                         data.McuModel.TempPwdList.Add(p);
                     });
                 }
-                else if (list[0].TempPwdType == TempPwdGroupType.TempPwd_Schedule)
+                else if (list[0].TempPwdType == TempPwdGroupType.Schedule)
                 {
                     if (data.McuModel.TempPwdScheduleList == null)
                         data.McuModel.TempPwdScheduleList = new ObservableCollection<TempPwdModel>();
@@ -112,8 +112,8 @@ namespace DebugHelper.WiFi.View
             // Exactly one of the three views is visible for any type; a type matching none
             // collapses all three.
             SingleGrid.Visibility = type == TempPwdGroupType.Single ? Visibility.Visible : Visibility.Collapsed;
-            TempPwdDataGrid.Visibility = type == TempPwdGroupType.TempPwd_Table ? Visibility.Visible : Visibility.Collapsed;
-            TempPwdScheduleDataGrid.Visibility = type == TempPwdGroupType.TempPwd_Schedule ? Visibility.Visible : Visibility.Collapsed;
+            TempPwdDataGrid.Visibility = type == TempPwdGroupType.Multi ? Visibility.Visible : Visibility.Collapsed;
+            TempPwdScheduleDataGrid.Visibility = type == TempPwdGroupType.Schedule ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public void UnloadedControl()

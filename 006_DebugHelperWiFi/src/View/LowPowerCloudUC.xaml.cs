@@ -15,6 +15,7 @@ namespace DebugHelper.WiFi.View
         public LowPowerCloudUC()
         {
             InitializeComponent();
+            DataContext = new ViewModelLocator().LowPowerCloud;
         }
         /// <summary>
         /// 载入控件

@@ -15,6 +15,7 @@ namespace DebugHelper.WiFi.View
         public LowPowerMcuUC()
         {
             InitializeComponent();
+            DataContext = new ViewModelLocator().LowPowerMcu;
         }
         /// <summary>
         /// 载入控件

@@ -15,6 +15,7 @@ namespace DebugHelper.WiFi.View
         public WiFiCloudUC()
         {
             InitializeComponent();
+            DataContext = new ViewModelLocator().Cloud;
 
         }
         /// <summary>

@@ -214,7 +214,7 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitFuncTestErrorData()
         {
-            FuncTestErrType index = CloudModel.FuncError == null ? FuncTestErrType.None : CloudModel.FuncError.Key;
+            FuncTestErrType index = CloudModel.FuncError == null ? FuncTestErrType.NoSsid : CloudModel.FuncError.Key;
             CloudModel.FuncErrorList = GetFuncTestErrorDataList();
             CloudModel.FuncError = CloudModel.FuncErrorList.FirstOrDefault(p => p.Key == index) ?? CloudModel.FuncErrorList[0];
         }
@@ -459,7 +459,7 @@ namespace DebugHelper.WiFi.ViewModel
             {
                 // The received settings are cloned, so later edits made by the sender do not
                 // change the copy held here.
-                sendDataSetModel = msg.Clone();
+                sendDataSetModel = Function.Clone(msg);
             });
             Messenger.Default.Register<LanguageType>(this, MessengerCmd.ChangeLanguage, s =>
             {

@@ -226,7 +226,7 @@ namespace DebugHelper.WiFi.ViewModel
                 return;
             // Plain data-point reports always go out as immediate and unpacked. Timed or packed
             // reports arrive through ReportRecordInfo instead.
-            ReportDpInfo(dpInfo.Cast<DPCmdInfo>().ToList(), doorLockBLL.ReportCmd, (int)WiFiDoorLockDpTimeType.Immediate, DpDataType.NoPack);
+            ReportDpInfo(dpInfo.Cast<DPCmdInfo>().ToList(), doorLockBLL.ReportCmd, (int)WiFiDoorLockDpTimeType.None, DpDataType.Normal);
         }
 
         private void ReportRecordInfo(ReportDpInfo<WiFiDoorLockDpTimeType> model)
@@ -274,7 +274,7 @@ namespace DebugHelper.WiFi.ViewModel
             // view model's own port is among them.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                doorLockBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.CloudWin);
+                doorLockBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.WiFi);
                 Stop();
             }
         }
@@ -545,12 +545,12 @@ namespace DebugHelper.WiFi.ViewModel
         {
             // Only the result area of the chosen password type is cleared before the request, so
             // the results of the other types stay on screen.
-            if (McuModel.TempPwdType == TempPwdGroupType.Offline)
+            if (McuModel.TempPwdType == TempPwdGroupType.Single)
             {
                 McuModel.TempPwd = "";
                 McuModel.TempPwdEndTime = "";
             }
-            else if (McuModel.TempPwdType == TempPwdGroupType.OnLine)
+            else if (McuModel.TempPwdType == TempPwdGroupType.Multi)
             {
                 McuModel.TempPwdList?.Clear();
             }

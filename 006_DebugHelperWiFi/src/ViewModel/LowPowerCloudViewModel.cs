@@ -138,11 +138,11 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitResultData()
         {
-            var result = DataModel.FuncResult?.Key ?? ResultType.Successful;
+            var result = DataModel.FuncResult?.Key ?? ResultType.Success;
             DataModel.FuncResultList?.Clear();
             DataModel.FuncResultList = GetResultDataList();
             DataModel.FuncResult = DataModel.FuncResultList.FirstOrDefault(p => p.Key == result) ?? DataModel.FuncResultList[0];
-            var err = DataModel.FuncError?.Key ?? FuncTestErrType.SerialPortError;
+            var err = DataModel.FuncError?.Key ?? FuncTestErrType.NoSsid;
             DataModel.FuncErrorList?.Clear();
             DataModel.FuncErrorList = GetFuncTestErrorDataList();
             DataModel.FuncError = DataModel.FuncErrorList.FirstOrDefault(p => p.Key == err) ?? DataModel.FuncErrorList[0];
@@ -156,7 +156,7 @@ namespace DebugHelper.WiFi.ViewModel
             DataModel.McuUpgradeReqList = GetMcuUpgradeReqList();
             DataModel.McuUpgradeReq = DataModel.McuUpgradeReqList.FirstOrDefault(p => p.Key == mcuType) ?? DataModel.McuUpgradeReqList[0];
 
-            result = DataModel.RssiQueryResult?.Key ?? ResultType.Successful;
+            result = DataModel.RssiQueryResult?.Key ?? ResultType.Success;
             DataModel.RssiQueryResultList?.Clear();
             DataModel.RssiQueryResultList = GetResultDataList();
             DataModel.RssiQueryResult = DataModel.RssiQueryResultList.FirstOrDefault(p => p.Key == result) ?? DataModel.RssiQueryResultList[0];
@@ -240,7 +240,7 @@ namespace DebugHelper.WiFi.ViewModel
             {
                 // The port is closed in the BLL before Stop runs, so Stop resets the session state
                 // without an open port.
-                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.Cloud);
+                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.WiFi);
                 Stop();
             }
         }

@@ -75,7 +75,7 @@ namespace DebugHelper.WiFi.ViewModel
                 // Stores a clone so later changes by the sender do not leak into this view model.
                 sendDataSetModel = Function.Clone(msg);
                 // The test panel is shown only when the test function is reported Disabled.
-                DataModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.Disabled;
+                DataModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.DisEnable;
             });
 
             Messenger.Default.Register<List<SourceData>>(this, SelectDataName + "MessageId", (msg) =>
@@ -178,7 +178,7 @@ namespace DebugHelper.WiFi.ViewModel
             {
                 return;
             }
-            base.ReportDpInfo(dpInfo.Cast<DPCmdInfo>().ToList(), dataBLL.ReportCmd, 0, DpDataType.DT_02);
+            base.ReportDpInfo(dpInfo.Cast<DPCmdInfo>().ToList(), dataBLL.ReportCmd, 0, DpDataType.Normal);
         }
 
         void ReportRecordInfo(ReportDpInfo<WiFiLowPowerDpTimeType> model)

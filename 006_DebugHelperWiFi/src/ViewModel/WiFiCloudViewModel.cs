@@ -80,7 +80,7 @@ namespace DebugHelper.WiFi.ViewModel
             // The current key is read before the list is rebuilt, so the user's choice survives a
             // rebuild such as a language switch. With no earlier choice, CloudStatus is the
             // default.
-            var ret = this.DataModel.DevNetStatus == null ? DevNetStatus.CloudStatus : this.DataModel.DevNetStatus.Key;
+            var ret = this.DataModel.DevNetStatus == null ? DevNetStatus.ConnectedCloud : this.DataModel.DevNetStatus.Key;
             this.DataModel.DevNetStatusList = base.GetDevNetStatusList();
             // If the saved key is not in the new list, the first entry is selected. An empty list
             // makes the [0] fallback throw, so the list helper must return at least one item.
@@ -96,11 +96,11 @@ namespace DebugHelper.WiFi.ViewModel
         {
             // This pattern repeats in every Init method: remember the key, rebuild the list,
             // reselect by key, else take the first item.
-            var ret = this.DataModel.FuncResult == null ? ResultType.All : this.DataModel.FuncResult.Key;
+            var ret = this.DataModel.FuncResult == null ? ResultType.Success : this.DataModel.FuncResult.Key;
             this.DataModel.FuncResultList = base.GetResultDataList();
             this.DataModel.FuncResult = this.DataModel.FuncResultList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.FuncResultList[0];
 
-            var type = this.DataModel.FuncError == null ? FuncTestErrType.FuncSendAndRecvTimeout : this.DataModel.FuncError.Key;
+            var type = this.DataModel.FuncError == null ? FuncTestErrType.NoSsid : this.DataModel.FuncError.Key;
             this.DataModel.FuncErrorList = base.GetFuncTestErrorDataList();
             this.DataModel.FuncError = this.DataModel.FuncErrorList.FirstOrDefault(p => p.Key == type) ?? this.DataModel.FuncErrorList[0];
         }
@@ -112,11 +112,11 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitOpenWeatherResult()
         {
-            var ret = this.DataModel.OpenWeatherResult == null ? ResultType.All : this.DataModel.OpenWeatherResult.Key;
+            var ret = this.DataModel.OpenWeatherResult == null ? ResultType.Success : this.DataModel.OpenWeatherResult.Key;
             this.DataModel.OpenWeatherResultList = base.GetResultDataList();
             this.DataModel.OpenWeatherResult = this.DataModel.OpenWeatherResultList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.OpenWeatherResultList[0];
 
-            var type = this.DataModel.OpenWeatherErr == null ? OpenWeatherErrType.WeatherSendAndRecvTimeout : this.DataModel.OpenWeatherErr.Key;
+            var type = this.DataModel.OpenWeatherErr == null ? OpenWeatherErrType.IllegalData : this.DataModel.OpenWeatherErr.Key;
             this.DataModel.OpenWeatherErrList = base.GetOpenWeatherErrList();
             this.DataModel.OpenWeatherErr = this.DataModel.OpenWeatherErrList.FirstOrDefault(p => p.Key == type) ?? this.DataModel.OpenWeatherErrList[0];
         }
@@ -128,11 +128,11 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitSendWeatherResult()
         {
-            var ret = this.DataModel.SendWeatherResult == null ? ResultType.All : this.DataModel.SendWeatherResult.Key;
+            var ret = this.DataModel.SendWeatherResult == null ? ResultType.Success : this.DataModel.SendWeatherResult.Key;
             this.DataModel.SendWeatherResultList = base.GetResultDataList();
             this.DataModel.SendWeatherResult = this.DataModel.SendWeatherResultList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.SendWeatherResultList[0];
 
-            var type = this.DataModel.SendWeatherErr == null ? SendWeatherErrType.CityNewNameTooLong : this.DataModel.SendWeatherErr.Key;
+            var type = this.DataModel.SendWeatherErr == null ? SendWeatherErrType.NoAuthority : this.DataModel.SendWeatherErr.Key;
             this.DataModel.SendWeatherErrList = base.GetSendWeatherErrList();
             this.DataModel.SendWeatherErr = this.DataModel.SendWeatherErrList.FirstOrDefault(p => p.Key == type) ?? this.DataModel.SendWeatherErrList[0];
         }
@@ -144,7 +144,7 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitSignalStrengthResult()
         {
-            var ret = this.DataModel.SignalStrengthResult == null ? ResultType.All : this.DataModel.SignalStrengthResult.Key;
+            var ret = this.DataModel.SignalStrengthResult == null ? ResultType.Success : this.DataModel.SignalStrengthResult.Key;
             this.DataModel.SignalStrengthResultList = base.GetResultDataList();
             this.DataModel.SignalStrengthResult = this.DataModel.SignalStrengthResultList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.SignalStrengthResultList[0];
         }
@@ -156,7 +156,7 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitSerialPortNet()
         {
-            var ret = this.DataModel.SerialPortNetResult == null ? SerialPortNetType.Wifi : this.DataModel.SerialPortNetResult.Key;
+            var ret = this.DataModel.SerialPortNetResult == null ? SerialPortNetType.ReceivedSuccess : this.DataModel.SerialPortNetResult.Key;
             this.DataModel.SerialPortNetResultList = base.GetSerialPortNetResultList();
             this.DataModel.SerialPortNetResult = this.DataModel.SerialPortNetResultList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.SerialPortNetResultList[0];
         }
@@ -168,7 +168,7 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitInfraredStatus()
         {
-            var ret = this.DataModel.InfraredStatus == null ? InfraredStatus.Arrive : this.DataModel.InfraredStatus.Key;
+            var ret = this.DataModel.InfraredStatus == null ? InfraredStatus.AtSend : this.DataModel.InfraredStatus.Key;
             this.DataModel.InfraredStatusList = base.GetInfraredStatusList();
             this.DataModel.InfraredStatus = this.DataModel.InfraredStatusList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.InfraredStatusList[0];
         }
@@ -179,7 +179,7 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitOpenTransStreamResult()
         {
-            var ret = this.DataModel.OpenTransStreamResult == null ? StreamResultType.OpenTransStreamSucceeded : this.DataModel.OpenTransStreamResult.Key;
+            var ret = this.DataModel.OpenTransStreamResult == null ? StreamResultType.Success : this.DataModel.OpenTransStreamResult.Key;
             // The open and end lists are built with false and the transfer list with true. All
             // three fall back to OpenTransStreamSucceeded when nothing is selected yet.
             this.DataModel.OpenTransStreamResultList = base.GetTransStreamResultList(false);
@@ -191,7 +191,7 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitTransStreamResult()
         {
-            var ret = this.DataModel.TransStreamResult == null ? StreamResultType.OpenTransStreamSucceeded : this.DataModel.TransStreamResult.Key;
+            var ret = this.DataModel.TransStreamResult == null ? StreamResultType.Success : this.DataModel.TransStreamResult.Key;
             this.DataModel.TransStreamResultList = base.GetTransStreamResultList(true);
             this.DataModel.TransStreamResult = this.DataModel.TransStreamResultList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.TransStreamResultList[0];
         }
@@ -201,7 +201,7 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private void InitEndTransStreamResult()
         {
-            var ret = this.DataModel.EndTransStreamResult == null ? StreamResultType.OpenTransStreamSucceeded : this.DataModel.EndTransStreamResult.Key;
+            var ret = this.DataModel.EndTransStreamResult == null ? StreamResultType.Success : this.DataModel.EndTransStreamResult.Key;
             this.DataModel.EndTransStreamResultList = base.GetTransStreamResultList(false);
             this.DataModel.EndTransStreamResult = this.DataModel.EndTransStreamResultList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.EndTransStreamResultList[0];
         }
@@ -342,7 +342,7 @@ namespace DebugHelper.WiFi.ViewModel
             {
                 // After the port is closed, Stop resets the run state so the UI does not stay in
                 // Stop mode on a closed port.
-                this.dataBLL.CloseSerialPort(this.serialPortModel.ComPortName.Text, DebugHelperType.WiFiCloud);
+                this.dataBLL.CloseSerialPort(this.serialPortModel.ComPortName.Text, DebugHelperType.WiFi);
                 this.Stop();
             }
         }

@@ -391,7 +391,7 @@ namespace DebugHelper.WiFi.ViewModel
         {
             // The "Data_2" report type is sent with transfer parameter 0x22. Every other type is
             // sent with 0x07.
-            byte tranPara = WifiMcuModel.ReportType.Key == ReportModel.Data_2 ? (byte)0x22 : (byte)0x07;
+            byte tranPara = WifiMcuModel.ReportType.Key == ReportModel.SyncModel ? (byte)0x22 : (byte)0x07;
             wifiMcuBLL.ReportCmd(cmdInfo, tranPara);
         }
 
@@ -408,7 +408,7 @@ namespace DebugHelper.WiFi.ViewModel
 
         private void ReportCmdEx(byte[] dpCmdBytes)
         {
-            byte tranPara = WifiMcuModel.ReportType.Key == ReportModel.Data_2 ? (byte)0x22 : (byte)0x07;
+            byte tranPara = WifiMcuModel.ReportType.Key == ReportModel.SyncModel ? (byte)0x22 : (byte)0x07;
             wifiMcuBLL.ReportCmd(dpCmdBytes, tranPara);
         }
 
@@ -442,13 +442,13 @@ namespace DebugHelper.WiFi.ViewModel
             }
             // The selected key is kept across rebuilding the list so a language change does not
             // reset the user's choice. With nothing selected, it falls back to DefaultPower.
-            var selectKey = NetConnectType.DefaultPower;
+            var selectKey = NetConnectType.Default;
             if (WifiMcuModel.NetConnectType != null)
             {
                 selectKey = WifiMcuModel.NetConnectType.Key;
             }
             WifiMcuModel.NetConnectTypesList.Clear();
-            WifiMcuModel.NetConnectTypesList.Add(new ComboBoxInfoModel<NetConnectType>() { Key = NetConnectType.DefaultPower, DisplayName = SingletonInfo.GetInstance().globalresdic["Default"].ToString() });
+            WifiMcuModel.NetConnectTypesList.Add(new ComboBoxInfoModel<NetConnectType>() { Key = NetConnectType.Default, DisplayName = SingletonInfo.GetInstance().globalresdic["Default"].ToString() });
             WifiMcuModel.NetConnectTypesList.Add(new ComboBoxInfoModel<NetConnectType>() { Key = NetConnectType.LowPower, DisplayName = SingletonInfo.GetInstance().globalresdic["LowPower"].ToString() });
             WifiMcuModel.NetConnectTypesList.Add(new ComboBoxInfoModel<NetConnectType>() { Key = NetConnectType.Special, DisplayName = SingletonInfo.GetInstance().globalresdic["Special"].ToString() });
 
@@ -473,14 +473,14 @@ namespace DebugHelper.WiFi.ViewModel
             // All the Init methods share one pattern. They remember the selected key, rebuild the
             // localized list, reselect by key, and fall back to the first entry if that key is no
             // longer present.
-            var lastKey = WifiMcuModel.ReportType?.Key ?? ReportModel.Data_1;
+            var lastKey = WifiMcuModel.ReportType?.Key ?? ReportModel.AsyncModel;
             WifiMcuModel.ReportTypeList = GetReportTypeList();
             WifiMcuModel.ReportType = WifiMcuModel.ReportTypeList.FirstOrDefault(p => p.Key == lastKey) ?? WifiMcuModel.ReportTypeList[0];
         }
 
         private void InitWorkMode()
         {
-            var lastKey = WifiMcuModel.WorkModel?.Key ?? ModuleWorkModel.WiFi;
+            var lastKey = WifiMcuModel.WorkModel?.Key ?? ModuleWorkModel.MCUandModule;
             WifiMcuModel.WorkModelList = GetWorkModeList();
             WifiMcuModel.WorkModel = WifiMcuModel.WorkModelList.FirstOrDefault(p => p.Key == lastKey) ?? WifiMcuModel.WorkModelList[0];
         }
@@ -503,7 +503,7 @@ namespace DebugHelper.WiFi.ViewModel
             {
                 WifiMcuModel.MultiMapList.Cast<MultiMapModel>().ToList().ForEach(p =>
                 {
-                    var lastKey = p.ProcessingMode?.Key ?? ProcessingMode.Format;
+                    var lastKey = p.ProcessingMode?.Key ?? ProcessingMode.Accumulation;
                     p.ProcessingModeList = GetProcessingModeList();
                     p.ProcessingMode = p.ProcessingModeList.FirstOrDefault(t => t.Key == lastKey) ?? p.ProcessingModeList[0];
                 });
@@ -512,7 +512,7 @@ namespace DebugHelper.WiFi.ViewModel
 
         private void InitPackageSize()
         {
-            var lastKey = WifiMcuModel.PackageSize?.Key ?? GetPackageSize._512Byte;
+            var lastKey = WifiMcuModel.PackageSize?.Key ?? GetPackageSize.Byte512;
             // The package size defaults to 512 bytes when nothing is selected yet.
             WifiMcuModel.PackageSizeList = GetEveryPackageSizeList(false);
             WifiMcuModel.PackageSize = WifiMcuModel.PackageSizeList.FirstOrDefault(p => p.Key == lastKey) ?? WifiMcuModel.PackageSizeList[0];
@@ -520,7 +520,7 @@ namespace DebugHelper.WiFi.ViewModel
 
         private void InitFuncTestType()
         {
-            var lastKey = WifiMcuModel.FuncTestType?.Key ?? FuncTestType.Close;
+            var lastKey = WifiMcuModel.FuncTestType?.Key ?? FuncTestType.ScanSpecifiedRoutes;
             WifiMcuModel.FuncTestTypeList = GetFuncTestTypeList();
             WifiMcuModel.FuncTestType = WifiMcuModel.FuncTestTypeList.FirstOrDefault(p => p.Key == lastKey) ?? WifiMcuModel.FuncTestTypeList[0];
         }
@@ -597,7 +597,7 @@ namespace DebugHelper.WiFi.ViewModel
             // them, this view releases the port and stops.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                wifiMcuBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.WiFiMcuDebugHelper);
+                wifiMcuBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.WiFi);
                 Stop();
             }
         }
