@@ -116,6 +116,15 @@ namespace DebugHelper.WiFi.View
             TempPwdScheduleDataGrid.Visibility = type == TempPwdGroupType.Schedule ? Visibility.Visible : Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// 双击计划密码，查看其时间计划
+        /// </summary>
+        private void TempPwdScheduleDataGrid_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            if (TempPwdScheduleDataGrid.SelectedItem is TempPwdModel pwd)
+                Messenger.Default.Send(pwd, "ViewScheduleDetails");
+        }
+
         public void UnloadedControl()
         {
             // Messenger handlers are removed before the view model unregisters.
