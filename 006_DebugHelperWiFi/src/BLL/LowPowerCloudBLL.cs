@@ -1,6 +1,5 @@
 using DebugHelper.Common;
 using DebugHelper.Common.BLL;
-using DebugHelper.Common.CommonPara;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
@@ -32,7 +31,7 @@ namespace DebugHelper.WiFi.BLL
 
         public LowPowerCloudModel DataModel;
 
-        public byte[] OtaBinByte;
+        public byte[] OtaBinByte { get => otaFileBytes; set => otaFileBytes = value; }
 
         /// <summary>
         /// 传输数据包
@@ -45,7 +44,7 @@ namespace DebugHelper.WiFi.BLL
 
         public LowPowerCloudBLL()
         {
-            debugHelperType = DebugHelperType.LowPowerWiFi;
+            debugHelperType = DebugHelperType.WiFi;
         }
 
         /// <summary>
@@ -121,7 +120,7 @@ namespace DebugHelper.WiFi.BLL
                 var model = new WiFiFrameMsg
                 {
                     Data = null,
-                    state = DataState.Sending,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
                     msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
@@ -210,7 +209,7 @@ namespace DebugHelper.WiFi.BLL
         /// <param name="frame"></param>
         private void RecvRealTimeDataReport(WiFiFrame frame)
         {
-            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Sending, timestamp = Function.Gettimestamp() }; ;
+            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Receive, timestamp = Function.Gettimestamp() }; ;
             model.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
             var state = false;
             var msg = dataPointBLL.GetDpShowText(frame.Data, DataPoint, ref state);
@@ -235,7 +234,7 @@ namespace DebugHelper.WiFi.BLL
         /// <param name="frame"></param>
         private void RecvRecordDataReport(WiFiFrame frame)
         {
-            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Sending, timestamp = Function.Gettimestamp() }; ;
+            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Receive, timestamp = Function.Gettimestamp() }; ;
             model.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
 
             if(frame.Data[0] == 0x01)
@@ -266,7 +265,7 @@ namespace DebugHelper.WiFi.BLL
         /// </summary>
         private void RecvGetDpCache(WiFiFrame frame)
         {
-            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Sending, timestamp = Function.Gettimestamp() }; ;
+            var model = new WiFiFrameMsg() { Data = frame, state = DataState.Receive, timestamp = Function.Gettimestamp() }; ;
             model.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
 
             SendToShowControl(model);
@@ -310,8 +309,7 @@ namespace DebugHelper.WiFi.BLL
             everyPackageSize = int.Parse(DataModel.EveryPackageSize);
 
             BaseRsp rspData;
-            // Announces the upgrade by sending the 4-byte image length from otaFileBytes;
-            // TransOtaFile later sends OtaBinByte, so both must hold the same image.
+            // Announces the upgrade by sending the 4-byte length of the image TransOtaFile sends.
             PortSever.SendData(0x0D, Function.Int32toByte(otaFileBytes.Length), out rspData, ProtocolVer);
         }
 

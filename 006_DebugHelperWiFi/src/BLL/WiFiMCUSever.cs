@@ -1,7 +1,6 @@
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Common.Model.MsgDataController;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
@@ -31,7 +30,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 bareData = bytes,
                 msg = Common.Help.SingletonInfo.GetInstance().globalresdic["Message13"].ToString(),
-                state = Common.Enum.DataState.Good,
+                state = Common.Enum.DataState.Send,
                 timestamp = Common.Help.Function.Gettimestamp()
             };
 
@@ -97,7 +96,7 @@ namespace DebugHelper.WiFi.BLL
                 {
                     Data = requestFrame,
                     msg = string.IsNullOrEmpty(text) ? Common.Help.SingletonInfo.GetInstance().globalresdic["Message13"].ToString() : text,
-                    state = Common.Enum.DataState.Good,
+                    state = Common.Enum.DataState.Send,
                     timestamp = Common.Help.Function.Gettimestamp()
                 };
 

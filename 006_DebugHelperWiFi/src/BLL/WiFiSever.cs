@@ -5,7 +5,6 @@ using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Common.Properties;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
@@ -33,7 +32,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 bareData = bytes,
                 msg = SingletonInfo.GetInstance().globalresdic[this.messageShowId].ToString(),
-                state = DataState.Good,
+                state = DataState.Send,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -101,7 +100,7 @@ namespace DebugHelper.WiFi.BLL
                 WiFiFrameMsg msg = new WiFiFrameMsg()
                 {
                     Data = requestFrame,
-                    state = DataState.Good,
+                    state = DataState.Send,
                     timestamp = Function.Gettimestamp()
                 };
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using DebugHelper.Common;
 using GalaSoft.MvvmLight.Messaging;
-using DebugHelper.Utils;
 
 namespace DebugHelper.WiFi.View
 {
@@ -16,6 +15,7 @@ namespace DebugHelper.WiFi.View
         public LowPowerMcuUC()
         {
             InitializeComponent();
+            DataContext = new ViewModelLocator().LowPowerMcu;
         }
         /// <summary>
         /// 载入控件
