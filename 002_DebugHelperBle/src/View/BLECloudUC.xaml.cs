@@ -15,6 +15,7 @@ namespace DebugHelper.Ble.View
         public BLECloudUC()
         {
             InitializeComponent();
+            DataContext = new ViewModelLocator().BleCloud;
         }
 
         /// <summary>

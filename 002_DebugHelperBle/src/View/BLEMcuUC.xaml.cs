@@ -15,6 +15,7 @@ namespace DebugHelper.Ble.View
         public BLEMcuUC()
         {
             InitializeComponent();
+            DataContext = new ViewModelLocator().BleMcu;
         }
 
         /// <summary>

@@ -15,6 +15,7 @@ namespace DebugHelper.Ble.View
         public BLEMeshCloud()
         {
             InitializeComponent();
+            DataContext = new ViewModelLocator().BleMeshCloud;
         }
 
         /// <summary>

@@ -15,6 +15,7 @@ namespace DebugHelper.Ble.View
         public BLEMeshMcuUC()
         {
             InitializeComponent();
+            DataContext = new ViewModelLocator().BleMeshMcu;
         }
 
         public void LoadedControl(string mainShowName)

@@ -30,8 +30,9 @@ namespace DebugHelper.Ble.View.DoorLock
         private void Page_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
             
-            // Only the device panel is set up on load; both are torn down on unload.
+            // Both panels are set up on load and torn down on unload.
             this.BLEDoorLockMcuUC.LoadedControl();
+            this.BLEDoorLockCloudUC.LoadedControl();
         }
     }
 }
