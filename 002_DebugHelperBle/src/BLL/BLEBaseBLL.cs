@@ -33,7 +33,7 @@ namespace DebugHelper.Ble.BLL
         public BLEBaseBLL()
         {
             //根目录，不存在则创建
-            this.rootDir = System.IO.Path.Combine(CommonPara.TuyaDebugPath, "BLE");
+            this.rootDir = System.IO.Path.Combine(CommonPara.CalrebexDebugPath, "BLE");
             if (!System.IO.Directory.Exists(rootDir))
                 System.IO.Directory.CreateDirectory(this.rootDir);
 
@@ -54,14 +54,14 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg rt = new BLEFrameMsg
             {
                 Data = frame,
-                state = DebugHelper.Common.Enum.DataState.Recv,
+                state = DebugHelper.Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
             //失败
             if (frame.Data[0] != 0)
             {
-                rt.msgType = DebugHelper.Common.Enum.MsgType.Notice;
+                rt.msgType = DebugHelper.Common.Enum.MsgType.Waring;
                 rt.msg = SingletonInfo.GetInstance().globalresdic["RealTimeErr"].ToString();
                 return rt;
             }
@@ -100,7 +100,7 @@ namespace DebugHelper.Ble.BLL
             else
             {
                 rt.msg += SingletonInfo.GetInstance().globalresdic["TitleUnknown"].ToString();
-                rt.msgType = DebugHelper.Common.Enum.MsgType.Notice;
+                rt.msgType = DebugHelper.Common.Enum.MsgType.Waring;
             }
 
             return rt;
@@ -130,14 +130,14 @@ namespace DebugHelper.Ble.BLL
         protected byte[] GetReportByte(byte[] bytes,DebugHelper.Common.Enum.DpDataType dType, DebugHelper.Common.Enum.BleDoorLockDpTimeType tType)
         {
             //透传
-            if (dType == DebugHelper.Common.Enum.DpDataType.Transparent)
+            if (dType == DebugHelper.Common.Enum.DpDataType.Normal)
                 return bytes;
 
             //时间戳
             List<byte> lstBuffer = new List<byte>();
-            if (tType == DebugHelper.Common.Enum.BleDoorLockDpTimeType.Normal)
+            if (tType == DebugHelper.Common.Enum.BleDoorLockDpTimeType.ModuleReport)
                 lstBuffer.Add(0x01);
-            else if (tType == DebugHelper.Common.Enum.BleDoorLockDpTimeType.Unix)
+            else if (tType == DebugHelper.Common.Enum.BleDoorLockDpTimeType.McuReport)
             {
                 lstBuffer.Add(0x03);
                 // Milliseconds since the local-time 1970 epoch, written as decimal ASCII text
@@ -236,7 +236,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString(),
-                state = DebugHelper.Common.Enum.DataState.Recv,
+                state = DebugHelper.Common.Enum.DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -266,7 +266,7 @@ namespace DebugHelper.Ble.BLL
                     break;
                 default:
                     msgInfo.msg += "\r\n" + SingletonInfo.GetInstance().globalresdic["ReportFlagErr"].ToString();
-                    msgInfo.msgType = DebugHelper.Common.Enum.MsgType.Notice;
+                    msgInfo.msgType = DebugHelper.Common.Enum.MsgType.Waring;
                     // An unknown flag leaves dp null and sends failure code 1 in the reply.
                     rsq = 0x01;
                     break;
@@ -280,7 +280,7 @@ namespace DebugHelper.Ble.BLL
                 msgInfo.msg += "\r\n" + str + "\r\n";
                 if (!isLegal)
                 {
-                    msgInfo.msgType = DebugHelper.Common.Enum.MsgType.Notice;
+                    msgInfo.msgType = DebugHelper.Common.Enum.MsgType.Waring;
                     // Data points that fail to parse also reply with 1; 0 means the record was
                     // accepted.
                     rsq = 0x01;

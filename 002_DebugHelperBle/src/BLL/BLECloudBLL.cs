@@ -75,7 +75,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public BLECloudBLL()
         {
-            debugHelperType = DebugHelperType.云BLE;
+            debugHelperType = DebugHelperType.Ble;
 
             portVer = new byte[] { 0x00 };
             // The frame pattern carries the 0x55 0xAA header and the protocol version. Received
@@ -172,9 +172,9 @@ namespace DebugHelper.Ble.BLL
                 BLEFrameMsg msg = new BLEFrameMsg()
                 {
                     Data = null,
-                    state = DataState.接收,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
-                    msgType = MsgType.错误,
+                    msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
                 };
 
@@ -284,7 +284,7 @@ namespace DebugHelper.Ble.BLL
                     RecvOtaUpgradeEnd(frame);
                     break;
                 default:// 其他
-                    DefaultSend(frame, DebugHelperType.云BLE);
+                    DefaultSend(frame, DebugHelperType.Ble);
                     break;
             }
         }
@@ -300,7 +300,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString(),
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(msg);
@@ -321,7 +321,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The first 8 bytes of the data are the PID, and the rest is the firmware version
@@ -350,7 +350,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -365,7 +365,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -380,7 +380,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()
             };
@@ -398,7 +398,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -412,7 +412,7 @@ namespace DebugHelper.Ble.BLL
 
             if (!dataError)
             {
-                msg.msgType = MsgType.错误;//界面显示红色
+                msg.msgType = MsgType.Error;//界面显示红色
                 result = 0x01;
             }
 
@@ -430,7 +430,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -449,7 +449,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -468,7 +468,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -478,7 +478,7 @@ namespace DebugHelper.Ble.BLL
             RfTestInfo rfInfo = new RfTestInfo();
             // The RSSI is sent only when the result is set to success, and it falls back to "0" if
             // empty. On failure the RSSI is left out of the JSON because nulls are ignored.
-            if (DataModel.RssiResult.Key== ResultType.成功)
+            if (DataModel.RssiResult.Key== ResultType.Success)
             {
                 rfInfo.Ret = true;
                 rfInfo.Rssi = DataModel.RssiValue ?? "0";
@@ -500,7 +500,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -546,7 +546,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             byte result = 0;
@@ -554,7 +554,7 @@ namespace DebugHelper.Ble.BLL
             // A byte can never be below 0, so only values above 100 are rejected with result 0x01.
             if (frame.Data[0] > 100 || frame.Data[0] < 0)
             {
-                msg.msgType = MsgType.错误;
+                msg.msgType = MsgType.Error;
                 result = 0x01;
             }
             SendToShowControl(msg);
@@ -572,7 +572,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             byte result = 0;
@@ -587,7 +587,7 @@ namespace DebugHelper.Ble.BLL
             else
             {
                 msg.msg = SingletonInfo.GetInstance().globalresdic["TitleUnknown"].ToString();
-                msg.msgType = MsgType.错误;
+                msg.msgType = MsgType.Error;
                 result = 0x01;
             }
             SendToShowControl(msg);
@@ -603,7 +603,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             byte result = 0;
@@ -618,7 +618,7 @@ namespace DebugHelper.Ble.BLL
             else
             {
                 msg.msg = SingletonInfo.GetInstance().globalresdic["TitleUnknown"].ToString();
-                msg.msgType = MsgType.错误;
+                msg.msgType = MsgType.Error;
                 result = 0x01;
             }
             SendToShowControl(msg);
@@ -635,7 +635,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -652,7 +652,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() + "\r\n";
@@ -694,7 +694,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() + "\r\n";
@@ -712,7 +712,7 @@ namespace DebugHelper.Ble.BLL
             else
             {
                 msg.msg += SingletonInfo.GetInstance().globalresdic["RefusedToUpgrade"].ToString();
-                msg.msgType = MsgType.错误;
+                msg.msgType = MsgType.Error;
             }
             SendToShowControl(msg);
 
@@ -732,11 +732,11 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The message starts as an error. Only status 0 turns it into a normal message.
-            msg.msgType = MsgType.错误;
+            msg.msgType = MsgType.Error;
             int savedLen = 0;//已保存的长度
             uint savedCrc32 = 0;//crc32值
             if(frame.Data[0] == 0x00)
@@ -750,7 +750,7 @@ namespace DebugHelper.Ble.BLL
                 savedCrc32 = Function.ByteToUint(frame.Data.Skip(5).Take(4).ToArray());
                 msg.msg += ", MCU_SavedCrc32: " + savedCrc32;
                 msg.msg += ", MCU_SavedMd5: " + Function.ByteToHexStr(frame.Data.Skip(9).Take(16).ToArray()).Trim().Replace(" ", "");
-                msg.msgType = MsgType.正确;
+                msg.msgType = MsgType.Success;
             }
             else if(frame.Data[0] == 0x01)
             {
@@ -786,7 +786,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             int offset = Function.BytetoIn32(frame.Data.Take(4).ToArray());
@@ -807,15 +807,15 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
-            msg.msgType = MsgType.错误;
+            msg.msgType = MsgType.Error;
             if (frame.Data[0] == 0x00)
             {
                 //继续发下一包数据
                 msg.msg = SingletonInfo.GetInstance().globalresdic["OtaDataTransSuc"].ToString();
-                msg.msgType = MsgType.正确;
+                msg.msgType = MsgType.Success;
             }
             else if (frame.Data[0] == 0x01)
             {
@@ -866,14 +866,14 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.接收,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
-            msg.msgType = MsgType.错误;
+            msg.msgType = MsgType.Error;
             if (frame.Data[0] == 0x00)
             {
                 msg.msg = SingletonInfo.GetInstance().globalresdic["OtaUpgradeSuc"].ToString();
-                msg.msgType = MsgType.正确;
+                msg.msgType = MsgType.Success;
             }
             else if (frame.Data[0] == 0x01)
             {

@@ -187,7 +187,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString(),
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(reply);
@@ -225,7 +225,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"] + "\r\nPID=" + Pid + ", MCU_Version=" + ProVer,
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(replay);
@@ -253,12 +253,12 @@ namespace DebugHelper.Ble.BLL
             // and reset GPIO numbers.
             if (frame.Data.Length == 0)
             {
-                this.BleWorkModel = ModuleWorkModel.模块工作在透传模式;
+                this.BleWorkModel = ModuleWorkModel.MCUandModule;
                 s = "\r\n" + SingletonInfo.GetInstance().globalresdic["BLE_WorkModule_1"].ToString();
             }
             else
             {
-                this.BleWorkModel = ModuleWorkModel.模块工作在自定义模式;
+                this.BleWorkModel = ModuleWorkModel.ModuleSigle;
                 GPIO_LED = frame.Data[0];
                 GPIO_Reset = frame.Data[1];
                 s = "\r\n" + SingletonInfo.GetInstance().globalresdic["BLE_WorkModule_2"].ToString() + " LED:" + GPIO_LED + ",RESET:" + GPIO_Reset;
@@ -269,7 +269,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"] + s,
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(reply);
@@ -285,15 +285,15 @@ namespace DebugHelper.Ble.BLL
         {
             byte arrlist = 0;
             // Stays 0, the pass-through value, when the status matches none of the three modes.
-            if (this.moduleWorkStatus == BLEModelStatus.进入透传模式)
+            if (this.moduleWorkStatus == BLEModelStatus.unbind)
             {
                 arrlist = 0x00;
             }
-            else if (this.moduleWorkStatus == BLEModelStatus.进入指示模式)
+            else if (this.moduleWorkStatus == BLEModelStatus.bindUnconnect)
             {
                 arrlist = 0x01;
             }
-            else if (this.moduleWorkStatus == BLEModelStatus.进入远测模式)
+            else if (this.moduleWorkStatus == BLEModelStatus.bindConnect)
             {
                 arrlist = 0x02;
             }
@@ -311,7 +311,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"].ToString(),
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(reply);
@@ -329,7 +329,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ResetModel"].ToString(),
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(reply);
@@ -350,7 +350,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"].ToString(),
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(reply);
@@ -371,7 +371,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"] + "\r\n" + ReportStr,
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             bool isKnow = false;
@@ -381,7 +381,7 @@ namespace DebugHelper.Ble.BLL
             reply.msg += "\r\n" + showStr + "\r\n";
             if (!isKnow)
             {
-                reply.msgType = MsgType.warning;
+                reply.msgType = MsgType.Waring;
             }
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(reply, "BLEDoorLockCloudShowMsg");
 
@@ -420,7 +420,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"] + "\r\n" + ReportStr,
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             bool isKnow = false;
@@ -428,7 +428,7 @@ namespace DebugHelper.Ble.BLL
             reply.msg += "\r\n" + showStr + "\r\n";
             if (!isKnow)
             {
-                reply.msgType = MsgType.warning;
+                reply.msgType = MsgType.Waring;
             }
             GalaSoft.MvvmLight.Messaging.Messenger.Default.Send(reply, "BLEDoorLockCloudShowMsg");
         }
@@ -464,7 +464,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"].ToString(),
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(replay);
@@ -553,7 +553,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"].ToString(),
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(replay);
@@ -591,7 +591,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"] + "  " + timeTypeStr,
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(replay);
@@ -641,7 +641,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"].ToString(),
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             byte[] dpcmd = null;
@@ -674,7 +674,7 @@ namespace DebugHelper.Ble.BLL
             else
             {
                 replay.msg += "\r\n" + SingletonInfo.GetInstance().globalresdic["ReportFlagErr"].ToString();
-                replay.msgType = MsgType.warning;
+                replay.msgType = MsgType.Waring;
             }
             if (dpcmd != null)
             {
@@ -683,7 +683,7 @@ namespace DebugHelper.Ble.BLL
                 replay.msg += "\r\n" + showStr + "\r\n";
                 if (!isKnow)
                 {
-                    replay.msgType = MsgType.warning;
+                    replay.msgType = MsgType.Waring;
                 }
             }
 
@@ -706,7 +706,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"].ToString() ,
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(replay);
@@ -736,7 +736,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"] + "  pwd:" + str,
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(replay);
@@ -762,7 +762,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_MCUReply"].ToString(),
-                state = DataState.发送成功,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(replay);

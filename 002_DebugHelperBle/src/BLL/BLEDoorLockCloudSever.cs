@@ -39,7 +39,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = send,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ModelReply"].ToString(),
-                state = Common.Enum.DataState.None,
+                state = Common.Enum.DataState.Send,
                 timestamp = Function.Gettimestamp()
             };
             // The UI copy is only for display; the original bytes are what go out, unchanged.
@@ -95,7 +95,7 @@ namespace DebugHelper.Ble.BLL
                 BLEFrameMsg showMsg = new BLEFrameMsg()
                 {
                     Data = send,
-                    state = Common.Enum.DataState.None,
+                    state = Common.Enum.DataState.Send,
                     timestamp = Function.Gettimestamp()
                 };
                 // Data-point details are appended only when a function command is present;

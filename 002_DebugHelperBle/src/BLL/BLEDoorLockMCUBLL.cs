@@ -4,7 +4,6 @@ using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight.Messaging;
 using System;
 using System.Collections.Generic;
@@ -73,7 +72,7 @@ namespace DebugHelper.Ble.BLL
                 // Any exception from a handler, such as a frame whose data is too short, is logged
                 // and shown here and not rethrown.
                 byte[] recvBuffer = CommunicationHelper.ConvertFrameToBytes(frame, FrameFieldType.All).ToArray();
-                CommonPara.Log.Info(CommonPara.DebugMcuName + "-接收的串口数据为：" + recvBuffer.ByteToHexStr());
+                CommonPara.Log.Info(CommonPara.DebugMcuName + "-接收的串口数据为：" + Function.ByteToHexStr(recvBuffer));
                 this.DataAnalysis(frame);
             }
             catch (Exception ex)
@@ -154,7 +153,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -176,7 +175,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message12"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -195,7 +194,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_WorkModule"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -203,7 +202,7 @@ namespace DebugHelper.Ble.BLL
 
             // In normal mode the reply has an empty payload. Otherwise it carries the LED and
             // reset GPIO bytes, in that order.
-            if (this.BleWorkModel == ModuleWorkModel.Normal)
+            if (this.BleWorkModel == ModuleWorkModel.MCUandModule)
                 BLEMcuSever.SendData((byte)0x02, (byte[])null, out BaseRsp _, Ver, null, 1, 10);
             else
                 BLEMcuSever.SendData((byte)0x02, new byte[] { this.GPIO_LED, this.GPIO_Reset }, out BaseRsp _, Ver, null, 1, 10);
@@ -220,7 +219,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ModelWorkModule"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -239,7 +238,7 @@ namespace DebugHelper.Ble.BLL
             Messenger.Default.Send(this.moduleWorkStatus, "BLEDoorLockMcuShowWorkStatus");
 
             // Only normal mode answers the work-status frame.
-            if (this.BleWorkModel == ModuleWorkModel.Normal)
+            if (this.BleWorkModel == ModuleWorkModel.MCUandModule)
                 BLEMcuSever.SendData((byte)0x03, (byte[])null, out BaseRsp _, Ver, null, 1, 10);
         }
 
@@ -278,7 +277,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ModelReply"].ToString() + "," + replystr,
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -295,7 +294,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ResetModel"].ToString() + "," + SingletonInfo.GetInstance().globalresdic["BLE_ModelReply"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -317,7 +316,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message20"].ToString() + "\r\n" + this.IssuceStr,
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
@@ -346,7 +345,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ModelReply"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -363,7 +362,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_GetStatus"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -382,7 +381,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["WIFI_UgBufferSize"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The first four data bytes hold the size, so a frame with fewer than four bytes gives
@@ -405,7 +404,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_UpgradeSend"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -472,7 +471,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ModelReply"].ToString() + "\r\n" + msg,
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(frametime);
@@ -491,7 +490,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ModelReply"].ToString() + "," + msg,
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(fram);
@@ -508,7 +507,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ModelReply"].ToString() + Encoding.ASCII.GetString(frame.Data, 0, frame.Data.Length),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -525,7 +524,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_ModelReply"].ToString(),
-                state = DataState.SUCCESS,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             BLEFrameMsgList.Add(msg);
@@ -730,7 +729,7 @@ namespace DebugHelper.Ble.BLL
         public bool ReportCmd(object data, DpDataType dType, int tType, string devId)
         {
             // SYN reports go out as command 0x07, and all other types as 0xE0.
-            byte cid = dType == DpDataType.SYN ? (byte)0x07 : (byte)0xE0;
+            byte cid = dType == DpDataType.Normal ? (byte)0x07 : (byte)0xE0;
             // A DPCmdInfo is passed to SendData along with its bytes. Any other data is sent as a
             // plain byte[].
             if (data is DPCmdInfo)
@@ -746,12 +745,12 @@ namespace DebugHelper.Ble.BLL
         {
             // SYN data is sent unchanged. Other types get a time prefix: 0x01 for now, 0x03
             // followed by the Unix time, or 0x02 otherwise.
-            if (dType == DpDataType.SYN)
+            if (dType == DpDataType.Normal)
                 return bytes;
             List<byte> datalist = new List<byte>();
-            if (tType == BleDoorLockDpTimeType.Now)
+            if (tType == BleDoorLockDpTimeType.ModuleReport)
                 datalist.Add(0x01);
-            else if (tType == BleDoorLockDpTimeType.Unix)
+            else if (tType == BleDoorLockDpTimeType.McuReport)
             {
                 datalist.Add(0x03);
                 // The Unix time is written as decimal ASCII text of milliseconds since the epoch

@@ -9,7 +9,6 @@ using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Common.Server;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using Tuya.Module;
@@ -210,7 +209,7 @@ namespace DebugHelper.Ble.BLL
                 default:
                     // Commands not listed here are handed to the shared default handling for the
                     // BLE type.
-                    DefaultSend(frame, DebugHelperType.BLE);
+                    DefaultSend(frame, DebugHelperType.Ble);
                     break;
             }
         }
@@ -224,7 +223,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(ms3);
@@ -252,7 +251,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message4"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(ms);
@@ -264,7 +263,7 @@ namespace DebugHelper.Ble.BLL
             data.AddRange(System.Text.Encoding.Default.GetBytes(DataModel.ProVer));
 
             string dpoint = SingletonInfo.GetInstance().globalresdic["WIFI_SendPd"].ToString() + "PID:" + DataPointInfo.Pro_Key + " MCU_Ver:" + DataModel.ProVer + ")";
-            PortSever.SendData<byte[], BaseRsp>(0x01, data.ToArray(), out _, portVer, dpcmdinfo: null, dpoint: dpoint);
+            PortSever.SendData<byte[], BaseRsp>(0x01, data.ToArray(), out _, portVer, cmdInfo: null, text: dpoint);
         }
 
         /// <summary>
@@ -277,20 +276,20 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Cmd_QueryWorkMode"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
 
             // This command is answered only in the wifi work mode; in any other mode an error is
             // shown and no reply is sent.
-            if (DataModel.WorkModel != ModuleWorkModel.mode_wifi)
+            if (DataModel.WorkModel != ModuleWorkModel.MCUandModule)
             {
                 ms.msg = ms.msg + "\r\n" + SingletonInfo.GetInstance().globalresdic["ModeNoSupport"].ToString();
                 ms.msgType = MsgType.Error;
             }
             SendToShowControl(ms);
 
-            if (DataModel.WorkModel == ModuleWorkModel.mode_wifi)
+            if (DataModel.WorkModel == ModuleWorkModel.MCUandModule)
             {
                 PortSever.SendData<byte[], BaseRsp>(0x02, null, out _, portVer, null);
             }
@@ -304,7 +303,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             //0x00:未绑定，0x01：已绑定未连接，0x02：已绑定已连接
@@ -340,7 +339,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(ms);
@@ -354,7 +353,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -369,7 +368,7 @@ namespace DebugHelper.Ble.BLL
 
             // The received data points are echoed back unchanged as a status report with command
             // 0x07.
-            PortSever.SendData<byte[], BaseRsp>(0x07, frame.Data, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0x07, frame.Data, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -380,7 +379,7 @@ namespace DebugHelper.Ble.BLL
             var ms = new BLEFrameMsg
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             if (frame.Data[0] == 0x00)
@@ -402,7 +401,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -422,7 +421,7 @@ namespace DebugHelper.Ble.BLL
                             var val = dataPointBLL.GetObjDpValue(p);
                             if (val != null)
                             {
-                                PortSever.SendData<byte[], BaseRsp>(0x07, val, out _, portVer, dpcmdinfo: null);
+                                PortSever.SendData<byte[], BaseRsp>(0x07, val, out _, portVer, cmdInfo: null);
                             }
                             else
                             {
@@ -443,7 +442,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
             };
             if (frame.Data[0] == 0x00)
@@ -466,7 +465,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The RF test result arrives as JSON text. A null result is treated as a failure.
@@ -492,7 +491,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
             };
             if (frame.Data[0] == 0x00)
@@ -523,7 +522,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -557,7 +556,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -572,7 +571,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -591,7 +590,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -606,7 +605,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["OtaUpgradeReq"].ToString()
             };
@@ -642,7 +641,7 @@ namespace DebugHelper.Ble.BLL
             // arrives before this step has no agreed length to work with.
             DataModel.OtaTransEveryLen = reLen.ToString();
 
-            PortSever.SendData<byte[], BaseRsp>(0xEA, data.ToArray(), out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0xEA, data.ToArray(), out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -653,7 +652,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["OtaUpgradeFileInfo"].ToString() + "\r\n"
             };
@@ -708,7 +707,7 @@ namespace DebugHelper.Ble.BLL
                 dataList.AddRange(new byte[16]);
             }
 
-            PortSever.SendData<byte[], BaseRsp>(0xEB, dataList.ToArray(), out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0xEB, dataList.ToArray(), out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -719,7 +718,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["OtaUpgradeOffsetReq"].ToString() + "\r\n"
             };
@@ -742,7 +741,7 @@ namespace DebugHelper.Ble.BLL
                 offset = currentFilePartNo * everyLen;
             }
 
-            PortSever.SendData<byte[], BaseRsp>(0xEC, Function.Int32toByte(offset), out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0xEC, Function.Int32toByte(offset), out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -753,7 +752,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["OtaUpgradeData"].ToString() + "\r\n"
             };
@@ -766,7 +765,7 @@ namespace DebugHelper.Ble.BLL
                 ms.msgType = MsgType.Error;
                 SendToShowControl(ms);
 
-                PortSever.SendData<byte, BaseRsp>(0xED, 0x04, out _, portVer, dpcmdinfo: null);
+                PortSever.SendData<byte, BaseRsp>(0xED, 0x04, out _, portVer, cmdInfo: null);
                 return;
             }
 
@@ -845,7 +844,7 @@ namespace DebugHelper.Ble.BLL
             }
             // A short pause is inserted before the reply is sent.
             Thread.Sleep(5);
-            PortSever.SendData<byte, BaseRsp>(0xED, res, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte, BaseRsp>(0xED, res, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -856,7 +855,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg ms = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Normal,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["OtaUpgradeEnd"].ToString()
             };
@@ -884,7 +883,7 @@ namespace DebugHelper.Ble.BLL
 
             // The result is sent before the file is moved, so the module receives its answer even
             // if archiving the file fails afterward.
-            PortSever.SendData<byte, BaseRsp>(0xEE, res, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte, BaseRsp>(0xEE, res, out _, portVer, cmdInfo: null);
 
             if (res == 0x00)
             {
@@ -901,7 +900,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public void ResetModule()
         {
-            PortSever.SendData<byte[], BaseRsp>(0x04, null, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0x04, null, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -909,7 +908,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public void GetRealTime()
         {
-            PortSever.SendData<byte, BaseRsp>(0xE1, (byte)DataModel.RealTime.Key, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte, BaseRsp>(0xE1, (byte)DataModel.RealTime.Key, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -917,7 +916,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public void RfTest()
         {
-            PortSever.SendData<byte[], BaseRsp>(0x0E, null, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0x0E, null, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -925,7 +924,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public void EnabledLowPower()
         {
-            PortSever.SendData<byte, BaseRsp>(0xE5, (byte)DataModel.EnabledLowPower.Key, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte, BaseRsp>(0xE5, (byte)DataModel.EnabledLowPower.Key, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -949,7 +948,7 @@ namespace DebugHelper.Ble.BLL
                     return;
                 }
 
-                PortSever.SendData<byte, BaseRsp>(0xE2, (byte)bi, out _, portVer, dpcmdinfo: null);
+                PortSever.SendData<byte, BaseRsp>(0xE2, (byte)bi, out _, portVer, cmdInfo: null);
             }
             catch (Exception ex)
             {
@@ -963,7 +962,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public void EnabledSystemCalc()
         {
-            PortSever.SendData<byte, BaseRsp>(0xE4, (byte)DataModel.EnabledSystemCalc.Key, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte, BaseRsp>(0xE4, (byte)DataModel.EnabledSystemCalc.Key, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -971,7 +970,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public void ModuleUnbound()
         {
-            PortSever.SendData<byte[], BaseRsp>(0x09, null, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0x09, null, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -979,7 +978,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public void DisconnectBluetooth()
         {
-            PortSever.SendData<byte[], BaseRsp>(0xE7, null, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0xE7, null, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -987,7 +986,7 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         public void QueryConnectStatus()
         {
-            PortSever.SendData<byte[], BaseRsp>(0x0A, null, out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(0x0A, null, out _, portVer, cmdInfo: null);
         }
 
         /// <summary>
@@ -1028,19 +1027,19 @@ namespace DebugHelper.Ble.BLL
         public bool ReportCmd(object data, DpDataType dType, int tType, string devId)
         {
             // App data points use 0x07, and every other type uses 0xE0.
-            byte cmd = dType == DpDataType.APPDP ? (byte)0x07 : (byte)0xE0;
+            byte cmd = dType == DpDataType.Normal ? (byte)0x07 : (byte)0xE0;
             if (data is DPCmdInfo)
             {
                 DPCmdInfo dpinfo = data as DPCmdInfo;
                 // A DPCmdInfo is passed along so the sender can link the frame to it. Raw byte
                 // arrays go through "as", so any other type arrives as null.
                 return PortSever.SendData<byte[], BaseRsp>(cmd, GetReportByte(dpinfo.DpCmdBytes, dType,
-                    (BleDoorLockDpTimeType)tType), out _, portVer, dpcmdinfo: dpinfo);
+                    (BleDoorLockDpTimeType)tType), out _, portVer, cmdInfo: dpinfo);
             }
             else
             {
                 return PortSever.SendData<byte[], BaseRsp>(cmd, GetReportByte(data as byte[], dType,
-                    (BleDoorLockDpTimeType)tType), out _, portVer, dpcmdinfo: null);
+                    (BleDoorLockDpTimeType)tType), out _, portVer, cmdInfo: null);
             }
         }
         /// <summary>
@@ -1075,7 +1074,7 @@ namespace DebugHelper.Ble.BLL
 
             // The payload is the firmware version bytes followed by the hardware version bytes.
             // For "1.0.0" and "1.0.0" that is 1, 0, 0, 1, 0, 0.
-            PortSever.SendData<byte[], BaseRsp>(cmd, data.ToArray(), out _, portVer, dpcmdinfo: null);
+            PortSever.SendData<byte[], BaseRsp>(cmd, data.ToArray(), out _, portVer, cmdInfo: null);
         }
     }
 }

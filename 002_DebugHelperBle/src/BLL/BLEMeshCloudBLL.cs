@@ -27,7 +27,7 @@ namespace DebugHelper.Ble.BLL
 
         public BLEMeshCloudBLL()
         {
-            this.debugHelperType = DebugHelperType.BleMeshCloud;
+            this.debugHelperType = DebugHelperType.Ble;
             portVer = new byte[1];
             // The frame pattern keeps a reference to this portVer array, so SetFramePattern must
             // rebuild the pattern whenever portVer is replaced.
@@ -95,7 +95,7 @@ namespace DebugHelper.Ble.BLL
                 BLEFrameMsg msg = new BLEFrameMsg
                 {
                     Data = null,
-                    state = DataState.ReceiveSuccess,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
                     msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
@@ -143,7 +143,7 @@ namespace DebugHelper.Ble.BLL
                     RecvReportStatus(frame);
                     break;
                 default:
-                    DefaultSend(frame, DebugHelperType.BleMeshCloud);
+                    DefaultSend(frame, DebugHelperType.Ble);
                     break;
             }
         }
@@ -154,7 +154,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString(),
-                state = DataState.ReceiveSuccess,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(msg);
@@ -175,7 +175,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg
             {
                 Data = frame,
-                state = DataState.ReceiveSuccess,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // The first 8 data bytes are taken as the PID, decoded with the system's default code
@@ -194,7 +194,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg
             {
                 Data = frame,
-                state = DataState.ReceiveSuccess,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -206,7 +206,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg
             {
                 Data = frame,
-                state = DataState.ReceiveSuccess,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -220,7 +220,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg
             {
                 Data = frame,
-                state = DataState.ReceiveSuccess,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             msg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();

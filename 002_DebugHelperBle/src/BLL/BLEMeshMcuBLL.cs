@@ -6,7 +6,6 @@ using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Utils;
 using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using System;
@@ -138,7 +137,7 @@ namespace DebugHelper.Ble.BLL
                     RecvQueryStatus(frame);
                     break;
                 default:
-                    DefaultSend(frame, DebugHelperType.MCU);
+                    DefaultSend(frame, DebugHelperType.Ble);
                     break;
                     #endregion
             }
@@ -154,7 +153,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString(),
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(msg);
@@ -184,7 +183,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["Message4"].ToString(),
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(msg);
@@ -206,7 +205,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
             };
             // Status byte 0 means unbound and 2 means bound and connected; any other value is
@@ -239,7 +238,7 @@ namespace DebugHelper.Ble.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString(),
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
             };
             // A reset request is only shown; no reply frame is sent.
@@ -255,7 +254,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
@@ -283,7 +282,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsg msg = new BLEFrameMsg()
             {
                 Data = frame,
-                state = DataState.Success,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };

@@ -178,7 +178,7 @@ namespace DebugHelper.Ble.ViewModel
             // Only act when this screen's own port is among the ports that went away.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.BLECloud);
+                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.Ble);
                 Stop();
             }
         }

@@ -87,7 +87,7 @@ namespace DebugHelper.Ble.ViewModel
                 // this screen.
                 sendDataSetModel = Function.Clone(msg);
                 // The test controls are shown only while the test function is disabled.
-                DataModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.DISABLE;
+                DataModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.DisEnable;
             });
 
             Messenger.Default.Register<LanguageType>(this, MessengerCmd.ChangeLanguage, (msg) =>
@@ -130,7 +130,7 @@ namespace DebugHelper.Ble.ViewModel
         {
             // The current key is kept so that a rebuilt list (for example after a language change)
             // keeps the same selection. If none is selected yet, QUERY is the default.
-            var temp = DataModel.RealTime != null ? DataModel.RealTime.Key : RealTimeType.QUERY;
+            var temp = DataModel.RealTime != null ? DataModel.RealTime.Key : RealTimeType.CustomTime;
             DataModel.RealTimeList = GetRealTimeList();
             // If the old key is not in the new list, the first entry is used. This assumes the
             // list is never empty; otherwise indexing throws.
@@ -261,7 +261,7 @@ namespace DebugHelper.Ble.ViewModel
             // closes the port and then stops the simulation.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.BLE_MCU);
+                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.Ble);
                 Stop();
             }
         }

@@ -5,8 +5,6 @@ using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.ViewModel;
-using DebugHelper.Model;
-using DebugHelper.View;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -78,7 +76,7 @@ namespace DebugHelper.Ble.ViewModel
         {
             // Keeps the selection the user already had across a rebuild of the list; on first call
             // WorkStatus is null, so STATUS_GOBLE is the default.
-            var curStatus = DataModel.WorkStatus == null ? BLEModelStatus.STATUS_GOBLE : DataModel.WorkStatus.Key;
+            var curStatus = DataModel.WorkStatus == null ? BLEModelStatus.unbind : DataModel.WorkStatus.Key;
             // The list is rebuilt rather than reused so its display text follows the current
             // language; the selected item must then be looked up again in the new list.
             DataModel.WorkStatusList = GetWorkStatusList(true);
@@ -105,7 +103,7 @@ namespace DebugHelper.Ble.ViewModel
             //消息，发送软件信息配置
             Messenger.Default.Register<SendDataSetModel>(this, MessengerCmd.SendDataSetModelInfo, (msg) =>
             {
-                sendDataSetModel = msg.Clone();
+                sendDataSetModel = Function.Clone(msg);
             });
             //切换语言
             Messenger.Default.Register<LanguageType>(this, MessengerCmd.ChangeLanguage, (msg) =>
@@ -207,7 +205,7 @@ namespace DebugHelper.Ble.ViewModel
             // Only stops when the port that changed is the one this view model is using.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.BLE);
+                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.Ble);
                 Stop();
             }
         }

@@ -5,8 +5,6 @@ using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.ViewModel;
-using DebugHelper.Model;
-using DebugHelper.View;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -77,10 +75,10 @@ namespace DebugHelper.Ble.ViewModel
             //消息，发送软件信息配置
             Messenger.Default.Register<SendDataSetModel>(this, MessengerCmd.SendDataSetModelInfo, (msg) =>
             {
-                sendDataSetModel = msg.Clone();
+                sendDataSetModel = Function.Clone(msg);
                 // The test panel is shown only when the settings mark the test function as
                 // STATE_DIS_ON.
-                DataModel.IsShowTest = (sendDataSetModel.TestFuncStatus == EnabledState.STATE_DIS_ON);
+                DataModel.IsShowTest = (sendDataSetModel.TestFuncStatus == EnabledState.Enable);
             });
             Messenger.Default.Register<ObservableCollection<DPCmdInfo>>(this, DataPointName + "ReportCmd", (msg) =>
             {
@@ -199,7 +197,7 @@ namespace DebugHelper.Ble.ViewModel
             // Only the port this view model uses triggers the stop.
             if (names.Contains(serialPortModel.ComPortName.Text))
             {
-                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.BLE);
+                dataBLL.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.Ble);
                 Stop();
             }
         }

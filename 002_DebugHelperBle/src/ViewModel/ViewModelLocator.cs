@@ -1,5 +1,4 @@
 using DebugHelper.Ble.Model;
-using DebugHelper.Ble.Param;
 using DebugHelper.Ble.Properties;
 using DebugHelper.Common;
 using GalaSoft.MvvmLight;
