@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using DebugHelper.Common;
+using DebugHelper.Common.Help;
+using DebugHelper.Common.Model;
+using DebugHelper.Common.Model.Msg;
+using DebugHelper.Tests.Helpers;
+using GalaSoft.MvvmLight.Messaging;
+
+// The BLLs read the shared language table and post to the shared Messenger: tests must not run side by side.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DebugHelper.Tests.Ble
+{
+    /// <summary>
+    /// The device at the far end of the null modem, speaking the BLE serial frame
+    /// (55 AA, version, command, two length bytes, data, byte sum), and the messages a panel shows.
+    /// </summary>
+    internal sealed class BleDevice : IDisposable
+    {
+        public readonly NullModem Modem = new NullModem();
+        private readonly List<BLEFrameMsg> shown = new List<BLEFrameMsg>();
+
+        public BleDevice(string showToken)
+        {
+            SingletonInfo.GetInstance().globalresdic = Language.Load("zh-cn");
+            if (CommonPara.CalrebexDebugPath == null)
+                CommonPara.CalrebexDebugPath = Path.Combine(Path.GetTempPath(), "ble-tests");
+            Messenger.Default.Register<BLEFrameMsg>(this, showToken, m => { lock (shown) shown.Add(m); });
+        }
+
+        public static DpModel Schema()
+        {
+            return Function.JsonDiserialData<DpModel>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ble", "Data", "ble_schema.json"));
+        }
+
+        public static byte[] Frame(byte cmd, params byte[] data)
+        {
+            var bytes = new List<byte> { 0x55, 0xAA, 0x00, cmd, (byte)(data.Length >> 8), (byte)data.Length };
+            bytes.AddRange(data);
+            bytes.Add((byte)bytes.Sum(b => b));
+            return bytes.ToArray();
+        }
+
+        public void Send(byte cmd, params byte[] data) => Modem.Send(Frame(cmd, data));
+
+        /// <summary>The next frame the program wrote: its command and data.</summary>
+        public (byte Cmd, byte[] Data) ReadFrame(int timeoutMs = 3000)
+        {
+            byte[] head = Modem.Receive(6, timeoutMs);
+            if (head.Length < 6)
+                return (0xFF, null);
+            byte[] rest = Modem.Receive((head[4] << 8 | head[5]) + 1, timeoutMs);
+            return (head[3], rest.Take(rest.Length - 1).ToArray());
+        }
+
+        /// <summary>The next frame with this command, skipping others.</summary>
+        public byte[] Read(byte cmd)
+        {
+            for (var f = ReadFrame(); f.Data != null; f = ReadFrame())
+                if (f.Cmd == cmd)
+                    return f.Data;
+            return null;
+        }
+
+        /// <summary>The first shown message that the condition picks, waited for.</summary>
+        public BLEFrameMsg Shown(Func<BLEFrameMsg, bool> which, int timeoutMs = 3000)
+        {
+            for (int waited = 0; waited < timeoutMs; waited += 20)
+            {
+                lock (shown)
+                {
+                    var msg = shown.FirstOrDefault(which);
+                    if (msg != null)
+                        return msg;
+                }
+                Thread.Sleep(20);
+            }
+            return null;
+        }
+
+        public void Dispose()
+        {
+            Messenger.Default.Unregister(this);
+            CommonPara.StopCommunicationServer();
+            Modem.Dispose();
+        }
+    }
+}
