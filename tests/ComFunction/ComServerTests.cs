@@ -9,7 +9,7 @@ using ComFunction.ZigbeeCom;
 using DebugHelper.Tests.Helpers;
 using TuyaSmart.PMS.Modules;
 using Xunit;
-using Ble = ComFunction.BleCom;
+using BleCom = ComFunction.BleCom;
 
 namespace DebugHelper.Tests.ComFunction
 {
@@ -73,8 +73,8 @@ namespace DebugHelper.Tests.ComFunction
         {
             using (var m = new NullModem())
             {
-                var server = Open<Ble.BleComServer>(m);
-                var lamp = new Ble.TestColorMixingLampReq { R = 1, G = 2, B = 3, Brightness = 4, ColorTemperature = 5 };
+                var server = Open<BleCom.BleComServer>(m);
+                var lamp = new BleCom.TestColorMixingLampReq { R = 1, G = 2, B = 3, Brightness = 4, ColorTemperature = 5 };
                 var call = Task.Run(() => server.TestColorMixingLamp(lamp, out var rsp) ? rsp : null);
                 Assert.Equal(new byte[] { 0x55, 0xAA, 0x00, 0xF0, 0x00, 0x08, 0x01, 0x00, 0x0A, 1, 2, 3, 4, 5, 0x11 }, m.Receive(15));
                 m.Send(Frame(0xF0, Ex(0x00, 0x0A, Json("{\"ret\":true}"))));

@@ -13,7 +13,7 @@ using GalaSoft.MvvmLight.Messaging;
 // The BLLs read the shared language table and post to the shared Messenger: tests must not run side by side.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-namespace DebugHelper.Tests.Ble
+namespace DebugHelper.Tests.BlePages
 {
     /// <summary>
     /// The device at the far end of the null modem, speaking the BLE serial frame
@@ -34,7 +34,7 @@ namespace DebugHelper.Tests.Ble
 
         public static DpModel Schema()
         {
-            return Function.JsonDiserialData<DpModel>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Ble", "Data", "ble_schema.json"));
+            return Function.JsonDiserialData<DpModel>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BlePages", "Data", "ble_schema.json"));
         }
 
         public static byte[] Frame(byte cmd, params byte[] data)

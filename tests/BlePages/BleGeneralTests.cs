@@ -7,7 +7,7 @@ using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using Xunit;
 
-namespace DebugHelper.Tests.Ble
+namespace DebugHelper.Tests.BlePages
 {
     /// <summary>
     /// BLE general page: the MCU side (BLEMcuBLL, the tool plays the MCU) and the module side
@@ -103,7 +103,7 @@ namespace DebugHelper.Tests.Ble
                 Assert.Empty(device.Read((byte)0x01));
 
                 device.Send(0x01, Encoding.ASCII.GetBytes("blekey011.0.0"));
-                Assert.Contains("PID:blekey01,Version:1.0.0", device.Shown(m => m.Data?.CMD[0] == 0x01).msg);
+                Assert.Contains("PID:blekey01,Version:1.0.0", device.Shown(m => m.Data?.CMD[0] == 0x01 && m.state == DataState.Receive).msg);
 
                 // the MCU reports DP 1 on, then a value DP with 1 byte
                 device.Send(0x07, 1, 1, 0, 1, 1);
