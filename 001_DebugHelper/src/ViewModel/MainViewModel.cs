@@ -109,13 +109,13 @@ namespace DebugHelper.ViewModel
         private void InitPageDict()
         {
             pageDict = new System.Collections.Generic.Dictionary<ToolType, ToolAssemblyModel>();
-            pageDict.Add(ToolType.ZigBeeSwitchAndLight, new ToolAssemblyModel()
+            pageDict.Add(ToolType.UARTCommon, new ToolAssemblyModel()
             {
                 AssemblyName = "DebugHelper.ZigBee",
                 NameSpace = "DebugHelper.ZigBee.View.MCUCommon",
                 ClassName = "ZigbeePage"
             });
-            pageDict.Add(ToolType.ZigBeeDoorLock, new ToolAssemblyModel()
+            pageDict.Add(ToolType.ZigbeeDoorLock, new ToolAssemblyModel()
             {
                 AssemblyName = "DebugHelper.ZigBee",
                 NameSpace = "DebugHelper.ZigBee.View.DoorLock",
@@ -147,32 +147,32 @@ namespace DebugHelper.ViewModel
                 NameSpace = "DebugHelper.Ble.View.DoorLock",
                 ClassName = "BLEDoorLockPage"
             });
-            pageDict.Add(ToolType.BluetoothSwitchAndLight, new ToolAssemblyModel()
+            pageDict.Add(ToolType.BLE, new ToolAssemblyModel()
             {
                 AssemblyName = "DebugHelper.Ble",
                 NameSpace = "DebugHelper.Ble.View",
                 ClassName = "BLEPage"
             });
-            pageDict.Add(ToolType.BluetoothMesh, new ToolAssemblyModel()
+            pageDict.Add(ToolType.BLEMesh, new ToolAssemblyModel()
             {
                 AssemblyName = "DebugHelper.Ble",
                 NameSpace = "DebugHelper.Ble.View",
                 ClassName = "BLEMeshPage"
             });
 
-            pageDict.Add(ToolType.WiFiDevice, new ToolAssemblyModel()
+            pageDict.Add(ToolType.WiFi, new ToolAssemblyModel()
             {
                 AssemblyName = "DebugHelper.WiFi",
                 NameSpace = "DebugHelper.WiFi.View",
                 ClassName = "WiFiPage"
             });
-            pageDict.Add(ToolType.WifiSmartLock, new ToolAssemblyModel()
+            pageDict.Add(ToolType.WiFiDoorLock, new ToolAssemblyModel()
             {
                 AssemblyName = "DebugHelper.WiFi",
                 NameSpace = "DebugHelper.WiFi.View",
                 ClassName = "DoorLockPage"
             });
-            pageDict.Add(ToolType.WifiLowPowerTool, new ToolAssemblyModel()
+            pageDict.Add(ToolType.WiFiLowPower, new ToolAssemblyModel()
             {
                 AssemblyName = "DebugHelper.WiFi",
                 NameSpace = "DebugHelper.WiFi.View",
@@ -533,10 +533,10 @@ namespace DebugHelper.ViewModel
             // indexer return null and ToString throw.
             switch (CommonPara.CurrentConf.ToolType)
             {
-                case ToolType.ZigBeeSwitchAndLight:
+                case ToolType.UARTCommon:
                     MainModel.CurrentProtocol = SingletonInfo.GetInstance().globalresdic["ZigBeeGeneralProtocol"].ToString();
                     break;
-                case ToolType.ZigBeeDoorLock:
+                case ToolType.ZigbeeDoorLock:
                     MainModel.CurrentProtocol = SingletonInfo.GetInstance().globalresdic["ZigBeeLockProtocol"].ToString();
                     break;
                 case ToolType.ZigBeeApartmentDoorLock:
@@ -545,19 +545,19 @@ namespace DebugHelper.ViewModel
                 case ToolType.BLEDoorLock:
                     MainModel.CurrentProtocol = MainModel.CurrentProtocol = SingletonInfo.GetInstance().globalresdic["BLELockProtocol"].ToString();
                     break;
-                case ToolType.BluetoothSwitchAndLight:
+                case ToolType.BLE:
                     MainModel.CurrentProtocol = MainModel.CurrentProtocol = SingletonInfo.GetInstance().globalresdic["BLESingleGeneralProtocol"].ToString();
                     break;
-                case ToolType.BluetoothMesh:
+                case ToolType.BLEMesh:
                     MainModel.CurrentProtocol = MainModel.CurrentProtocol = SingletonInfo.GetInstance().globalresdic["BLEMeshGeneralProtocol"].ToString();
                     break;
-                case ToolType.WiFiDevice:
+                case ToolType.WiFi:
                     MainModel.CurrentProtocol = MainModel.CurrentProtocol = SingletonInfo.GetInstance().globalresdic["WiFiGeneralProtocol"].ToString();
                     break;
-                case ToolType.WifiSmartLock:
+                case ToolType.WiFiDoorLock:
                     MainModel.CurrentProtocol = MainModel.CurrentProtocol = SingletonInfo.GetInstance().globalresdic["WiFiLockProtocol"].ToString();
                     break;
-                case ToolType.WifiLowPowerTool:
+                case ToolType.WiFiLowPower:
                     MainModel.CurrentProtocol = MainModel.CurrentProtocol = SingletonInfo.GetInstance().globalresdic["WiFiLowPowerProtocol"].ToString();
                     break;
                 case ToolType.Gateway:

@@ -3,7 +3,7 @@ using System;
 namespace DebugHelper.Common.Enum
 {
     /// <summary>
-    /// Values 0 to 11 select the tool; UARTCommon is 0 and is the default.
+    /// Values 0 to 12 select the tool; UARTCommon is 0 and is the default.
     /// </summary>
     public enum ToolType
     {
@@ -32,6 +32,8 @@ namespace DebugHelper.Common.Enum
 
         BLE=10,
 
-        BLEMesh=11
+        BLEMesh=11,
+
+        ZigBeePowerController=12
     }
 }
