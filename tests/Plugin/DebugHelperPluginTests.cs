@@ -44,7 +44,6 @@ namespace DebugHelper.Tests.Plugin
             Assert.Equal(JTokenType.Integer, line["Timestamp"].Type);
             Assert.InRange((long)line["Timestamp"], before, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
 
-            // Dynamic assemblies (XmlSerializer's Microsoft.GeneratedCode) can share a name; the first entry of a name is read.
             var coreMods = line["CoreMods"].GroupBy(mod => (string)mod[0]).ToDictionary(g => g.Key, g => (string)g.First()[1]);
             Assert.Equal(GetType().Assembly.GetName().Version.ToString(), coreMods["DebugHelper.Tests"]);
             Assert.False(coreMods.ContainsKey(typeof(DebugHelperPlugin).Assembly.GetName().Name));

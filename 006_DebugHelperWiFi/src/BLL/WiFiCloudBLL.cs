@@ -6,7 +6,6 @@ using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
-using DebugHelper.Utils;
 using DebugHelper.WiFi.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -162,7 +161,7 @@ namespace DebugHelper.WiFi.BLL
                 var msg = new WiFiFrameMsg()
                 {
                     Data = null,
-                    state = DataState.Common,
+                    state = DataState.Receive,
                     timestamp = Function.Gettimestamp(),
                     msgType = MsgType.Error,
                     msg = SingletonInfo.GetInstance().globalresdic["McuReportErr"].ToString() + "\r\n" + p
@@ -316,7 +315,7 @@ namespace DebugHelper.WiFi.BLL
             {
                 Data = frame,
                 msg = SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString(),
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             SendToShowControl(wifiMsg);
@@ -341,7 +340,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp(),
                 msg = SingletonInfo.GetInstance().globalresdic["Message19"].ToString()+"\r\n"
             };
@@ -365,7 +364,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()+"\r\n";
@@ -398,7 +397,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -414,7 +413,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -431,7 +430,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Only 0x00 and 0x01 are accepted. Anything else, or no data, is shown as an error and
@@ -457,7 +456,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -480,7 +479,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["GateWay_MCUStartUpgrade"].ToString();
@@ -540,7 +539,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -590,7 +589,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -612,7 +611,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -634,7 +633,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // With no memory size set, zero is reported.
@@ -651,7 +650,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -671,7 +670,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString() + "\r\n";
@@ -709,7 +708,7 @@ namespace DebugHelper.WiFi.BLL
         {
             var data = new List<byte>();
             // A failure reply is always two bytes: 0x00, then the chosen error code.
-            if (DataModel.SendWeatherResult.Key == ResultType.Failure)
+            if (DataModel.SendWeatherResult.Key == ResultType.Fail)
             {
                 data.Add(0x00);
                 data.Add((byte)DataModel.SendWeatherErr.Key);
@@ -780,7 +779,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -796,7 +795,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -823,7 +822,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -845,7 +844,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -865,7 +864,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -882,7 +881,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()+"\r\n";
@@ -900,7 +899,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Header: 2 bytes of stream id, then a 4-byte offset. The file data starts at byte 6.
@@ -943,7 +942,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString()+"\r\n";
@@ -961,7 +960,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -989,7 +988,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1006,7 +1005,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1035,7 +1034,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1081,7 +1080,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1097,7 +1096,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1114,7 +1113,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             // Header: version (1 byte), session (2), sub-map (1), mode (1), offset (4). The map
@@ -1160,7 +1159,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
@@ -1218,7 +1217,7 @@ namespace DebugHelper.WiFi.BLL
             var wifiMsg = new WiFiFrameMsg()
             {
                 Data = frame,
-                state = DataState.Common,
+                state = DataState.Receive,
                 timestamp = Function.Gettimestamp()
             };
             wifiMsg.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();

@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using DebugHelper.Common.CustomException;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.ViewModel;
@@ -429,7 +428,7 @@ namespace DebugHelper.ZigBee.ViewModel
             Lbldynamicpassword = "";
 
             // These two counters are reset together and incremented together in CreateTmpPassword,
-            // so a new password's ID and tuyaNO both start at "0" and normally match.
+            // so a new password's ID and calrebexNO both start at "0" and normally match.
             _tmppasswordCount = 0;//临时密码个数计数
             _tmppasswordTuyaNo = 0;//临时密码numberID计数
 
@@ -556,7 +555,7 @@ namespace DebugHelper.ZigBee.ViewModel
                           {
                               BeginTime = Selectedtmppass.Startingtime;
                               EndTime = Selectedtmppass.Terminaltime;
-                              Disposable = Selectedtmppass.Isdisposable ? Isdisposable.True : Isdisposable.False;
+                              Disposable = Selectedtmppass.Isdisposable ? Isdisposable.Disposable : Isdisposable.Nodisposable;
                               InputTmpPassword = Selectedtmppass.Passcode;
                               InputFactoryNo = Selectedtmppass.ClockfactoryNO;
                           }, null);
@@ -662,12 +661,12 @@ namespace DebugHelper.ZigBee.ViewModel
                         new DispatcherSynchronizationContext(Application.Current.Dispatcher));
                     SynchronizationContext.Current.Post(pl =>
                     {
-                        // A report with status null00 is an add. It is skipped only when an entry
-                        // matches on all four of Passcode, tuyaNO, ServerNO and ClockfactoryNO, so
+                        // A report with status Add is an add. It is skipped only when an entry
+                        // matches on all four of Passcode, calrebexNO, ServerNO and ClockfactoryNO, so
                         // the same slot with a different passcode adds a second row.
-                        if (msg.Passcodestatus == TmpPasswordStatus.null00)
+                        if (msg.Passcodestatus == TmpPasswordStatus.Add)
                         {
-                            if (ListTmpPass.Any(m => m.Passcode == msg.Passcode && m.tuyaNO == msg.tuyaNO && m.ServerNO == msg.ServerNO && m.ClockfactoryNO == msg.ClockfactoryNO))
+                            if (ListTmpPass.Any(m => m.Passcode == msg.Passcode && m.calrebexNO == msg.calrebexNO && m.ServerNO == msg.ServerNO && m.ClockfactoryNO == msg.ClockfactoryNO))
                             {
                             }
                             else
@@ -677,13 +676,13 @@ namespace DebugHelper.ZigBee.ViewModel
                         }
                         else if (msg.Passcodestatus == TmpPasswordStatus.Del)
                         {
-                            // Delete matches on tuyaNO, ServerNO and ClockfactoryNO only, not
+                            // Delete matches on calrebexNO, ServerNO and ClockfactoryNO only, not
                             // Passcode, and removes just the first match. When nothing matches,
                             // deles stays null and nothing is removed.
                             TmpPassword deles = null;
                             foreach (TmpPassword item in ListTmpPass)
                             {
-                                if (item.tuyaNO == msg.tuyaNO && item.ServerNO == msg.ServerNO && item.ClockfactoryNO == msg.ClockfactoryNO)
+                                if (item.calrebexNO == msg.calrebexNO && item.ServerNO == msg.ServerNO && item.ClockfactoryNO == msg.ClockfactoryNO)
                                 {
                                     deles = item;
                                     break;
@@ -698,12 +697,12 @@ namespace DebugHelper.ZigBee.ViewModel
                         }
                         else if (msg.Passcodestatus == TmpPasswordStatus.Modify)
                         {
-                            // Modify matches on tuyaNO alone and overwrites every matching entry
+                            // Modify matches on calrebexNO alone and overwrites every matching entry
                             // in place, even entries whose ServerNO or lock ID differ.
                             // Passcodestatus is left as it was.
                             foreach (TmpPassword item in ListTmpPass)
                             {
-                                if (item.tuyaNO == msg.tuyaNO)
+                                if (item.calrebexNO == msg.calrebexNO)
                                 {
                                     item.ClockfactoryNO = msg.ClockfactoryNO;
                                     item.Isdisposable = msg.Isdisposable;
@@ -740,7 +739,7 @@ namespace DebugHelper.ZigBee.ViewModel
             {
                 // The port is closed through the BLL first. Stop then resets the session state and
                 // the buttons.
-                zigbeeCloudDoorClockBll.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.ZigbeeMcu);
+                zigbeeCloudDoorClockBll.CloseSerialPort(serialPortModel.ComPortName.Text, DebugHelperType.ZigBee);
                 Stop();
             }
         }
@@ -888,7 +887,7 @@ namespace DebugHelper.ZigBee.ViewModel
             ZigMcuModel.DataPointPath = dataPointPath;
             try
             {
-                dataPoint = dataPointPath.JsonDiserialData<DpModel>();
+                dataPoint = Function.JsonDiserialData<DpModel>(dataPointPath);
             }
             catch (Exception e)
             {
@@ -1005,17 +1004,17 @@ namespace DebugHelper.ZigBee.ViewModel
         private void CreateTmpPassword()
         {
             // The row is added locally before the BLL sends it, so it appears even if the device
-            // never reports it back. A later null00 report with the same four keys is then skipped
+            // never reports it back. A later Add report with the same four keys is then skipped
             // as a duplicate.
             TmpPassword tmppwd = new TmpPassword();
-            tmppwd.tuyaNO = _tmppasswordTuyaNo.ToString();
+            tmppwd.calrebexNO = _tmppasswordTuyaNo.ToString();
             _tmppasswordTuyaNo++;
             // ServerNO is always "1" for passwords created here.
             tmppwd.ServerNO = "1";
             tmppwd.ClockfactoryNO = InputFactoryNo;
             tmppwd.Startingtime = BeginTime;
             tmppwd.Terminaltime = EndTime;
-            tmppwd.Isdisposable = Disposable.Equals(Isdisposable.True) ? true : false;
+            tmppwd.Isdisposable = Disposable.Equals(Isdisposable.Disposable) ? true : false;
             tmppwd.Passcode = InputTmpPassword;
             tmppwd.ID = _tmppasswordCount.ToString();
             _tmppasswordCount++;
@@ -1031,7 +1030,7 @@ namespace DebugHelper.ZigBee.ViewModel
             try
             {
                 // Matching is by ID. When no row has the selected ID, orgpassword stays an empty
-                // new object, so its empty tuyaNO and ServerNO are copied and the Remove below
+                // new object, so its empty calrebexNO and ServerNO are copied and the Remove below
                 // removes nothing.
                 TmpPassword modifpassword = new TmpPassword(); TmpPassword orgpassword = new TmpPassword();
                 foreach (TmpPassword item in ListTmpPass)
@@ -1041,13 +1040,13 @@ namespace DebugHelper.ZigBee.ViewModel
                         orgpassword = item; break;
                     }
                 }
-                modifpassword.tuyaNO = orgpassword.tuyaNO;
+                modifpassword.calrebexNO = orgpassword.calrebexNO;
                 modifpassword.ServerNO = orgpassword.ServerNO;
                 modifpassword.ID = Selectedtmppass.ID;
                 modifpassword.ClockfactoryNO = InputFactoryNo;
                 modifpassword.Startingtime = BeginTime;
                 modifpassword.Terminaltime = EndTime;
-                modifpassword.Isdisposable = Disposable.Equals(Isdisposable.True) ? true : false;
+                modifpassword.Isdisposable = Disposable.Equals(Isdisposable.Disposable) ? true : false;
                 modifpassword.Passcode = InputTmpPassword;
                 // The request goes to the BLL before the list changes. The edited entry is a new
                 // object added at the end, so the row moves to the bottom of the list.
@@ -1090,7 +1089,7 @@ namespace DebugHelper.ZigBee.ViewModel
             freezepassword.ServerNO = selectfreezepassword.ServerNO;
             freezepassword.Startingtime = selectfreezepassword.Startingtime;
             freezepassword.Terminaltime = selectfreezepassword.Terminaltime;
-            freezepassword.tuyaNO = selectfreezepassword.tuyaNO;
+            freezepassword.calrebexNO = selectfreezepassword.calrebexNO;
             zigbeeCloudDoorClockBll.FreezeTmpPassword(selectfreezepassword);
             // Removing and re-adding moves the frozen row to the end of the list and makes the
             // selected reference stale.
@@ -1116,7 +1115,7 @@ namespace DebugHelper.ZigBee.ViewModel
             unfreezepassword.ServerNO = selectpassword.ServerNO;
             unfreezepassword.Startingtime = selectpassword.Startingtime;
             unfreezepassword.Terminaltime = selectpassword.Terminaltime;
-            unfreezepassword.tuyaNO = selectpassword.tuyaNO;
+            unfreezepassword.calrebexNO = selectpassword.calrebexNO;
 
             zigbeeCloudDoorClockBll.UnFreezeTmpPassword(selectpassword);
             ListTmpPass.Remove(selectpassword);
@@ -1267,7 +1266,7 @@ namespace DebugHelper.ZigBee.ViewModel
         /// </summary>
         private int _tmppasswordCount;//临时密码计数
         /// <summary>
-        /// Source of TmpPassword.tuyaNO, the key that Modify reports match on.
+        /// Source of TmpPassword.calrebexNO, the key that Modify reports match on.
         /// </summary>
         private int _tmppasswordTuyaNo;//临时密码计数
         private ComboboxInfoModel m_combboxItemNetState;
