@@ -1518,7 +1518,7 @@ namespace DebugHelper.ZigBee.BLL
         {
             McuSever.SendData(0x00, (byte[])null, out BaseRsp rsp, Ver, new byte[] { 0x55, 0xAA }, null, 10, 5, true);
 
-            // Send5300 data goes out under command 0x05 with no changes. Any other type goes under
+            // Normal data goes out under command 0x05 with no changes. Any other type goes under
             // 0x23, with a time-type byte and the local time put in front of it.
             var cmd = dType == DpDataType.Normal ? (byte)0x05 : (byte)0x23;
             if (data is DPCmdInfo)
@@ -1543,7 +1543,7 @@ namespace DebugHelper.ZigBee.BLL
                 return bytes;
             }
 
-            // The first byte is 0x00 for UTC and 0x01 otherwise, but the timestamp is always
+            // The first byte is 0x00 for GetWay and 0x01 otherwise, but the timestamp is always
             // computed from DateTime.Now.
             List<byte> list = new List<byte>() { (tType == DpTimeType.GetWay ? (byte)0x00 : (byte)0x01) };
             list.AddRange(Function.CalculateUTC(DateTime.Now));

@@ -183,7 +183,7 @@ namespace DebugHelper.ZigBee.BLL
                     RecvOtaContentReq(frame);
                     break;
                 case 0x0D:
-                    Show(frame, "OTAUpdatenotification", frame.Data[0] == 0 ? "Success" : "Fail", " PID:" + Encoding.Default.GetString(frame.Data.Skip(1).Take(8).ToArray()) + ",UpgradeVer:" + Function.GetVersionByByte(frame.Data[9]) + ",Status");
+                    Show(frame, "Message17", frame.Data[0] == 0 ? "Success" : "Fail", " PID:" + Encoding.Default.GetString(frame.Data.Skip(1).Take(8).ToArray()) + ",UpgradeVer:" + Function.GetVersionByByte(frame.Data[9]) + ",Status");
                     Reply(frame, 0x00);
                     break;
                 case 0x23:
@@ -261,7 +261,7 @@ namespace DebugHelper.ZigBee.BLL
         }
 
         /// <summary>
-        /// 动态密码结果：0x00开锁，0x01未生成动态密码，0x02密码错误
+        /// 动态密码结果：0x00开锁成功，0x01开锁失败（未生成动态密码），0x02密码错误
         /// </summary>
         private byte CheckDynamicPassword(string pwd)
         {

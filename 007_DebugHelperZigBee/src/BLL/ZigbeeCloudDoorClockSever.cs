@@ -5,9 +5,7 @@ using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Data;
 using DebugHelper.Common.Model.Msg;
 using GalaSoft.MvvmLight.Messaging;
-using Newtonsoft.Json;
 using System;
-using System.Text;
 using Tuya.Util;
 
 namespace DebugHelper.ZigBee.BLL
@@ -18,24 +16,6 @@ namespace DebugHelper.ZigBee.BLL
     public class ZigbeeCloudDoorClockSever : Tuya.Module.CommunicationServer
     {
         /// <summary>
-        /// 直接发送数据
-        /// </summary>
-        /// <param name="bytes"></param>
-        /// <returns></returns>
-        public bool SendData(byte[] bytes)
-        {
-            ZigbeeFrameMsg frameMsg = new ZigbeeFrameMsg()
-            {
-                bareData = bytes,
-                msg = SingletonInfo.GetInstance().globalresdic["Message20"].ToString(),
-                state = DataState.Send,
-                timestamp = Function.Gettimestamp()
-            };
-            Messenger.Default.Send(frameMsg, MessengerCmd.ZigBeeCloudShowMsg);
-            return DataHandler.SendNoWait(bytes, 1);
-        }
-
-        /// <summary>
         /// 发送数据并等待同命令字、同序列号的应答帧（默认10*5*10ms）；唤醒帧在帧头前加7个0x00
         /// </summary>
         public bool SendData<TReq, TRsp>(byte cmd, TReq req, out TRsp rsp, byte[] version, byte[] serialNumber, DPCmdInfo cmdInfo = null, int receiveRetryTimes = 10, int retryInterval = 5, bool ActiveWakeUp = false)
@@ -43,23 +23,8 @@ namespace DebugHelper.ZigBee.BLL
             rsp = default(TRsp);
             try
             {
-                byte[] sendByte;
-                if (typeof(TReq) == typeof(byte))
-                {
-                    sendByte = new byte[] { Convert.ToByte(req) };
-                }
-                else if (typeof(TReq) == typeof(byte[]))
-                {
-                    sendByte = req as byte[];
-                }
-                else if (typeof(TReq) == typeof(string))
-                {
-                    sendByte = req == null ? null : Encoding.UTF8.GetBytes(req.ToString());
-                }
-                else
-                {
-                    sendByte = req == null ? null : Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(req));
-                }
+                // 单字节或字节数组；null为无数据
+                byte[] sendByte = typeof(TReq) == typeof(byte) ? new byte[] { Convert.ToByte(req) } : req as byte[];
 
                 ZigbeeFrame sendFrame = new ZigbeeFrame()
                 {
@@ -92,15 +57,7 @@ namespace DebugHelper.ZigBee.BLL
                 Messenger.Default.Send(zigbeeFrameMsg, MessengerCmd.ZigBeeCloudShowMsg);
 
                 FrameHandler.SendWaitFrame<ZigbeeFrame, ZigbeeFrame>(sendFrame, matchFrame, out ZigbeeFrame rspFrame, 1, receiveRetryTimes, retryInterval);
-                if (rspFrame == null)
-                {
-                    return false;
-                }
-                if (typeof(TRsp) == typeof(byte[]))
-                {
-                    rsp = (TRsp)rspFrame.Data.Clone();
-                }
-                return true;
+                return rspFrame != null;
             }
             catch (Exception ex)
             {

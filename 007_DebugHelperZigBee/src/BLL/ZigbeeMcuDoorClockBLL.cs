@@ -462,7 +462,7 @@ namespace DebugHelper.ZigBee.BLL
             else
             {
 
-                // A wake frame (command 0x00, sent without the version check) goes before most
+                // A wake frame (command 0x00, sent with the wake-up lead-in) goes before most
                 // commands this class sends, with a 20 ms pause in most places. This seems to give
                 // the module time to wake before the real command arrives.
                 zigbeeMcuSever.SendData<object, BaseRsp>(0x00, null, out BaseRsp rsp, Ver, Function.GetSeq(), ActiveWakeUp: true);
@@ -862,7 +862,7 @@ namespace DebugHelper.ZigBee.BLL
                     lockrecord[8] = 0x07;
                     zigbeeMcuSever.SendData(0x23, lockrecord.ToArray(), out BaseRsp rst, Ver, Function.GetSeq());
                     break;
-                case 0x28://远程密码删除通知
+                case 0x28://远程免密开锁通知
                     List<byte> remotepassworddelete = new List<byte>();
                     remotepassworddelete.Add(0x16);
                     remotepassworddelete.Add(0x01);

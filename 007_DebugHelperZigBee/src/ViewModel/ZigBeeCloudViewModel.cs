@@ -63,8 +63,8 @@ namespace DebugHelper.ZigBee.ViewModel
         private void InitFuncTestData()
         {
             // Keeps the previously selected result across a rebuild; on first call FuncResult is
-            // null, so it falls back to ResultType.Fail.
-            ResultType resultType = DataModel.FuncResult?.Key ?? ResultType.Fail;
+            // null, so it falls back to ResultType.Success.
+            ResultType resultType = DataModel.FuncResult?.Key ?? ResultType.Success;
             DataModel.FuncResultList = GetResultDataList();
             // The lists are rebuilt (for example after a language change), so the old item is
             // re-found by key; if the key is absent the first entry is taken, and an empty list

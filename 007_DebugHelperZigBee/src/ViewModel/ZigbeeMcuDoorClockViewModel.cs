@@ -958,7 +958,7 @@ namespace DebugHelper.ZigBee.ViewModel
             // An empty command 0x00 is sent before every report; its response is not used.
             zigbeeMcuDoorClockBll.zigbeeMcuSever.SendData<dynamic, BaseRsp>(0x00, null, out var rsp, zigbeeMcuDoorClockBll.Ver, Function.GetSeq());
 
-            // The report mode picks the command byte: 0x05 for SendData, 0x08 otherwise.
+            // The report mode picks the command byte: 0x05 for Active, 0x08 otherwise.
             var mode = ZigMcuModel.Reportmode == ReportMode.Active ? (byte)0x05 : (byte)0x08;
 
             // For these data point ids the report goes out as command 0x23: a leading 0x01, the
