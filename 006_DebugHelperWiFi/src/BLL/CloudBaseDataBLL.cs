@@ -275,7 +275,7 @@ namespace DebugHelper.WiFi.BLL
             SendToShowControl(msg);
 
             List<byte> data = new List<byte>();
-            // This uses the same two-byte layout as the 0x07 reply, but here only an explicit No
+            // This uses the same two-byte layout as the 0x07 reply, but here only an explicit Fail
             // result takes the error branch.
             if (model.RssiQueryResult.Key == ResultType.Fail)
             {

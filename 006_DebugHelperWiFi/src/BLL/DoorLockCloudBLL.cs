@@ -57,7 +57,7 @@ namespace DebugHelper.WiFi.BLL
         /// <summary>
         /// OTA升级二进制数据
         /// </summary>
-        public byte[] OtaBinByte { get => otaFileBytes; set => otaFileBytes = value; }
+        public byte[] OtaBinByte => otaFileBytes;
 
         /// <summary>
         /// 实时数据（0x05）、记录数据（0x08）上报的应答命令字
@@ -274,7 +274,7 @@ namespace DebugHelper.WiFi.BLL
             bool isUnknowDp = false;
             string dpValHint = dataPointBLL.GetDpShowText(frame.Data, DataPoint, ref isUnknowDp);
             msg.msg += ("\r\n" + dpValHint + "\r\n");
-            // Unknown data points are marked as failed so they are highlighted. The
+            // Undecodable data points mark the message as an error so it is highlighted. The
             // acknowledgement is sent anyway.
             if (!isUnknowDp)
             {

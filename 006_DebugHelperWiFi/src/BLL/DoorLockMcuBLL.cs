@@ -1017,7 +1017,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             byte cType = (byte)WiFiDoorLockCommand_SEND.REPORT_REALTIME_STATUS_SEND;
             if (dType != DpDataType.Normal)
             {
-                // Commands other than CmdData are sent as raw command 8 and carry a time stamp
+                // Commands other than Normal are sent as raw command 8 and carry a time stamp
                 // from GetReportByte.
                 cType = 8;
             }
@@ -1046,7 +1046,7 @@ DataModel.TempPwdEndTime = this.GetTimeStr(frame.Data.Skip(1).Take(6).ToArray())
             DateTime time;
             if (tType == WiFiDoorLockDpTimeType.None)
             {
-                // The first byte is the time type: 0 is UTC, 1 is local and 2 is converted by
+                // The first byte is the time type: 0 is none, 1 is local and 2 is converted by
                 // LocalToGreenwishTime. It is followed by 6 time bytes and then the dp bytes.
                 result.Add(0);
                 time = DateTime.Now;

@@ -31,7 +31,7 @@ namespace DebugHelper.WiFi.BLL
 
         public LowPowerCloudModel DataModel;
 
-        public byte[] OtaBinByte { get => otaFileBytes; set => otaFileBytes = value; }
+        public byte[] OtaBinByte => otaFileBytes;
 
         /// <summary>
         /// 传输数据包

@@ -330,7 +330,7 @@ namespace DebugHelper.WiFi.BLL
 
         public bool ReportCmd(object data, DpDataType dType, int tType, string devId)
         {
-            // Only RawType goes out as a plain status report. All other types use the record-type
+            // Only Normal goes out as a plain status report. All other types use the record-type
             // command and get the time prefix.
             var cmdType = dType == DpDataType.Normal ? DataLowPowerCmdType.ReportDataStatus : DataLowPowerCmdType.ReportRecordingType;
             if (data is DPCmdInfo)
@@ -354,7 +354,7 @@ namespace DebugHelper.WiFi.BLL
                 // The layout is a type byte, then year, month, day, hour, minute and second (7
                 // bytes), then the DP bytes unchanged.
                 List<byte> dest = new List<byte>();
-                // Relative time is sent as 0x01. Every other time type is sent as 0x00.
+                // WithLocalTime is sent as 0x01. Every other time type is sent as 0x00.
                 byte type = tType == WiFiLowPowerDpTimeType.WithLocalTime ? (byte)0x01 : (byte)0x00;
                 var now = System.DateTime.Now;
                 dest.Add(type);

@@ -106,7 +106,7 @@ namespace DebugHelper.WiFi.BLL
 
         /// <summary>
         /// Fallback for frames with no dedicated handler. This is the only generic handler that
-        /// tags its message as business type.
+        /// tags its message as an error.
         /// </summary>
         protected void Default(WiFiFrame frame)
         {
@@ -165,7 +165,7 @@ namespace DebugHelper.WiFi.BLL
                 timestamp = Function.Gettimestamp()
             };
             // Data[0] == 1 means the module returned a valid time. Any other value is shown as a
-            // business-type failure message and GetTime is never called, so a short failure frame
+            // failure message of error type and GetTime is never called, so a short failure frame
             // only needs Data[0].
             if (frame.Data[0] != 1)
             {
@@ -271,7 +271,7 @@ namespace DebugHelper.WiFi.BLL
             else
             {
                 // A 0/0 pair is reported as "not connected to router". Every other non-success
-                // pair is reported as a generic query failure. Both are flagged as business
+                // pair is reported as a generic query failure. Both are flagged as error
                 // messages, and success is not.
                 if (frame.Data[0] == 0 && frame.Data[1] == 0)
                 {
@@ -296,7 +296,7 @@ namespace DebugHelper.WiFi.BLL
                 msg = SingletonInfo.GetInstance().globalresdic["RIFM"].ToString()
             };
             // Any status other than 1 replaces the default "RIFM" text with the failure message
-            // and marks it as business type. Status 1 keeps the default text.
+            // and marks it as an error. Status 1 keeps the default text.
             if (frame.Data[0] != 1)
             {
                 frameMsg.msgType = MsgType.Error;

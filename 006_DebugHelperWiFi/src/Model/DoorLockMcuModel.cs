@@ -74,7 +74,7 @@ namespace DebugHelper.WiFi.Model
         /// </summary>
         public SelectType SelectedType
         {
-            // SelectedType starts as SelectType.Loop.
+            // SelectedType starts as SelectType.All.
             get => _selectedType;
             set
             {

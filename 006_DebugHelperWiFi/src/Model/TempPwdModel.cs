@@ -19,7 +19,7 @@ namespace DebugHelper.WiFi.Model
         public string PasswordNo { get; set; }
 
         /// <summary>
-        /// 生效次数：0为不限次数
+        /// 生效次数
         /// </summary>
         public int EffectiveTimes { get; set; }
 

@@ -22,8 +22,8 @@ namespace DebugHelper.WiFi.View
         /// </summary>
         public void LoadControl()
         {
-            // DataContext is set from outside, so it can still be null or another type when this
-            // runs; then nothing is wired and only a warning is logged.
+            // When DataContext is not a LowPowerCloudViewModel, nothing is wired and only a
+            // warning is logged.
             var dataContext = DataContext as LowPowerCloudViewModel;
             if (dataContext == null)
             {

@@ -224,7 +224,7 @@ namespace DebugHelper.WiFi.ViewModel
             // later connection.
             if (!doorLockBLL.McuSever.ConnectEntity.IsOpen)
                 return;
-            // Plain data-point reports always go out as immediate and unpacked. Timed or packed
+            // Plain data-point reports always go out as Normal, with no time. Timed or record
             // reports arrive through ReportRecordInfo instead.
             ReportDpInfo(dpInfo.Cast<DPCmdInfo>().ToList(), doorLockBLL.ReportCmd, (int)WiFiDoorLockDpTimeType.None, DpDataType.Normal);
         }

@@ -132,7 +132,7 @@ namespace DebugHelper.WiFi.ViewModel
         }
         /// <summary>
         /// Rebuilds every result and error list in the current language while keeping each previous
-        /// selection by key; on first run the defaults are Successful, SerialPortError and 0,
+        /// selection by key; on first run the defaults are Success, NoSsid and 0,
         /// falling back to the first entry when the key is missing, which requires each list to be
         /// non-empty.
         /// </summary>

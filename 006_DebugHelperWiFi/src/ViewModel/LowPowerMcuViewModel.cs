@@ -170,7 +170,7 @@ namespace DebugHelper.WiFi.ViewModel
 
         /// <summary>
         /// Reports are dropped silently while the port is closed; ordinary reports carry no time
-        /// type and use DT_02.
+        /// type and use Normal.
         /// </summary>
         void ReportNormalInfo(ObservableCollection<DPCmdInfo> dpInfo)
         {

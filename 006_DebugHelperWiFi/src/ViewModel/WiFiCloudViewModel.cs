@@ -78,7 +78,7 @@ namespace DebugHelper.WiFi.ViewModel
         private void InitDevNetStatus()
         {
             // The current key is read before the list is rebuilt, so the user's choice survives a
-            // rebuild such as a language switch. With no earlier choice, CloudStatus is the
+            // rebuild such as a language switch. With no earlier choice, ConnectedCloud is the
             // default.
             var ret = this.DataModel.DevNetStatus == null ? DevNetStatus.ConnectedCloud : this.DataModel.DevNetStatus.Key;
             this.DataModel.DevNetStatusList = base.GetDevNetStatusList();
@@ -181,7 +181,7 @@ namespace DebugHelper.WiFi.ViewModel
         {
             var ret = this.DataModel.OpenTransStreamResult == null ? StreamResultType.Success : this.DataModel.OpenTransStreamResult.Key;
             // The open and end lists are built with false and the transfer list with true. All
-            // three fall back to OpenTransStreamSucceeded when nothing is selected yet.
+            // three fall back to Success when nothing is selected yet.
             this.DataModel.OpenTransStreamResultList = base.GetTransStreamResultList(false);
             this.DataModel.OpenTransStreamResult = this.DataModel.OpenTransStreamResultList.FirstOrDefault(p => p.Key == ret) ?? this.DataModel.OpenTransStreamResultList[0];
         }

@@ -389,7 +389,7 @@ namespace DebugHelper.WiFi.ViewModel
         /// <param name="cmdInfo"></param>
         private void ReportCmd(DPCmdInfo cmdInfo)
         {
-            // The "Data_2" report type is sent with transfer parameter 0x22. Every other type is
+            // The SyncModel report type is sent with transfer parameter 0x22. Every other type is
             // sent with 0x07.
             byte tranPara = WifiMcuModel.ReportType.Key == ReportModel.SyncModel ? (byte)0x22 : (byte)0x07;
             wifiMcuBLL.ReportCmd(cmdInfo, tranPara);
@@ -441,7 +441,7 @@ namespace DebugHelper.WiFi.ViewModel
                 WifiMcuModel.NetConnectTypesList = new ObservableCollection<ComboBoxInfoModel<NetConnectType>>();
             }
             // The selected key is kept across rebuilding the list so a language change does not
-            // reset the user's choice. With nothing selected, it falls back to DefaultPower.
+            // reset the user's choice. With nothing selected, it falls back to Default.
             var selectKey = NetConnectType.Default;
             if (WifiMcuModel.NetConnectType != null)
             {
