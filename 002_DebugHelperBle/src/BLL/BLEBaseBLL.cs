@@ -123,13 +123,13 @@ namespace DebugHelper.Ble.BLL
         }
 
         /// <summary>
-        /// Builds a dp report payload: transparent data goes out unchanged, otherwise a time flag
-        /// byte comes first (1 normal, 3 Unix followed by ASCII millisecond digits, 2 otherwise)
+        /// Builds a dp report payload: normal data is sent as is, record data gets a time flag
+        /// byte first (1 module time, 3 MCU time followed by ASCII millisecond digits, 2 no time)
         /// and then the dp bytes.
         /// </summary>
         protected byte[] GetReportByte(byte[] bytes,DebugHelper.Common.Enum.DpDataType dType, DebugHelper.Common.Enum.BleDoorLockDpTimeType tType)
         {
-            //透传
+            //普通DP格式
             if (dType == DebugHelper.Common.Enum.DpDataType.Normal)
                 return bytes;
 

@@ -249,7 +249,7 @@ namespace DebugHelper.Ble.BLL
         private void GetModelWorkModule(BLEDoorLockFrame frame)
         {
             string s = "";
-            // An empty payload means pass-through mode; otherwise the first two bytes are the LED
+            // An empty payload means MCUandModule mode; otherwise the first two bytes are the LED
             // and reset GPIO numbers.
             if (frame.Data.Length == 0)
             {
@@ -284,7 +284,7 @@ namespace DebugHelper.Ble.BLL
         public void sendModelWorkModule()
         {
             byte arrlist = 0;
-            // Stays 0, the pass-through value, when the status matches none of the three modes.
+            // Stays 0, the unbound value, when the status matches none of the three states.
             if (this.moduleWorkStatus == BLEModelStatus.unbind)
             {
                 arrlist = 0x00;

@@ -200,7 +200,7 @@ namespace DebugHelper.Ble.BLL
             BLEFrameMsgList.Add(msg);
             Messenger.Default.Send(msg, "BLEDoorLockMCUShowMsg");
 
-            // In normal mode the reply has an empty payload. Otherwise it carries the LED and
+            // In MCUandModule mode the reply has an empty payload; else it carries the LED and
             // reset GPIO bytes, in that order.
             if (this.BleWorkModel == ModuleWorkModel.MCUandModule)
                 BLEMcuSever.SendData((byte)0x02, (byte[])null, out BaseRsp _, Ver, null, 1, 10);
@@ -237,7 +237,7 @@ namespace DebugHelper.Ble.BLL
             //模块状态
             Messenger.Default.Send(this.moduleWorkStatus, "BLEDoorLockMcuShowWorkStatus");
 
-            // Only normal mode answers the work-status frame.
+            // Only MCUandModule mode answers the work-status frame.
             if (this.BleWorkModel == ModuleWorkModel.MCUandModule)
                 BLEMcuSever.SendData((byte)0x03, (byte[])null, out BaseRsp _, Ver, null, 1, 10);
         }
@@ -728,7 +728,7 @@ namespace DebugHelper.Ble.BLL
         /// <returns></returns>
         public bool ReportCmd(object data, DpDataType dType, int tType, string devId)
         {
-            // SYN reports go out as command 0x07, and all other types as 0xE0.
+            // Normal reports go out as command 0x07, and record reports as 0xE0.
             byte cid = dType == DpDataType.Normal ? (byte)0x07 : (byte)0xE0;
             // A DPCmdInfo is passed to SendData along with its bytes. Any other data is sent as a
             // plain byte[].
@@ -743,8 +743,8 @@ namespace DebugHelper.Ble.BLL
         /// </summary>
         private byte[] GetReportByte(byte[] bytes, DpDataType dType, BleDoorLockDpTimeType tType)
         {
-            // SYN data is sent unchanged. Other types get a time prefix: 0x01 for now, 0x03
-            // followed by the Unix time, or 0x02 otherwise.
+            // Normal data is sent as is. Record data gets a time prefix: 0x01 for module time,
+            // 0x03 followed by the MCU's Unix time, or 0x02 for no time.
             if (dType == DpDataType.Normal)
                 return bytes;
             List<byte> datalist = new List<byte>();

@@ -280,7 +280,7 @@ namespace DebugHelper.Ble.BLL
                 timestamp = Function.Gettimestamp()
             };
 
-            // This command is answered only in the wifi work mode; in any other mode an error is
+            // This command is answered only in MCUandModule mode; in any other mode an error is
             // shown and no reply is sent.
             if (DataModel.WorkModel != ModuleWorkModel.MCUandModule)
             {
@@ -1026,7 +1026,7 @@ namespace DebugHelper.Ble.BLL
 
         public bool ReportCmd(object data, DpDataType dType, int tType, string devId)
         {
-            // App data points use 0x07, and every other type uses 0xE0.
+            // Normal data points use 0x07, and record data points use 0xE0.
             byte cmd = dType == DpDataType.Normal ? (byte)0x07 : (byte)0xE0;
             if (data is DPCmdInfo)
             {

@@ -86,8 +86,8 @@ namespace DebugHelper.Ble.ViewModel
                 // The settings are cloned so that later changes made by the sender do not reach
                 // this screen.
                 sendDataSetModel = Function.Clone(msg);
-                // The test controls are shown only while the test function is disabled.
-                DataModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.DisEnable;
+                // The test controls are shown only while the test function is enabled.
+                DataModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.Enable;
             });
 
             Messenger.Default.Register<LanguageType>(this, MessengerCmd.ChangeLanguage, (msg) =>
@@ -129,7 +129,7 @@ namespace DebugHelper.Ble.ViewModel
         private void InitRealTime()
         {
             // The current key is kept so that a rebuilt list (for example after a language change)
-            // keeps the same selection. If none is selected yet, QUERY is the default.
+            // keeps the same selection. If none is selected yet, CustomTime is the default.
             var temp = DataModel.RealTime != null ? DataModel.RealTime.Key : RealTimeType.CustomTime;
             DataModel.RealTimeList = GetRealTimeList();
             // If the old key is not in the new list, the first entry is used. This assumes the

@@ -75,7 +75,7 @@ namespace DebugHelper.Ble.ViewModel
         private void InitWorkStatus()
         {
             // Keeps the selection the user already had across a rebuild of the list; on first call
-            // WorkStatus is null, so STATUS_GOBLE is the default.
+            // WorkStatus is null, so unbind is the default.
             var curStatus = DataModel.WorkStatus == null ? BLEModelStatus.unbind : DataModel.WorkStatus.Key;
             // The list is rebuilt rather than reused so its display text follows the current
             // language; the selected item must then be looked up again in the new list.

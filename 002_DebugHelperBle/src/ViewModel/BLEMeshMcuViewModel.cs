@@ -77,7 +77,7 @@ namespace DebugHelper.Ble.ViewModel
             {
                 sendDataSetModel = Function.Clone(msg);
                 // The test panel is shown only when the settings mark the test function as
-                // STATE_DIS_ON.
+                // Enable.
                 DataModel.IsShowTest = (sendDataSetModel.TestFuncStatus == EnabledState.Enable);
             });
             Messenger.Default.Register<ObservableCollection<DPCmdInfo>>(this, DataPointName + "ReportCmd", (msg) =>

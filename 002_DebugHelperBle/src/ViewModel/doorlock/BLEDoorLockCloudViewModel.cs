@@ -96,7 +96,6 @@ namespace DebugHelper.Ble.ViewModel.doorlock
             // MCU应答升级开始后传输升级包
             Messenger.Default.Register<string>(this, "BLEDoorLockCloudOtaProtocolVer", (msg) =>
             {
-                dataBLL.IsTransferringFile = true;
                 dataBLL.TransOtaFile(DataModel.EveryPackageSize);
             });
             Messenger.Default.Register<List<string>>(this, MessengerCmd.SerialPortChange, (msg) =>
@@ -125,7 +124,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
             }
             else
             {
-                if (dataBLL.BLECloudSever != null && dataBLL.BLECloudSever.ConnectEntity.IsOpen)
+                if (dataBLL.BLECloudSever.ConnectEntity.IsOpen)
                 {
                     dataBLL.BLECloudSever.Stop();
                 }
@@ -220,7 +219,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
         {
             if (!isStart)
             {
-                if (serialPortModel == null || !serialPortModel.comPortstate)
+                if (!serialPortModel.comPortstate)
                 {
                     Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["OpenPort"].ToString(), MessengerCmd.SendCommonMessageShow);
                     return;
@@ -272,7 +271,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
                 Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["SchemaWn"].ToString(), MessengerCmd.SendCommonMessageShow);
                 return;
             }
-            if (string.IsNullOrEmpty(dataPoint?.Pro_Key))
+            if (string.IsNullOrEmpty(dataPoint.Pro_Key))
             {
                 Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["ProKeyNull"].ToString(), MessengerCmd.SendCommonMessageShow);
                 dataPoint = null;

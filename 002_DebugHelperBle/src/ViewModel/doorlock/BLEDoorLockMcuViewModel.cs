@@ -122,7 +122,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
             }
             else
             {
-                if (dataBLL.BLEMcuSever != null && dataBLL.BLEMcuSever.ConnectEntity.IsOpen)
+                if (dataBLL.BLEMcuSever.ConnectEntity.IsOpen)
                 {
                     dataBLL.BLEMcuSever.Stop();
                 }
@@ -138,7 +138,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
 
         private void ReportNormalInfo(ObservableCollection<DPCmdInfo> dpInfo)
         {
-            if (dataBLL.BLEMcuSever == null || !dataBLL.BLEMcuSever.ConnectEntity.IsOpen)
+            if (!dataBLL.BLEMcuSever.ConnectEntity.IsOpen)
             {
                 return;
             }
@@ -147,7 +147,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
 
         private void ReportRecordInfo(ReportDpInfo<BleDoorLockDpTimeType> model)
         {
-            if (dataBLL.BLEMcuSever == null || !dataBLL.BLEMcuSever.ConnectEntity.IsOpen)
+            if (!dataBLL.BLEMcuSever.ConnectEntity.IsOpen)
             {
                 return;
             }
@@ -156,7 +156,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
 
         private void SendHexCmd(List<byte[]> msg)
         {
-            if (dataBLL.BLEMcuSever == null || !dataBLL.BLEMcuSever.ConnectEntity.IsOpen)
+            if (!dataBLL.BLEMcuSever.ConnectEntity.IsOpen)
             {
                 return;
             }
@@ -219,14 +219,14 @@ namespace DebugHelper.Ble.ViewModel.doorlock
         private RelayCommand _unlockPasswordCommand;
         public RelayCommand UnlockPasswordCommand
         {
-            get { return _unlockPasswordCommand ?? new RelayCommand(() => dataBLL.unlockPassword(DataModel.openPassword ?? "")); }
+            get { return _unlockPasswordCommand ?? new RelayCommand(() => dataBLL.unlockPassword(DataModel.openPassword)); }
             set { _unlockPasswordCommand = value; }
         }
 
         private RelayCommand _unlockDyPasswordCommand;
         public RelayCommand UnlockDyPasswordCommand
         {
-            get { return _unlockDyPasswordCommand ?? new RelayCommand(() => dataBLL.unlockDyPassword(DataModel.openDyPassword ?? "")); }
+            get { return _unlockDyPasswordCommand ?? new RelayCommand(() => dataBLL.unlockDyPassword(DataModel.openDyPassword)); }
             set { _unlockDyPasswordCommand = value; }
         }
 
@@ -234,7 +234,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
         {
             if (!isStart)
             {
-                if (serialPortModel == null || !serialPortModel.comPortstate)
+                if (!serialPortModel.comPortstate)
                 {
                     Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["OpenPort"].ToString(), MessengerCmd.SendCommonMessageShow);
                     return;
@@ -286,7 +286,7 @@ namespace DebugHelper.Ble.ViewModel.doorlock
                 Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["SchemaWn"].ToString(), MessengerCmd.SendCommonMessageShow);
                 return;
             }
-            if (string.IsNullOrEmpty(dataPoint?.Pro_Key))
+            if (string.IsNullOrEmpty(dataPoint.Pro_Key))
             {
                 Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["ProKeyNull"].ToString(), MessengerCmd.SendCommonMessageShow);
                 dataPoint = null;
