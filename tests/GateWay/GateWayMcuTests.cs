@@ -179,6 +179,18 @@ namespace DebugHelper.Tests.GateWay
         }
 
         [Fact]
+        public void UpgradeStartIsAnsweredWithThePacketSizeCodeTheModuleSideReads()
+        {
+            // GateWayCloudBLL reads the code as 0=256, 1=512, 2=1024, 3=128 bytes.
+            bll.DataModel.MainUpgradeEveryLen = new ComboBoxInfoModel<GetPackageSize> { Key = GetPackageSize.Byte512 };
+            modem.Send(Frame(0, 0x1D, new byte[] { 0, 0, 4, 0 }));
+
+            var answer = Read(modem);
+            Assert.Equal(0x1D, answer.Cmd);
+            Assert.Equal(new byte[] { 0x01 }, answer.Data);
+        }
+
+        [Fact]
         public void UnknownCommandIsShownWithoutAnswer()
         {
             modem.Send(Frame(0, 0x70));

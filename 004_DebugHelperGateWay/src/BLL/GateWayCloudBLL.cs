@@ -923,7 +923,7 @@ namespace DebugHelper.GateWay.BLL
             // The second byte is the RSSI, raised to 0 if negative, on success. On failure it is
             // the error code.
             src[1] = DataModel.FuncResult.Key == ResultType.Success ? (byte)(DataModel.RssiValue < 0 ? 0 : DataModel.RssiValue) : (byte)DataModel.FuncError.Key;
-            //发送0x21
+            //发送0x15
             PortSever.SendData((byte)GateWayGroup.CMD_REPORT_FUNC_TEST, src, out brsp, portVer);
         }
 

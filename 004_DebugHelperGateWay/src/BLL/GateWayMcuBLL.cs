@@ -322,7 +322,7 @@ namespace DebugHelper.GateWay.BLL
             };
             Messenger.Default.Send(vm, "GateWayMCUShowMsg");
 
-            // QuickStart replies with an empty payload; custom mode sends the LED and reset-key
+            // MCUandModule replies with an empty payload; custom mode sends the LED and reset-key
             // port/pin as 4 bytes in that order.
             if (gatewayModuleWorkModel == ModuleWorkModel.MCUandModule)
             {
@@ -1470,7 +1470,7 @@ namespace DebugHelper.GateWay.BLL
         }
         public void Update()
         {
-            // Single mode sends All=0 with the checked SubIds and updates only those local
+            // NotAll sends All=0 with the checked SubIds and updates only those local
             // entries; otherwise it sends All=1 and updates every sub-device.
             var time = new SubDevNetStatusInfo { State = (int)DataModel.NetConnectStatus };
             if (DataModel.SelectedType == SelectType.NotAll)

@@ -27,7 +27,7 @@ namespace DebugHelper.GateWay.BLL
         public bool SendData(byte[] bytes)
         {
             // Raw bytes go into bareData rather than Data because there is no frame to show. The
-            // entry is marked WAIT since no reply is awaited here.
+            // entry is marked Send; no reply is awaited here.
             GateWayFrameMsg msg = new GateWayFrameMsg
             {
                 bareData = bytes,

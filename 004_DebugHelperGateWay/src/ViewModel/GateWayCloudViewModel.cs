@@ -150,7 +150,7 @@ namespace DebugHelper.GateWay.ViewModel
         {
             // The current selection's key is read before the list is rebuilt, so a language change
             // keeps the same choice with new display text. Before anything is selected it falls
-            // back to UnBind, and to the first item if that key is missing from the new list.
+            // back to None, and to the first item if that key is missing from the new list.
             DevNetStatus status= DataModel.DevNetStatus != null ? DataModel.DevNetStatus.Key : DevNetStatus.None;
             DataModel.DevNetStatusList = GetDevNetStatusList();
             DataModel.DevNetStatus = DataModel.DevNetStatusList.FirstOrDefault(p => p.Key == status) == null ? DataModel.DevNetStatusList[0] : DataModel.DevNetStatusList.FirstOrDefault(p => p.Key == status);
@@ -161,7 +161,7 @@ namespace DebugHelper.GateWay.ViewModel
         private void InitResultData()
         {
             // The same keep-the-selection rule applies to both lists: the selected result type
-            // (default Failure) and error type (default NoError) are read before the lists are
+            // (default Fail) and error type (default NoSsid) are read before the lists are
             // replaced, then selected again by key.
             ResultType type = DataModel.FuncResult != null ? DataModel.FuncResult.Key : ResultType.Fail;
             DataModel.FuncResultList?.Clear();

@@ -65,7 +65,7 @@ namespace DebugHelper.GateWay.ViewModel
         private void InitMainUpgradeEveryLen()
         {
             // Re-running keeps the previously chosen size by key. The first run defaults to
-            // Size64, and the fallback index 1 needs at least two entries.
+            // Byte256, and the fallback index 1 needs at least two entries.
             var key = gatewayMcuModel.MainUpgradeEveryLen?.Key ?? GetPackageSize.Byte256;
             gatewayMcuModel.MainUpgradeEveryLenList = GetEveryPackageSizeList(true);
             gatewayMcuModel.MainUpgradeEveryLen = gatewayMcuModel.MainUpgradeEveryLenList.FirstOrDefault(p => p.Key == key) ?? gatewayMcuModel.MainUpgradeEveryLenList[1];
@@ -87,7 +87,7 @@ namespace DebugHelper.GateWay.ViewModel
         private void InitSubDevType()
         {
             // Re-running keeps the chosen type by key while the list is rebuilt. The first run
-            // defaults to Wifi.
+            // defaults to Other.
             var type = gatewayMcuModel.SubDevType?.Key ?? SubDevType.Other;
             gatewayMcuModel.SubDevTypeList = GetSubDevTypeList();
             gatewayMcuModel.SubDevType = gatewayMcuModel.SubDevTypeList.FirstOrDefault(p => p.Key == type) ?? gatewayMcuModel.SubDevTypeList[0];

@@ -1,4 +1,5 @@
 using DebugHelper.NB.ViewModel;
+using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Controls;
 
 namespace DebugHelper.NB.View
@@ -25,7 +26,7 @@ namespace DebugHelper.NB.View
 
         public void UnloadedControl()
         {
-            (DataContext as NBMcuViewModel)?.UnRegister();
+            Messenger.Default.Unregister(DataContext);
         }
     }
 }

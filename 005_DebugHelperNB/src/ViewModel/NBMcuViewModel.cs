@@ -88,11 +88,6 @@ namespace DebugHelper.NB.ViewModel
             });
         }
 
-        public void UnRegister()
-        {
-            Messenger.Default.Unregister(this);
-        }
-
         #region command
         RelayCommand _startCommand;
         public RelayCommand StartCommand { get => _startCommand ?? (new RelayCommand(() => Start())); set => _startCommand = value; }
