@@ -19,14 +19,14 @@ namespace CloudStub
     public class CloudServer : IDisposable
     {
         /// <summary>The key the library signs and encrypts with.</summary>
-        public const string DefaultKey = "YOUR_AES_KEY_16B";
+        private const string DefaultKey = "YOUR_AES_KEY_16B";
 
         private static readonly string[] Refused = { "s.pt.dev.authorize", "s.pt.dev.validate", "s.pt.dev.secure.auth" };
         private readonly HttpListener listener = new HttpListener();
         private readonly string key;
         private readonly Dictionary<string, Func<JObject, object>> actions;
 
-        public int Port { get; }
+        private int Port { get; }
         /// <summary>The address to hand to CalrebexCloudIf.SetUrlSftVer(..., loginUrl).</summary>
         public string Url => "http://127.0.0.1:" + Port + "/pt.json?";
         /// <summary>The file served at FileUrl and offered by the upgrade check, as version FileVersion.</summary>

@@ -7,16 +7,16 @@ namespace Steamworks
 {
     public struct CSteamID
     {
-        public ulong m_SteamID;
+        private readonly ulong steamID;
 
         public CSteamID(ulong steamID)
         {
-            m_SteamID = steamID;
+            this.steamID = steamID;
         }
 
         public override string ToString()
         {
-            return m_SteamID.ToString();
+            return steamID.ToString();
         }
     }
 

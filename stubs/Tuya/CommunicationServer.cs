@@ -186,7 +186,7 @@ namespace Tuya.Module
 
         /// <summary>
         /// Sends the request up to sendTimes times, each time waiting receiveRetryTimes times
-        /// retryInterval x 10 ms for a frame that matches responsePattern. Gives false, and a null
+        /// retryInterval ms for a frame that matches responsePattern. Gives false, and a null
         /// response, when none came.
         /// </summary>
         public bool SendWaitFrame<TReq, TRsp>(TReq request, TRsp responsePattern, out TRsp response, int sendTimes, int receiveRetryTimes, int retryInterval)
@@ -197,7 +197,7 @@ namespace Tuya.Module
             byte[] bytes = request.ConvertFrameToBytes().ToArray();
             for (int i = 0; i < sendTimes && server.DataHandler.SendNoWait(bytes, 1); i++)
             {
-                if (waiter.Arrived.WaitOne(receiveRetryTimes * retryInterval * 10))
+                if (waiter.Arrived.WaitOne(receiveRetryTimes * retryInterval))
                     break;
             }
             lock (listeners)

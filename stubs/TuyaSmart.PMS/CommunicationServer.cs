@@ -43,8 +43,7 @@ namespace TuyaSmart.PMS.Modules
         /// </summary>
         public bool SendWaitFrame<T>(T sendFrame, int receiveRetryTimes, int retryInterval, T frameWaited, out T frameReceive)
         {
-            // The serial-frame stand-in counts its wait in tens of ms.
-            return server.FrameHandler.SendWaitFrame(sendFrame, frameWaited, out frameReceive, 1, 1, (receiveRetryTimes * retryInterval + 9) / 10);
+            return server.FrameHandler.SendWaitFrame(sendFrame, frameWaited, out frameReceive, 1, receiveRetryTimes, retryInterval);
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using ComFunction.ZigbeeCom;
 using DebugHelper.Tests.Helpers;
 using TuyaSmart.PMS.Modules;
 using Xunit;
+using static DebugHelper.Tests.Helpers.Frames;
 using BleCom = ComFunction.BleCom;
 
 namespace DebugHelper.Tests.ComFunction
@@ -16,15 +17,6 @@ namespace DebugHelper.Tests.ComFunction
     /// <summary>The test plays the module on the far end of the null modem.</summary>
     public class ComServerTests
     {
-        /// <summary>55 AA, version 00, command, two-byte length, data, the sum of all before it.</summary>
-        private static byte[] Frame(byte cmd, params byte[] data)
-        {
-            var bytes = new List<byte> { 0x55, 0xAA, 0x00, cmd, (byte)(data.Length >> 8), (byte)data.Length };
-            bytes.AddRange(data);
-            bytes.Add((byte)bytes.Sum(b => b));
-            return bytes.ToArray();
-        }
-
         /// <summary>The data of an extended frame: protocol type 01, the sub-command, then the body.</summary>
         private static byte[] Ex(byte sub0, byte sub1, byte[] body) => new byte[] { 0x01, sub0, sub1 }.Concat(body).ToArray();
 
@@ -47,7 +39,7 @@ namespace DebugHelper.Tests.ComFunction
                 var server = Open<WiFiComServer>(m);
                 var call = Task.Run(() => server.GetCountryCode(out var rsp) ? rsp : null);
                 Assert.Equal(new byte[] { 0x55, 0xAA, 0x00, 0x13, 0x00, 0x00, 0x12 }, m.Receive(7));
-                m.Send(Frame(0x13, Json("{\"ret\":true,\"country\":\"CN\"}")));
+                m.Send(Frame(0x00, 0x13, Json("{\"ret\":true,\"country\":\"CN\"}")));
                 Assert.Equal("CN", (await call).Country);
                 server.Stop();
             }
@@ -60,9 +52,9 @@ namespace DebugHelper.Tests.ComFunction
             {
                 var server = Open<ZigbeeComServer>(m);
                 var call = Task.Run(() => server.ReadMAC(out var rsp) ? rsp : null);
-                byte[] request = Frame(0x01, Json("{\"mac\":\"read\"}"));
+                byte[] request = Frame(0x00, 0x01, Json("{\"mac\":\"read\"}"));
                 Assert.Equal(request, m.Receive(request.Length));
-                m.Send(Frame(0x01, Json("{\"mac\":\"A4C138000001\"}")));
+                m.Send(Frame(0x00, 0x01, Json("{\"mac\":\"A4C138000001\"}")));
                 Assert.Equal("A4C138000001", (await call).MAC);
                 server.Stop();
             }
@@ -77,7 +69,7 @@ namespace DebugHelper.Tests.ComFunction
                 var lamp = new BleCom.TestColorMixingLampReq { R = 1, G = 2, B = 3, Brightness = 4, ColorTemperature = 5 };
                 var call = Task.Run(() => server.TestColorMixingLamp(lamp, out var rsp) ? rsp : null);
                 Assert.Equal(new byte[] { 0x55, 0xAA, 0x00, 0xF0, 0x00, 0x08, 0x01, 0x00, 0x0A, 1, 2, 3, 4, 5, 0x11 }, m.Receive(15));
-                m.Send(Frame(0xF0, Ex(0x00, 0x0A, Json("{\"ret\":true}"))));
+                m.Send(Frame(0x00, 0xF0, Ex(0x00, 0x0A, Json("{\"ret\":true}"))));
                 Assert.True((await call).Ret);
                 server.Stop();
             }
@@ -90,8 +82,8 @@ namespace DebugHelper.Tests.ComFunction
             {
                 var server = Open<LinuxComServer>(m);
                 var call = Task.Run(() => server.SwitchTestMode(out var rsp) ? rsp : null);
-                Assert.Equal(Frame(0x00), m.Receive(7));
-                m.Send(Frame(0x00, Json("{\"comProtocol\":\"2.0\",\"deviceType\":\"ipc\",\"writeMac\":true}")));
+                Assert.Equal(Frame(0x00, 0x00), m.Receive(7));
+                m.Send(Frame(0x00, 0x00, Json("{\"comProtocol\":\"2.0\",\"deviceType\":\"ipc\",\"writeMac\":true}")));
                 var rsp = await call;
                 Assert.Equal("ipc", rsp.DeviceType);
                 Assert.True(rsp.WriteMac);
@@ -107,10 +99,10 @@ namespace DebugHelper.Tests.ComFunction
                 var server = Open<ZigbeeComServer>(m);
                 var keys = new List<int>();
                 var call = Task.Run(() => server.KeyTest(rsp => { keys.Add(rsp.KeyID); return keys.Count == 2 ? ReceiveControl.Break : ReceiveControl.Continue; }));
-                Assert.Equal(Frame(0x0A, 0x00), m.Receive(8));
-                m.Send(Frame(0x0A, Json("{\"keyID\":1}")));
-                m.Send(Frame(0x0A, Json("{\"keyID\":2}")));
-                m.Send(Frame(0x0A, Json("{\"keyID\":3}")));
+                Assert.Equal(Frame(0x00, 0x0A, 0x00), m.Receive(8));
+                m.Send(Frame(0x00, 0x0A, Json("{\"keyID\":1}")));
+                m.Send(Frame(0x00, 0x0A, Json("{\"keyID\":2}")));
+                m.Send(Frame(0x00, 0x0A, Json("{\"keyID\":3}")));
                 Assert.True(await call);
                 Assert.Equal(new[] { 1, 2 }, keys);
                 server.Stop();
@@ -124,11 +116,11 @@ namespace DebugHelper.Tests.ComFunction
             {
                 var server = Open<WiFiComServer>(m);
                 var call = Task.Run(() => server.SetSnValueMode(new SetSnValueReq { Sn = "A1" }, out var rsp) ? rsp : null);
-                byte[] request = Frame(0xF0, Ex(0x00, 0x0F, Json("{\"sn\":\"A1\"}")));
+                byte[] request = Frame(0x00, 0xF0, Ex(0x00, 0x0F, Json("{\"sn\":\"A1\"}")));
                 Assert.Equal(request, m.Receive(request.Length));
-                m.Send(Frame(0xF0, Ex(0x00, 0x10, Json("{\"ret\":false}"))));
-                m.Send(Frame(0x13, Json("{\"ret\":false}")));
-                m.Send(Frame(0xF0, Ex(0x00, 0x0F, Json("{\"ret\":true}"))));
+                m.Send(Frame(0x00, 0xF0, Ex(0x00, 0x10, Json("{\"ret\":false}"))));
+                m.Send(Frame(0x00, 0x13, Json("{\"ret\":false}")));
+                m.Send(Frame(0x00, 0xF0, Ex(0x00, 0x0F, Json("{\"ret\":true}"))));
                 Assert.True((await call).Ret);
                 server.Stop();
             }

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DebugHelper.Tests.Helpers
+{
+    /// <summary>The serial frame the devices write: 55 AA, version, command, two-byte length, data, the sum of all before it.</summary>
+    public static class Frames
+    {
+        public static byte[] Frame(byte version, byte cmd, params byte[] data)
+        {
+            var bytes = new List<byte> { 0x55, 0xAA, version, cmd, (byte)(data.Length >> 8), (byte)data.Length };
+            bytes.AddRange(data);
+            bytes.Add((byte)bytes.Sum(b => b));
+            return bytes.ToArray();
+        }
+    }
+}
