@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using DebugHelper.Common;
 using Xunit;
 
 namespace DebugHelper.Tests.Program
@@ -26,6 +27,10 @@ namespace DebugHelper.Tests.Program
                 .Distinct()
                 .ToList();
             Assert.NotEmpty(codeKeys);
+            // Keys the pages read through the general dictionary beside the program.
+            var dic = CommonPara.GetGeneralDictionaryModel();
+            codeKeys.AddRange(dic.NoticeDic.Concat(dic.DevNetStatus).Concat(dic.DynamicPwdCheck).Concat(dic.AdminPwdManage)
+                .Concat(dic.AdminPwdManage.SelectMany(p => p.Operation)).Select(p => p.DecCode));
 
             var zh = Keys(Path.Combine(root.FullName, "001_DebugHelper", "Language", "zh-cn.xaml"));
             var en = Keys(Path.Combine(root.FullName, "001_DebugHelper", "Language", "en-us.xaml"));

@@ -97,7 +97,7 @@ namespace DebugHelper.Common.ViewModel
         }
 
         /// <summary>
-        /// Picks the frame command from the device type. Normal devices use the report model (async
+        /// Picks the frame command from the device type. Default devices use the report model (async
         /// or sync), ZigBeeUart uses the report method (active or passive), and every other type
         /// uses the record or no-record DP type.
         /// </summary>
@@ -149,7 +149,7 @@ namespace DebugHelper.Common.ViewModel
 
         /// <summary>
         /// Time block placed before the DP bytes. Its byte count is part of the frame length field.
-        /// Normal devices and no-record DPs get no time block at all.
+        /// Default devices and no-record DPs get no time block at all.
         /// </summary>
         List<Byte> GetTimeData()
         {

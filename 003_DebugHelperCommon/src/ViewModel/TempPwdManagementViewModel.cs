@@ -28,9 +28,9 @@ namespace DebugHelper.Common.ViewModel
         }
 
         /// <summary>
-        /// 操作ID对应的名称：2创建、3删除、4修改、5冻结、6解冻
+        /// 操作ID对应的名称：2创建、3删除、4修改、5冻结、6解冻、7清空
         /// </summary>
-        private readonly Dictionary<int, string> operationDic = new Dictionary<int, string> { { 2, "Create" }, { 3, "Del" }, { 4, "Modify" }, { 5, "Freeze" }, { 6, "Unfreeze" } };
+        private readonly Dictionary<int, string> operationDic = new Dictionary<int, string> { { 2, "Create" }, { 3, "Del" }, { 4, "Modify" }, { 5, "Freeze" }, { 6, "Unfreeze" }, { 7, "Clear" } };
         private readonly Dictionary<int, string> createDic = new Dictionary<int, string> { { 0, "Fail" }, { 1, "Success" }, { 2, "Repeat" }, { 3, "Full" } };
         private readonly Dictionary<int, string> commonDic = new Dictionary<int, string> { { 0, "Fail" }, { 1, "Success" }, { 2, "NoExist" } };
 
