@@ -34,25 +34,12 @@ namespace DebugHelper.Tests.BlePages
             return Function.JsonDiserialData<DpModel>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BlePages", "Data", "ble_schema.json"));
         }
 
-        public static byte[] Frame(byte cmd, params byte[] data)
-        {
-            var bytes = new List<byte> { 0x55, 0xAA, 0x00, cmd, (byte)(data.Length >> 8), (byte)data.Length };
-            bytes.AddRange(data);
-            bytes.Add((byte)bytes.Sum(b => b));
-            return bytes.ToArray();
-        }
+        public static byte[] Frame(byte cmd, params byte[] data) => Frames.Frame(0x00, cmd, data);
 
         public void Send(byte cmd, params byte[] data) => Modem.Send(Frame(cmd, data));
 
         /// <summary>The next frame the program wrote: its command and data.</summary>
-        public (byte Cmd, byte[] Data) ReadFrame(int timeoutMs = 3000)
-        {
-            byte[] head = Modem.Receive(6, timeoutMs);
-            if (head.Length < 6)
-                return (0xFF, null);
-            byte[] rest = Modem.Receive((head[4] << 8 | head[5]) + 1, timeoutMs);
-            return (head[3], rest.Take(rest.Length - 1).ToArray());
-        }
+        public (byte Cmd, byte[] Data) ReadFrame(int timeoutMs = 3000) => Frames.Read(Modem, timeoutMs);
 
         /// <summary>The next frame with this command, skipping others.</summary>
         public byte[] Read(byte cmd)

@@ -13,5 +13,15 @@ namespace DebugHelper.Tests.Helpers
             bytes.Add((byte)bytes.Sum(b => b));
             return bytes.ToArray();
         }
+
+        /// <summary>The next frame the program wrote: its command and data (data null when none came).</summary>
+        public static (byte Cmd, byte[] Data) Read(NullModem modem, int timeoutMs = 3000)
+        {
+            byte[] head = modem.Receive(6, timeoutMs);
+            if (head.Length < 6)
+                return (0xFF, null);
+            byte[] rest = modem.Receive((head[4] << 8 | head[5]) + 1, timeoutMs);
+            return (head[3], rest.Take(rest.Length - 1).ToArray());
+        }
     }
 }

@@ -11,6 +11,7 @@ using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Msg;
 using DebugHelper.Tests.Helpers;
+using static DebugHelper.Tests.Helpers.Frames;
 using DebugHelper.WiFi.BLL;
 using DebugHelper.WiFi.Model;
 using GalaSoft.MvvmLight.Messaging;
@@ -41,14 +42,6 @@ namespace DebugHelper.Tests.WiFi
             Messenger.Default.Unregister(this);
             modem.Dispose();
             Directory.Delete(home, true);
-        }
-
-        private static byte[] Frame(byte version, byte cmd, params byte[] data)
-        {
-            var bytes = new List<byte> { 0x55, 0xAA, version, cmd, (byte)(data.Length >> 8), (byte)data.Length };
-            bytes.AddRange(data);
-            bytes.Add((byte)bytes.Sum(b => b));
-            return bytes.ToArray();
         }
 
         private static DpModel Schema()
