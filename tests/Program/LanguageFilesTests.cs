@@ -32,6 +32,13 @@ namespace DebugHelper.Tests.Program
             codeKeys.AddRange(dic.NoticeDic.Concat(dic.DevNetStatus).Concat(dic.DynamicPwdCheck).Concat(dic.AdminPwdManage)
                 .Concat(dic.AdminPwdManage.SelectMany(p => p.Operation)).Select(p => p.DecCode));
 
+            // Captions the XAML takes from the dictionary.
+            var caption = new Regex("\\{DynamicResource\\s+(\\w+)\\s*\\}");
+            codeKeys.AddRange(root.EnumerateFiles("*.xaml", SearchOption.AllDirectories)
+                .Where(f => !Regex.IsMatch(f.FullName, @"[\\/](obj|bin|\.git|Language)[\\/]"))
+                .SelectMany(f => caption.Matches(File.ReadAllText(f.FullName)).Cast<Match>())
+                .Select(m => m.Groups[1].Value));
+
             var zh = Keys(Path.Combine(root.FullName, "001_DebugHelper", "Language", "zh-cn.xaml"));
             var en = Keys(Path.Combine(root.FullName, "001_DebugHelper", "Language", "en-us.xaml"));
             Assert.Equal(zh.Count, zh.Distinct().Count());

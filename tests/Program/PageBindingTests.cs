@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Windows.Input;
+using System.Xml.Linq;
+using Xunit;
+
+namespace DebugHelper.Tests.Program
+{
+    /// <summary>
+    /// WPF does not run here and a binding to a missing name fails silently: each page control's XAML is read
+    /// against the view model its code-behind gives it, as the window would bind it.
+    /// </summary>
+    public class PageBindingTests
+    {
+        private static readonly string[] PageFolders =
+        {
+            "002_DebugHelperBle", "004_DebugHelperGateWay", "005_DebugHelperNB", "006_DebugHelperWiFi", "007_DebugHelperZigBee"
+        };
+
+        // TransFile has an empty body in the first commit; the file transfer runs through ImportFile and Download.
+        private static readonly string[] NoButton = { "WiFiCloudViewModel.TransFileCommand" };
+
+        public static IEnumerable<object[]> Controls()
+        {
+            string root = Helpers.Language.RepositoryRoot();
+            return PageFolders
+                .SelectMany(folder => Directory.EnumerateFiles(Path.Combine(root, folder, "src"), "*.xaml", SearchOption.AllDirectories))
+                .Where(xaml => ViewModelName(xaml) != null)
+                .Select(xaml => new object[] { xaml.Substring(root.Length + 1).Replace('\\', '/') });
+        }
+
+        /// <summary>The view model the code-behind creates or casts its DataContext to.</summary>
+        private static string ViewModelName(string xaml)
+        {
+            string code = xaml + ".cs";
+            if (!File.Exists(code))
+                return null;
+            var match = Regex.Match(File.ReadAllText(code), @"\b(?:new|as)\s+(\w+ViewModel)\b");
+            return match.Success ? match.Groups[1].Value : null;
+        }
+
+        [Theory]
+        [MemberData(nameof(Controls))]
+        public void ControlBindsItsViewModelsCommandsAndNamesOnlyItsMembers(string xaml)
+        {
+            string path = Path.Combine(Helpers.Language.RepositoryRoot(), xaml);
+            string name = ViewModelName(path);
+            Type viewModel = PageFolders
+                .Select(folder => Assembly.Load(Regex.Replace(folder, @"^\d+_DebugHelper", "DebugHelper.")))
+                .SelectMany(Types)
+                .Single(t => t.Name == name);
+
+            // Bindings of the control's own elements: those in templates and grid columns bind the rows' items.
+            var bindings = XDocument.Load(path).Descendants()
+                .Where(e => !e.Ancestors().Any(a => a.Name.LocalName.EndsWith("Template") || a.Name.LocalName.EndsWith(".Columns")))
+                .SelectMany(e => e.Attributes())
+                .Select(a => Regex.Match(a.Value, @"^\{Binding\s+(?:Path=)?([\w.]+)\s*[,}]"))
+                .Where(m => m.Success && !Regex.IsMatch(m.Value, "ElementName|RelativeSource|Source="))
+                .Select(m => m.Groups[1].Value)
+                .ToList();
+
+            var unknown = bindings.Where(binding => !Resolves(viewModel, binding)).ToList();
+            Assert.True(unknown.Count == 0, name + " has no " + string.Join(", ", unknown));
+
+            string codeBehind = File.ReadAllText(path + ".cs");
+            var unbound = viewModel.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType))
+                .Select(p => p.Name)
+                .Where(command => !bindings.Contains(command) && !codeBehind.Contains(command + ".Execute"))
+                .Where(command => !NoButton.Contains(name + "." + command))
+                .ToList();
+            Assert.True(unbound.Count == 0, xaml + " binds none of " + string.Join(", ", unbound));
+        }
+
+        /// <summary>The assembly's types that load without WPF (its controls do not, here).</summary>
+        private static IEnumerable<Type> Types(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
+        }
+
+        private static bool Resolves(Type type, string binding)
+        {
+            foreach (string part in binding.Split('.'))
+            {
+                var property = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == part);
+                if (property == null)
+                    return false;
+                type = property.PropertyType;
+            }
+            return true;
+        }
+    }
+}
