@@ -32,6 +32,7 @@ namespace Tuya.Module
     public class CommunicationServer
     {
         private BlockingCollection<Action> events;
+        private Thread reader;
 
         public CommunicationServer()
         {
@@ -69,14 +70,18 @@ namespace Tuya.Module
             ConnectEntity.Port = port;
             var queue = events = new BlockingCollection<Action>();
             new Thread(() => { foreach (var action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true }.Start();
-            new Thread(() => Read(port)) { IsBackground = true }.Start();
+            reader = new Thread(() => Read(port)) { IsBackground = true };
+            reader.Start();
             return true;
         }
 
+        /// <summary>Closes the port and waits for its reading thread, which would otherwise read a port opened next.</summary>
         public void Stop()
         {
             ConnectEntity.Port?.Close();
             ConnectEntity.Port = null;
+            reader?.Join();
+            reader = null;
             events?.CompleteAdding();
         }
 

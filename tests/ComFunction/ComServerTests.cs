@@ -127,6 +127,22 @@ namespace DebugHelper.Tests.ComFunction
         }
 
         [Fact]
+        public async Task ASecondServerStartedAtOnceAfterTheFirstStoppedGetsItsFirstReply()
+        {
+            using (var m = new NullModem())
+            {
+                for (int i = 0; i < 3; i++)
+                    Open<WiFiComServer>(m).Stop();
+                var server = Open<WiFiComServer>(m);
+                var call = Task.Run(() => server.GetCountryCode(out var rsp) ? rsp : null);
+                Assert.Equal(7, m.Receive(7).Length);
+                m.Send(Frame(0x00, 0x13, Json("{\"ret\":true,\"country\":\"CN\"}")));
+                Assert.Equal("CN", (await call)?.Country);
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public void AReplyThatNeverComesGivesFalseInTheTimeAsked()
         {
             using (var m = new NullModem())
