@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using DebugHelper.Common;
+using DebugHelper.Common.BLL;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
 using DebugHelper.Common.Model.Msg;
@@ -20,6 +22,7 @@ namespace DebugHelper.Tests.BlePages
     {
         public readonly NullModem Modem = new NullModem();
         private readonly List<BLEFrameMsg> shown = new List<BLEFrameMsg>();
+        private object viewModel;
 
         public BleDevice(string showToken)
         {
@@ -32,6 +35,21 @@ namespace DebugHelper.Tests.BlePages
         public static DpModel Schema()
         {
             return Function.JsonDiserialData<DpModel>(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BlePages", "Data", "ble_schema.json"));
+        }
+
+        /// <summary>What Browse (a file dialog) gives the view model's BLL: the schema.</summary>
+        public static DpModel Browse(object vm)
+        {
+            var schema = Schema();
+            ((BaseDataBLL)vm.GetType().GetField("dataBLL", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(vm)).DataPointInfo = schema;
+            return schema;
+        }
+
+        /// <summary>The port panel opens this end for a registered view model (unregistered on Dispose).</summary>
+        public void OpenPort(object vm, string portToken)
+        {
+            viewModel = vm;
+            Messenger.Default.Send(new SerialPortModel { ComPortName = new ComboboxInfoModel { Text = Modem.PortName }, BaudRate = "9600", comPortstate = true }, portToken);
         }
 
         public static byte[] Frame(byte cmd, params byte[] data) => Frames.Frame(0x00, cmd, data);
@@ -69,6 +87,8 @@ namespace DebugHelper.Tests.BlePages
         public void Dispose()
         {
             Messenger.Default.Unregister(this);
+            if (viewModel != null)
+                Messenger.Default.Unregister(viewModel);
             CommonPara.StopCommunicationServer();
             Modem.Dispose();
         }

@@ -1,45 +1,39 @@
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
-using DebugHelper.Ble.BLL;
-using DebugHelper.Ble.Model;
+using DebugHelper.Ble.ViewModel;
 using DebugHelper.Common;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
+using DebugHelper.Common.Model;
+using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 
 namespace DebugHelper.Tests.BlePages
 {
     /// <summary>
-    /// BLE general page: the MCU side (BLEMcuBLL, the tool plays the MCU) and the module side
-    /// (BLECloudBLL, the tool plays the module), each on BLESever as its view model joins them.
+    /// BLE general page: the MCU side (BLEMcuViewModel, the tool plays the MCU) and the module side
+    /// (BLECloudViewModel, the tool plays the module), each loaded and started as its control does.
     /// </summary>
     public class BleGeneralTests
     {
-        private static BLEMcuBLL StartMcu(BleDevice device)
+        private static void StartMcu(BleDevice device)
         {
-            var bll = new BLEMcuBLL { DataModel = new BLEMcuModel { ProVer = "1.2.3", HardwareVer = "1.0.0" } };
-            bll.PortSever = Function.Connect<BLESever>(device.Modem.PortName, 9600);
-            bll.PortSever.Start();
-            CommonPara.SetCommunicationServer(bll.PortSever);
-            bll.DataPointInfo = BleDevice.Schema();
-            bll.SetFramePattern("0");
-            bll.PortSever.SendMessageId = "BLEMCUShowMsg";
-            bll.Start();
-            return bll;
+            var vm = new BLEMcuViewModel { ToMainShowMsgUCId = "BLEMCUShowMsg", SerialPortName = "BleMcuPort", DataPointName = "BleMcuDp", HexSendName = "BleMcuHex", DpExceptionName = "BleMcuDpEx" };
+            vm.Register();
+            device.OpenPort(vm, "BleMcuPort");
+            BleDevice.Browse(vm);
+            vm.DataModel.ProVer = "1.2.3";
+            vm.StartCommand.Execute(null);
         }
 
-        private static BLECloudBLL StartModule(BleDevice device)
+        private static void StartModule(BleDevice device)
         {
-            var bll = new BLECloudBLL { DataModel = new BLECloudModel { ProVer = "1.0.0" } };
-            bll.PortSever = Function.Connect<BLESever>(device.Modem.PortName, 9600);
-            bll.PortSever.Start();
-            CommonPara.SetCommunicationServer(bll.PortSever);
-            bll.DataPointInfo = BleDevice.Schema();
-            bll.SetFramePattern("0");
-            bll.PortSever.SendMessageId = "BLECloudShowMsg";
-            bll.PortSever.IsMcuDebug = false;
-            bll.Start();
-            return bll;
+            var vm = new BLECloudViewModel { ToMainShowMsgUCId = "BLECloudShowMsg", SerialPortName = "BleCloudPort", DataPointName = "BleCloudDp" };
+            vm.Register();
+            device.OpenPort(vm, "BleCloudPort");
+            BleDevice.Browse(vm);
+            vm.StartCommand.Execute(null);
         }
 
         [Fact]
@@ -47,7 +41,7 @@ namespace DebugHelper.Tests.BlePages
         {
             using (var device = new BleDevice("BLEMCUShowMsg"))
             {
-                var bll = StartMcu(device);
+                StartMcu(device);
                 Assert.Equal(new byte[] { 1, 2, 3, 1, 0, 0 }, device.Read((byte)0xE9));
 
                 device.Send(0x00);
@@ -66,9 +60,10 @@ namespace DebugHelper.Tests.BlePages
                 Assert.Contains("name: Switch", shown.msg);
                 Assert.NotEqual(MsgType.Error, shown.msgType);
 
-                // the user reports DP 2 = 300
+                // the user reports DP 2 = 300 from the data-point panel
                 byte[] value = { 2, 2, 0, 4, 0, 0, 1, 0x2C };
-                System.Threading.Tasks.Task.Run(() => bll.ReportCmd(value, DpDataType.Normal, 0, ""));
+                Messenger.Default.Send(new SendDataSetModel { Dataformat = DataFormat.Combination, DataSendmode = DataSendMode.Single }, MessengerCmd.SendDataSetModelInfo);
+                Messenger.Default.Send(new ObservableCollection<DPCmdInfo> { new DPCmdInfo { DpCmdBytes = value } }, "BleMcuDpReportCmd");
                 Assert.Equal(value, device.Read((byte)0x07));
             }
         }

@@ -1,18 +1,19 @@
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
-using DebugHelper.Ble.BLL;
-using DebugHelper.Ble.Model;
+using DebugHelper.Ble.ViewModel;
 using DebugHelper.Common;
 using DebugHelper.Common.Enum;
 using DebugHelper.Common.Help;
 using DebugHelper.Common.Model;
+using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 
 namespace DebugHelper.Tests.BlePages
 {
     /// <summary>
-    /// BLE mesh page: the MCU side (BLEMeshMcuBLL) and the module side (BLEMeshCloudBLL), each on
-    /// BLESever as its view model joins them.
+    /// BLE mesh page: the MCU side (BLEMeshMcuViewModel) and the module side (BLEMeshCloudViewModel),
+    /// each loaded and started as its control does.
     /// </summary>
     public class BleMeshTests
     {
@@ -21,16 +22,11 @@ namespace DebugHelper.Tests.BlePages
         {
             using (var device = new BleDevice("BLEMeshMCUShowMsg"))
             {
-                var bll = new BLEMeshMcuBLL { DataModel = new BLEMeshMcuModel { ProVer = "1.0.0" } };
-                bll.ShowMessageId = "BLEMeshMCUShowMsg";
-                bll.PortSever = Function.Connect<BLESever>(device.Modem.PortName, 9600);
-                bll.PortSever.Start();
-                CommonPara.SetCommunicationServer(bll.PortSever);
-                bll.DataPointInfo = BleDevice.Schema();
-                bll.DataPointInfo.Dp_Data[1].CurrentVal = "300";
-                bll.SetFramePattern("0");
-                bll.PortSever.SendMessageId = "BLEMeshMCUShowMsg";
-                bll.Start();
+                var vm = new BLEMeshMcuViewModel { ToMainShowMsgUCId = "BLEMeshMCUShowMsg", SerialPortName = "MeshMcuPort", DataPointName = "MeshMcuDp", HexSendName = "MeshMcuHex", DpExceptionName = "MeshMcuDpEx" };
+                vm.Register();
+                device.OpenPort(vm, "MeshMcuPort");
+                BleDevice.Browse(vm).Dp_Data[1].CurrentVal = "300";
+                vm.StartCommand.Execute(null);
 
                 device.Send(0x00);
                 Assert.Equal(new byte[] { 0 }, device.Read((byte)0x00));
@@ -57,30 +53,25 @@ namespace DebugHelper.Tests.BlePages
         {
             using (var device = new BleDevice("BLEMeshCloudShowMsg"))
             {
-                var model = new BLEMeshCloudModel { ProVer = "1.0.0" };
-                model.WorkStatus = new ComboBoxInfoModel<BLEModelStatus> { Key = BLEModelStatus.bindConnect };
-                var bll = new BLEMeshCloudBLL { DataModel = model };
-                bll.ShowMessageId = "BLEMeshCloudShowMsg";
-                bll.PortSever = Function.Connect<BLESever>(device.Modem.PortName, 9600);
-                bll.PortSever.Start();
-                CommonPara.SetCommunicationServer(bll.PortSever);
-                bll.DataPointInfo = BleDevice.Schema();
-                bll.SetFramePattern("0");
-                bll.PortSever.SendMessageId = "BLEMeshCloudShowMsg";
-                bll.PortSever.IsMcuDebug = false;
-                bll.Start();
+                var vm = new BLEMeshCloudViewModel { ToMainShowMsgUCId = "BLEMeshCloudShowMsg", SerialPortName = "MeshCloudPort", DataPointName = "MeshCloudDp" };
+                vm.Register();
+                device.OpenPort(vm, "MeshCloudPort");
+                BleDevice.Browse(vm);
+                vm.DataModel.WorkStatus = vm.DataModel.WorkStatusList.Last();
+                vm.StartCommand.Execute(null);
                 Assert.Empty(device.Read((byte)0x00));
                 Assert.Empty(device.Read((byte)0x01));
 
                 device.Send(0x01, Encoding.ASCII.GetBytes("blekey011.0.0"));
                 Assert.Equal(new byte[] { 2 }, device.Read((byte)0x03));
-                Assert.True(model.IsCanFunc);
+                Assert.True(vm.DataModel.IsCanFunc);
 
                 // the MCU's report that does not fit the schema is shown as an error
                 device.Send(0x07, 2, 2, 0, 1, 5);
                 Assert.Equal(MsgType.Error, device.Shown(m => m.Data?.CMD[0] == 0x07 && m.state == DataState.Receive).msgType);
 
-                System.Threading.Tasks.Task.Run(() => bll.SendDpInfo(new byte[] { 1, 1, 0, 1, 1 }, ""));
+                Messenger.Default.Send(new SendDataSetModel { Dataformat = DataFormat.Combination, DataSendmode = DataSendMode.Single }, MessengerCmd.SendDataSetModelInfo);
+                Messenger.Default.Send(new ObservableCollection<DPCmdInfo> { new DPCmdInfo { DpCmdBytes = new byte[] { 1, 1, 0, 1, 1 } } }, "MeshCloudDpReportCmd");
                 Assert.Equal(new byte[] { 1, 1, 0, 1, 1 }, device.Read((byte)0x06));
             }
         }

@@ -42,6 +42,7 @@ namespace DebugHelper.Ble.ViewModel
         {
             DataModel = new BLECloudModel();
             DataModel.ProVer = "1.0.0";
+            DataModel.Version = "0";
             // The BLL works on this same DataModel instance, so values it writes show up on the
             // screen without copying.
             dataBLL.DataModel = DataModel;

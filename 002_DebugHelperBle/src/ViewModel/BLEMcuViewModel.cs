@@ -50,6 +50,7 @@ namespace DebugHelper.Ble.ViewModel
         {
             DataModel = new BLEMcuModel();
             DataModel.ProVer = "1.0.0";
+            DataModel.Version = "0";
             DataModel.HardwareVer = "1.0.0";
             DataModel.MaxSinglePackageLen = "200";
             DataModel.OtaMaxLen = "100";

@@ -65,6 +65,7 @@ namespace DebugHelper.Ble.ViewModel
         {
             DataModel = new BLEMeshCloudModel();
             DataModel.ProVer = "1.0.0";
+            DataModel.Version = "0";
             dataBLL.DataModel = DataModel;
             InitDataSet(null);
             InitWorkStatus();

@@ -57,6 +57,7 @@ namespace DebugHelper.Ble.ViewModel
         {
             DataModel = new BLEMeshMcuModel();
             DataModel.ProVer = "1.0.0";
+            DataModel.Version = "0";
             dataBLL.DataModel = DataModel;
             InitDataSet(DataModel);
         }
