@@ -179,7 +179,7 @@ namespace DebugHelper.Tests.GateWay
         }
 
         [Fact]
-        public void UpgradeStartIsAnsweredWithThePacketSizeCodeTheModuleSideReads()
+        public void UpgradeStartIsAnsweredWithThePacketSizeCodeTheModuleSideReadsAndItsEndShown()
         {
             // GateWayCloudBLL reads the code as 0=256, 1=512, 2=1024, 3=128 bytes.
             bll.DataModel.MainUpgradeEveryLen = new ComboBoxInfoModel<GetPackageSize> { Key = GetPackageSize.Byte512 };
@@ -188,6 +188,11 @@ namespace DebugHelper.Tests.GateWay
             var answer = Read(modem);
             Assert.Equal(0x1D, answer.Cmd);
             Assert.Equal(new byte[] { 0x01 }, answer.Data);
+
+            // The packet at the announced size ends the upgrade; the message list shows only GateWayFrameMsg.
+            modem.Send(Frame(0, 0x1E, new byte[] { 0, 0, 4, 0, 0xAB }));
+            Assert.Equal(0x1E, Read(modem).Cmd);
+            Assert.NotNull(Shown((string)text["GateWay_MCUUpgradeFinish"]));
         }
 
         [Fact]

@@ -1108,7 +1108,7 @@ namespace DebugHelper.GateWay.BLL
             // an integer string before packets arrive.
             if (findex >= int.Parse(DataModel.MainFileSize))
             {
-                Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["GateWay_MCUUpgradeFinish"].ToString(), "GateWayMCUShowMsg");
+                Messenger.Default.Send(new GateWayFrameMsg() { msg = SingletonInfo.GetInstance().globalresdic["GateWay_MCUUpgradeFinish"].ToString(), state = DataState.Receive, timestamp = Function.Gettimestamp() }, "GateWayMCUShowMsg");
                 DataModel.ProVer = DataModel.ProVer_Upagde;
                 ProVer_Cur = DataModel.ProVer;
             }
@@ -1215,7 +1215,7 @@ namespace DebugHelper.GateWay.BLL
             // found, and on the model, so a later 0x21 query reports the upgraded version.
             if (findex >= int.Parse(DataModel.SubFileSize))
             {
-                Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["GateWay_MCUUpgradeFinish"].ToString(), "GateWayMCUShowMsg");
+                Messenger.Default.Send(new GateWayFrameMsg() { msg = SingletonInfo.GetInstance().globalresdic["GateWay_MCUUpgradeFinish"].ToString(), state = DataState.Receive, timestamp = Function.Gettimestamp() }, "GateWayMCUShowMsg");
                 var t = DataModel.subdevicesDPList.FirstOrDefault(p => p.subid == sub_id);
                 if (t != null) t.Ver = DataModel.SubDevUpgradeVersion;
                 DataModel.SubDevVersion = DataModel.SubDevUpgradeVersion;
