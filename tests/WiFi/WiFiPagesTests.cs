@@ -14,6 +14,7 @@ using DebugHelper.Tests.Helpers;
 using static DebugHelper.Tests.Helpers.Frames;
 using DebugHelper.WiFi.BLL;
 using DebugHelper.WiFi.Model;
+using DebugHelper.WiFi.ViewModel;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 
@@ -29,6 +30,7 @@ namespace DebugHelper.Tests.WiFi
         private readonly NullModem modem = new NullModem();
         private readonly List<WiFiFrameMsg> shown = new List<WiFiFrameMsg>();
         private Tuya.Module.CommunicationServer server;
+        private WiFiCloudViewModel cloud;
 
         public WiFiPagesTests()
         {
@@ -40,6 +42,7 @@ namespace DebugHelper.Tests.WiFi
         {
             server?.Stop();
             Messenger.Default.Unregister(this);
+            Messenger.Default.Unregister(cloud);
             modem.Dispose();
             Directory.Delete(home, true);
         }
@@ -93,18 +96,26 @@ namespace DebugHelper.Tests.WiFi
 
         private static byte[] Json(string text) => Encoding.UTF8.GetBytes(text);
 
+        /// <summary>The general module side as WiFiCloudUC joins it: names, Register, the port opened by the serial-port message, Start.</summary>
+        private Task StartModuleSide()
+        {
+            cloud = new ViewModelLocator().Cloud;
+            cloud.SerialPortName = "WiFiCloudSerialPortUC";
+            cloud.ToMainShowMsgUCId = "WiFiCloudShowMsg";
+            cloud.DataPointName = "WiFiCloudDataPointUC";
+            cloud.Register();
+            Messenger.Default.Register<WiFiFrameMsg>(this, "WiFiCloudShowMsg", m => { lock (shown) shown.Add(m); });
+            Messenger.Default.Send(new SerialPortModel { ComPortName = new ComboboxInfoModel { Text = modem.PortName }, BaudRate = "9600", comPortstate = true }, "WiFiCloudSerialPortUC");
+            server = Function.Connect<WiFiSever>(modem.PortName, 9600);
+            var start = Task.Run(() => cloud.StartCommand.Execute(null));
+            Expect(Frame(0, 0x00));
+            return start;
+        }
+
         [Fact]
         public void GeneralModuleSideBeatsQueriesTheMcuAndAnswersItsProductInfoWithTheNetStatus()
         {
-            var model = new WiFiCloudModel { Version = "0", DevNetStatus = new ComboBoxInfoModel<DevNetStatus> { Key = DevNetStatus.ConnectedCloud } };
-            var bll = new WiFiCloudBLL { DataModel = model, ShowMessageId = "WiFiCloudShowMsg", SerialPortName = modem.PortName };
-            bll.PortSever = Open<WiFiSever>("WiFiCloudShowMsg");
-            bll.SetFramePattern(model.Version);
-            bll.PortSever.SendMessageId = "WiFiCloudShowMsg";
-            bll.PortSever.IsMcuDebug = false;
-            var start = Task.Run(() => bll.Start());
-
-            Expect(Frame(0, 0x00));
+            var start = StartModuleSide();
             modem.Send(Frame(3, 0x00, 0x00));
             WaitShown(m => m.msg == SingletonInfo.GetInstance().globalresdic["BLE_Beats"].ToString());
             // the first beat after start asks for the MCU's status, then the product info
@@ -113,8 +124,21 @@ namespace DebugHelper.Tests.WiFi
             modem.Send(Frame(3, 0x01, Json("{\"p\":\"wifipid\",\"v\":\"1.0.0\",\"m\":0}")));
             Assert.Contains("PID: wifipid, Version: V1.0.0", WaitShown(m => m.msg.Contains("PID:")).msg);
             Expect(Frame(0, 0x03, (byte)DevNetStatus.ConnectedCloud));
-            Assert.True(model.IsCanFunc);
+            Assert.True(cloud.DataModel.IsCanFunc);
             start.Wait();
+        }
+
+        [Fact]
+        public void GeneralModuleSideAnswersTheWeatherRequestWithTheFieldsOfConfDataWeatherJson()
+        {
+            StartModuleSide().Wait();
+            Expect(Frame(0, 0x01));
+
+            // the MCU opens the weather service for temp (a number in Weather.json) and condition (a text)
+            modem.Send(Frame(3, 0x20, Json("\u0006w.temp\u000bw.condition")));
+            Expect(Frame(0, 0x20, (byte)ResultType.Success, 0));
+            Expect(Frame(0, 0x21, new byte[] { 1, 6 }.Concat(Json("w.temp")).Concat(new byte[] { 0, 4, 0, 0, 0, 0, 11 })
+                .Concat(Json("w.condition")).Concat(new byte[] { 1, 3, 0xE6, 0x99, 0xB4 }).ToArray()));
         }
 
         [Fact]

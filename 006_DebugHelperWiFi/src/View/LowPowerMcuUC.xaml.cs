@@ -35,6 +35,7 @@ namespace DebugHelper.WiFi.View
             dataContext.ToMainShowMsgUCId = "WiFiLowPowerMCUShowMsg";
             dataContext.DataPointName = WiFiMcuLowPowerDataPointUC.Name;
             dataContext.SelectDataName = WiFiMcuLowPowerSelectData.Name;
+            WiFiMcuLowPowerSelectData.MessageId = dataContext.SelectDataName + "MessageId";
             dataContext.HexSendUCName = WiFiLowPowerHexSendUC.Name;
             dataContext.DpExceptionName = WiFiLowPowerDpExceptionUC.Name;
             // The hex panel's message id is the exception panel's name plus the command suffix, so

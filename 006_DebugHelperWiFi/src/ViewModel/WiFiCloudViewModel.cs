@@ -47,8 +47,10 @@ namespace DebugHelper.WiFi.ViewModel
             : base()
         {
             this.DataModel = new WiFiCloudModel();
-            // The protocol version shown starts at 1.0.0, and the packet size starts empty.
+            // The protocol version shown starts at 1.0.0, the frame version (read by Start) at 0,
+            // and the packet size starts empty.
             this.DataModel.ProVer = "1.0.0";
+            this.DataModel.Version = "0";
             this.DataModel.EveryPackageSize = "";
 		    // The option lists must be filled before base.InitDataSet runs, so every selection
 		    // already holds a valid entry.
