@@ -357,8 +357,8 @@ namespace DebugHelper.WiFi.ViewModel
         /// </summary>
         private RelayCommand _startCommand;
         /// <summary>
-        /// With no command assigned, the getter returns a new RelayCommand with canExecute false,
-        /// so the button stays disabled until a command is set.
+        /// With no command assigned, the getter returns a new RelayCommand (the second argument is
+        /// keepTargetAlive, not canExecute), so the button runs Start.
         /// </summary>
         public RelayCommand StartCommand { get { return _startCommand ?? new RelayCommand(Start, false); } set { _startCommand = value; } }
 
