@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using DebugHelper.Common;
@@ -8,6 +9,8 @@ using DebugHelper.Common.Model;
 using DebugHelper.Tests.Helpers;
 using DebugHelper.ZigBee.BLL;
 using DebugHelper.ZigBee.Model;
+using DebugHelper.ZigBee.ViewModel;
+using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 using static DebugHelper.Tests.ZigBee.ZigbeeWire;
 
@@ -39,25 +42,35 @@ namespace DebugHelper.Tests.ZigBee
         [Fact]
         public void GeneralModuleSideQueriesTheMcuAndAnswersItsDpReport()
         {
-            var model = new ZigBeeCloudModel { DevNetStatus = new ComboBoxInfoModel<ModuleNetStatus> { Key = ModuleNetStatus.Connected } };
-            var bll = new ZigBeeCloudBLL { DataModel = model, ShowMessageId = "ZigBeeCloudShowMsg", SerialPortName = modem.PortName };
-            bll.PortSever = Open<ZigBeeSever>();
-            bll.PortSever.SendMessageId = bll.ShowMessageId;
-            bll.PortSever.IsMcuDebug = false;
-            bll.DataPointInfo = Schema;
-            Task start = Task.Run(() => bll.Start());
+            // as ZigBeeCloudUC gives the view model its names and registers it when ZigbeePage loads
+            var vm = new ZigBeeCloudViewModel { SerialPortName = "ZigBeeCloudSerialPortUC", ToMainShowMsgUCId = "ZigBeeCloudShowMsg", DataPointName = "ZigBeeCloudDataPointUC" };
+            vm.Register();
+            var port = new SerialPortModel { ComPortName = new ComboboxInfoModel { Text = modem.PortName }, BaudRate = "9600", comPortstate = true };
+            try
+            {
+                Messenger.Default.Send(port, vm.SerialPortName);
+                vm.DataModel.DevNetStatus = vm.DataModel.DevNetStatusList.First(s => s.Key == ModuleNetStatus.Connected);
+                Task start = Task.Run(() => vm.StartCommand.Execute(null));
 
-            byte[] query = ReadCmd(modem, 0x01);
-            Assert.Equal(0x02, query[2]);
-            modem.Send(Frame(0x02, 0x01, Seq(query), Encoding.UTF8.GetBytes("{\"p\":\"lockpid1\",\"v\":\"1.0.0\"}")));
-            Assert.True(start.Wait(3000));
-            // the first product information is followed by the network status the page shows
-            Assert.Equal(new[] { (byte)ModuleNetStatus.Connected }, Data(ReadCmd(modem, 0x02)));
+                byte[] query = ReadCmd(modem, 0x01);
+                Assert.Equal(0x02, query[2]);
+                modem.Send(Frame(0x02, 0x01, Seq(query), Encoding.UTF8.GetBytes("{\"p\":\"lockpid1\",\"v\":\"1.0.0\"}")));
+                Assert.True(start.Wait(3000));
+                // the first product information is followed by the network status the page shows
+                Assert.Equal(new[] { (byte)ModuleNetStatus.Connected }, Data(ReadCmd(modem, 0x02)));
+                Assert.True(vm.DataModel.IsCanFunc);
 
-            modem.Send(Frame(0x02, 0x06, new byte[] { 0x00, 0x21 }, 0x26, 0x01, 0x00, 0x01, 0x01));
-            byte[] ack = ReadCmd(modem, 0x06);
-            Assert.Equal(new byte[] { 0x00, 0x21 }, Seq(ack));
-            Assert.Equal(new byte[] { 0x01 }, Data(ack));
+                modem.Send(Frame(0x02, 0x06, new byte[] { 0x00, 0x21 }, 0x26, 0x01, 0x00, 0x01, 0x01));
+                byte[] ack = ReadCmd(modem, 0x06);
+                Assert.Equal(new byte[] { 0x00, 0x21 }, Seq(ack));
+                Assert.Equal(new byte[] { 0x01 }, Data(ack));
+            }
+            finally
+            {
+                port.comPortstate = false;
+                Messenger.Default.Send(port, vm.SerialPortName);
+                Messenger.Default.Unregister(vm);
+            }
         }
 
         [Fact]
@@ -90,8 +103,13 @@ namespace DebugHelper.Tests.ZigBee
             Assert.True(start.Wait(3000));
             Assert.Equal(new byte[] { 0x02 }, Data(ReadCmd(modem, 0x06)));
 
-            modem.Send(Frame(0x03, 0x05, new byte[] { 0x00, 0x41 }, 0x26, 0x01, 0x00, 0x01, 0x01));
-            Assert.Equal(new byte[] { 0x10 }, Data(ReadCmd(modem, 0x05)));
+            // the lock's report comes after the seven zero bytes of its wake-up, which are no error
+            using (var shown = new ShownMessages(MessengerCmd.ZigBeeCloudShowMsg))
+            {
+                modem.Send(new byte[7].Concat(Frame(0x03, 0x05, new byte[] { 0x00, 0x41 }, 0x26, 0x01, 0x00, 0x01, 0x01)).ToArray());
+                Assert.Equal(new byte[] { 0x10 }, Data(ReadCmd(modem, 0x05)));
+                Assert.Null(shown.Next(m => m.msgType == MsgType.Error, 500));
+            }
         }
 
         [Fact]

@@ -158,13 +158,13 @@ namespace DebugHelper.ZigBee.BLL
         /// <param name="log"></param>
         private void RecvServerLog(object sender, ComLogInfo log)
         {
-            if (log.OpType != OperateType.Receive)
+            if (log.OpType != OperateType.Receive || log.Data.All(b => b == 0x00))
             {
                 return;
             }
 
-            // Only received traffic is checked. Each error found in the raw bytes is shown
-            // separately.
+            // Only received traffic is checked, and the wake-up's leading 0x00 bytes are no
+            // error. Each error found in the raw bytes is shown separately.
             var err = this.protocolCheck.GetErrorData(log.Data, this.Ver[0], true);
             err?.ForEach(p =>
             {

@@ -12,6 +12,7 @@ namespace DebugHelper.ZigBee.View.MCUCommon
         public ZigBeeCloudUC()
         {
             InitializeComponent();
+            this.DataContext = new ZigBeeCloudViewModel();
         }
 
         public void UnloadedControl()
