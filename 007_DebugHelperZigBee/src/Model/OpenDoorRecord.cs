@@ -23,7 +23,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _dp = value;
-                RaisePropertyChanged(() => _dp);
+                RaisePropertyChanged(() => DP);
             }
         }
         private string _time;
@@ -39,7 +39,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _time = value;
-                RaisePropertyChanged(() => _time);
+                RaisePropertyChanged(() => Time);
             }
         }
     }

@@ -24,7 +24,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _id = value;
-                RaisePropertyChanged(() => _id);
+                RaisePropertyChanged(() => ID);
             }
         }
         private string _password;
@@ -40,7 +40,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _password = value;
-                RaisePropertyChanged(() => _password); 
+                RaisePropertyChanged(() => Password); 
             }
         }
     }

@@ -27,7 +27,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _id = value;
-                RaisePropertyChanged(() => _id);
+                RaisePropertyChanged(() => ID);
             }
         }
         private string _calrebexNO;
@@ -43,7 +43,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _calrebexNO = value;
-                RaisePropertyChanged(() => _calrebexNO);
+                RaisePropertyChanged(() => calrebexNO);
             }
         }
         private string _serverNO;
@@ -59,7 +59,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _serverNO = value;
-                RaisePropertyChanged(() => _serverNO);
+                RaisePropertyChanged(() => ServerNO);
             }
         }
         private string _clockfactoryNO;
@@ -75,7 +75,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _clockfactoryNO = value;
-                RaisePropertyChanged(() => _clockfactoryNO);
+                RaisePropertyChanged(() => ClockfactoryNO);
             }
         }
         /// <summary>
@@ -95,7 +95,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _startingtime = value;
-                RaisePropertyChanged(() => _startingtime);
+                RaisePropertyChanged(() => Startingtime);
             }
         }
         private DateTime _terminaltime;
@@ -111,7 +111,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _terminaltime = value;
-                RaisePropertyChanged(() => _terminaltime);
+                RaisePropertyChanged(() => Terminaltime);
             }
         }
         /// <summary>
@@ -130,7 +130,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _isdisposable = value;
-                RaisePropertyChanged(() => _isdisposable);
+                RaisePropertyChanged(() => Isdisposable);
             }
         }
         /// <summary>
@@ -149,7 +149,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _passcode = value;
-                RaisePropertyChanged(() => _passcode);
+                RaisePropertyChanged(() => Passcode);
             }
         }
 
@@ -169,7 +169,7 @@ namespace DebugHelper.ZigBee.Model
             set
             {
                 _passcodestatus = value;
-                RaisePropertyChanged(() => _passcodestatus);
+                RaisePropertyChanged(() => Passcodestatus);
             }
         }
 
