@@ -55,16 +55,24 @@ namespace DebugHelper.Tests.Program
                 .Single(t => t.Name == name);
 
             // Bindings of the control's own elements: those in templates and grid columns bind the rows' items.
-            var bindings = XDocument.Load(path).Descendants()
+            var elements = XDocument.Load(path).Descendants()
                 .Where(e => !e.Ancestors().Any(a => a.Name.LocalName.EndsWith("Template") || a.Name.LocalName.EndsWith(".Columns")))
-                .SelectMany(e => e.Attributes())
-                .Select(a => Regex.Match(a.Value, @"^\{Binding\s+(?:Path=)?([\w.]+)\s*[,}]"))
-                .Where(m => m.Success && !Regex.IsMatch(m.Value, "ElementName|RelativeSource|Source="))
-                .Select(m => m.Groups[1].Value)
                 .ToList();
+            var bindings = elements.SelectMany(e => e.Attributes()).Select(a => Binding(a?.Value)).Where(b => b != null).ToList();
 
-            var unknown = bindings.Where(binding => !Resolves(viewModel, binding)).ToList();
+            var unknown = bindings.Where(binding => Resolve(viewModel, binding) == null).ToList();
             Assert.True(unknown.Count == 0, name + " has no " + string.Join(", ", unknown));
+
+            // A list shows its items' DisplayMemberPath and hands the picked one to SelectedItem.
+            foreach (var list in elements.Where(e => Binding((string)e.Attribute("ItemsSource")) != null))
+            {
+                Type item = Resolve(viewModel, Binding((string)list.Attribute("ItemsSource"))).GetInterfaces()
+                    .Single(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>)).GetGenericArguments()[0];
+                string shown = (string)list.Attribute("DisplayMemberPath");
+                Assert.True(shown == null || Resolve(item, shown) != null, item.Name + " has no " + shown);
+                string picked = Binding((string)list.Attribute("SelectedItem"));
+                Assert.True(picked == null || Resolve(viewModel, picked).IsAssignableFrom(item), picked + " takes no " + item.Name);
+            }
 
             string codeBehind = File.ReadAllText(path + ".cs");
             var unbound = viewModel.GetProperties(BindingFlags.Public | BindingFlags.Instance)
@@ -89,16 +97,22 @@ namespace DebugHelper.Tests.Program
             }
         }
 
-        private static bool Resolves(Type type, string binding)
+        /// <summary>The path of a plain {Binding Path}, or null.</summary>
+        private static string Binding(string value)
+        {
+            var match = Regex.Match(value ?? "", @"^\{Binding\s+(?:Path=)?([\w.]+)\s*[,}]");
+            return match.Success && !Regex.IsMatch(match.Value, "ElementName|RelativeSource|Source=") ? match.Groups[1].Value : null;
+        }
+
+        /// <summary>The type the path leads to, or null where a member is missing.</summary>
+        private static Type Resolve(Type type, string binding)
         {
             foreach (string part in binding.Split('.'))
             {
-                var property = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == part);
-                if (property == null)
-                    return false;
-                type = property.PropertyType;
+                var property = type?.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == part);
+                type = property?.PropertyType;
             }
-            return true;
+            return type;
         }
     }
 }

@@ -1132,8 +1132,8 @@ namespace DebugHelper.GateWay.ViewModel
             else
             {
                 // Start needs an open port. serialPortModel is set only by the port message, so
-                // that message must arrive before the first Start.
-                if (!serialPortModel.comPortstate)
+                // before the port is first opened there is none and the same notice is shown.
+                if (serialPortModel?.comPortstate != true)
                 {
                     Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["OpenPort"].ToString(), MessengerCmd.SendCommonMessageShow);
                     return;
