@@ -886,7 +886,7 @@ namespace DebugHelper.Ble.BLL
                 switch (dpinfo.Property.Type)
                 {
                     case "bool":
-                        byte boolvalue = (byte)((value.ToString() == "0") ? 0 : 1);
+                        byte boolvalue = (byte)((value is byte[]) ? ((((byte[])value).Length == 0 || ((byte[])value)[0] == 0) ? 0 : 1) : ((value.ToString() == "0") ? 0 : 1));
                         data[i++] = 0x01;  //0x01表示是bool类型
                         data[i++] = 0x00;
                         data[i++] = (byte)1;
@@ -894,7 +894,7 @@ namespace DebugHelper.Ble.BLL
                         break;
                     case "value":
                         //存储the dpValue in network order
-                        byte[] temParr = (value.GetType() == typeof(byte[])) ? (byte[])value : BitConverter.GetBytes(Convert.ToInt32(value));
+                        byte[] temParr = (value.GetType() == typeof(byte[])) ? ((byte[])value).Reverse().ToArray() : BitConverter.GetBytes(Convert.ToInt32(value));
                         data[i++] = 0x02;
                         data[i++] = 0x00;
                         data[i++] = (byte)(sizeof(int));
@@ -965,7 +965,7 @@ namespace DebugHelper.Ble.BLL
         private byte[] GetComByte(string str, int len)
         {
             // Buffer is sized to the string length, so it holds more bytes than there are hex
-            // pairs; the unused tail stays zero.
+            // pairs; only the filled part is returned.
             byte[] buffer = new byte[len];
             int num = 0;
             // Steps by 3 to skip the separator after each pair; both branches read the same two
@@ -981,7 +981,7 @@ namespace DebugHelper.Ble.BLL
                     buffer[num++] = Convert.ToByte(str.Substring(i, 2), 16);
                 }
             }
-            return buffer;
+            return buffer.Take(num).ToArray();
         }
 
         /// <summary>
