@@ -601,13 +601,13 @@ namespace DebugHelper.Ble.BLL
                         dpdata[j++] = 0x04;
                         dpdata[j++] = 0x00;
                         dpdata[j++] = 0x01;
-                        // A string value always sends 0, and a byte[] value sends its first byte.
-                        dpdata[j++] = (byte)((value.GetType() == typeof(string)) ? 0 : ((byte[])value)[0]);
+                        // A byte[] value sends its first byte. Any other value is converted to a byte.
+                        dpdata[j++] = (byte)((value.GetType() == typeof(byte[])) ? ((byte[])value)[0] : Convert.ToByte(value));
                         break;
                     case "bitmap":
                         // A byte[] value is sent as is. Any other value is converted to text and
                         // parsed by GetComByte.
-                        byte[] bitmap = (value.GetType() == typeof(byte[])) ? ((byte[])value) : (GetComByte(Convert.ToString(value), Convert.ToString(value).Length));
+                        byte[] bitmap = (value.GetType() == typeof(byte[])) ? ((byte[])value) : (GetComByte(Convert.ToString(value), (Convert.ToString(value).Length + 1) / 3));
                         int num = bitmap.Length;
                         dpdata[j++] = 0x05;
                         dpdata[j++] = (byte)(num / 256);
@@ -657,7 +657,7 @@ namespace DebugHelper.Ble.BLL
         /// <summary>
         /// Reads two hex digits at every third position, so "01 FF" gives 0x01 0xFF. Pairs must be
         /// separated by one character, or Substring runs past the end and throws. The array is len
-        /// long, so entries past the parsed pairs stay 0. Both branches do the same thing.
+        /// long, one byte for each pair. Both branches do the same thing.
         /// </summary>
         private byte[] GetComByte(string str, int len)
         {
