@@ -190,18 +190,17 @@ namespace DebugHelper.Common.View.Controls
         }
 
         /// <summary>
-        /// A known sub-device gets its cached data point replaced, and its previous product key is
-        /// kept so the point list is rebuilt only if that key changed. A new sub-device goes to the
-        /// front of both lists to keep them aligned.
+        /// A known sub-device gets its cached data point replaced, and the selected sub-device's
+        /// previous product key is kept so the point list is rebuilt only if that key changed. A new
+        /// sub-device goes to the front of both lists to keep them aligned.
         /// </summary>
         private void InitDevIdList(SubDevTempDpModel model)
         {
             var item = dpCacheList.FirstOrDefault(p => p.SubId == model.SubId);
-            var tempPid = "";
+            var selKey = DataPointVM.DPModel.DevId?.Key ?? "";
+            var tempPid = dpCacheList.FirstOrDefault(p => p.SubId == selKey)?.DataPoint?.Pro_Key ?? "";
             if (item != null)
             {
-                tempPid = item.DataPoint?.Pro_Key;
-
                 //缓存dp
                 item.DataPoint = Function.Clone(model.DataPoint);
             }
