@@ -251,6 +251,7 @@ namespace DebugHelper.Common.View.Controls
 
             // The dialog runs on the UI thread, and only the file write moves to a background
             // task. The notices are sent from that task.
+            List<string> saveList = new List<string>(msgList);
             Task.Run(() =>
             {
                 FileStream fs = null;
@@ -264,7 +265,7 @@ namespace DebugHelper.Common.View.Controls
                     fs.Close();
                     fs = null;
                     sw = new StreamWriter(FileDialog.FileName, true);
-                    msgList.ForEach((p) =>
+                    saveList.ForEach((p) =>
                     {
                         sw.Write(p);
                     });
