@@ -144,6 +144,7 @@ namespace DebugHelper.Common.ViewModel
                 switch (DPModel.DpCmd.DataItem.Property.Type)
                 {
                     case "bool"://Bol(1)
+                        if (DPModel.Property == null) return;
                         dpCmdList.Add(1);
                         dpCmdList.Add(0);
                         dpCmdList.Add(1);
@@ -153,6 +154,7 @@ namespace DebugHelper.Common.ViewModel
                         }
                         break;
                     case "enum"://Enum(4)
+                        if (DPModel.Property == null) return;
                         dpCmdList.Add(4);
                         dpCmdList.Add(0);
                         dpCmdList.Add(1);
@@ -162,6 +164,7 @@ namespace DebugHelper.Common.ViewModel
                         }
                         break;
                     case "value"://Value(2)
+                        if (DPModel.Property == null) return;
                         dpCmdList.Add(2);
                         dpCmdList.Add(0);
                         dpCmdList.Add(4);
@@ -290,15 +293,15 @@ namespace DebugHelper.Common.ViewModel
             int val = int.Parse(valStr.Substring(0, valStr.Length - DPModel.DpCmd.DataItem.Property.Unit.Length));
             int list = DPModel.PropertyList[DPModel.PropertyList.Count - 1].Key+1;
             DPModel.PropertyList.Clear();
-            // At Max the page starts again from Min; for example Min 0, Step 1 gives 0 to 999.
-            if (val==DPModel.DpCmd.DataItem.Property.Max)
+            // Once no further step fits within Max the page starts again from Min; for example Min 0, Step 1 gives 0 to 999.
+            if (val + DPModel.DpCmd.DataItem.Property.Step > DPModel.DpCmd.DataItem.Property.Max)
             {
                 val = 0;
                 list = 0;
                 for (int i = 0; i < EveryShowNum; i++)
                 {
-                    // This does not check for Max, so a range shorter than 1000 steps fills this
-                    // page with values past Max.
+                    // The paging button shows only for ranges of at least 1000 steps, so this page
+                    // stays within Max.
                     val = DPModel.DpCmd.DataItem.Property.Min + i * DPModel.DpCmd.DataItem.Property.Step;
                     var model = new ComboboxInfoModel_DP()
                     {
@@ -322,8 +325,8 @@ namespace DebugHelper.Common.ViewModel
             for (int i = 0; i < EveryShowNum; i++)
             {
                 val = val + DPModel.DpCmd.DataItem.Property.Step;
-                // At Max the page stops and ends short, so the next call sees Max and starts again
-                // from Min.
+                // At Max the page stops and ends short, so the next call finds no further step and
+                // starts again from Min.
                 if (val > DPModel.DpCmd.DataItem.Property.Max)
                 {
                     val = DPModel.DpCmd.DataItem.Property.Max;
