@@ -525,7 +525,7 @@ namespace DebugHelper.Common.ViewModel
         {
             ReportDpInfo<GatewayDpTimeType> reportInfo = new ReportDpInfo<GatewayDpTimeType>();
             reportInfo.DataType = DPModel.DpType.Key;
-            reportInfo.DevId = DPModel.DevId.Key;
+            reportInfo.DevId = DPModel.DevId?.Key;
             reportInfo.TimeType = DPModel.GatewayTimeType.Key;
             reportInfo.DPCmdInfoList = DPModel.DPCmdInfoList;
             Messenger.Default.Send(reportInfo, Name + "ReportExCmd");
@@ -557,9 +557,9 @@ namespace DebugHelper.Common.ViewModel
             int upIndex = DPModel.PropertyList[DPModel.PropertyList.Count - 1].Key + 1;//上次的下标
 
             DPModel.PropertyList.Clear();
-            // Once the last page has reached Max, the list wraps back to the first page starting
-            // at Min.
-            if (iTmpDataValue == DPModel.DpCmd.DataItem.Property.Max)
+            // Once the last page has reached Max, or no further step fits within Max, the list
+            // wraps back to the first page starting at Min.
+            if (iTmpDataValue == DPModel.DpCmd.DataItem.Property.Max || iTmpDataValue + DPModel.DpCmd.DataItem.Property.Step > DPModel.DpCmd.DataItem.Property.Max)
             {
                 iTmpDataValue = 0;
                 upIndex = 0;
@@ -591,8 +591,8 @@ namespace DebugHelper.Common.ViewModel
                 iTmpDataValue = iTmpDataValue + DPModel.DpCmd.DataItem.Property.Step;
                 if (iTmpDataValue > DPModel.DpCmd.DataItem.Property.Max)
                 {
-                    // Max is recorded so that the percentage reads 100% on the final page. That
-                    // final page then ends at Max, which makes the next call wrap.
+                    // Max is recorded so that the percentage reads 100% on the final page. The
+                    // next call then wraps to the first page.
                     iTmpDataValue = DPModel.DpCmd.DataItem.Property.Max;
                     break;
                 }
