@@ -91,7 +91,7 @@ namespace DebugHelper.Common.ViewModel
         {
             // Tokens are split on runs of whitespace, so each token is expected to be one byte
             // written as hex digits.
-            string[] cmds = Regex.Split(txt, @"\s+", RegexOptions.IgnoreCase);
+            string[] cmds = Regex.Split(txt.Trim(), @"\s+", RegexOptions.IgnoreCase);
             // Frames with fewer than 9 tokens are sent unchanged, only with whitespace removed;
             // this guard keeps the fixed indexes up to 8 in range.
             if (cmds.Length < 9) return string.Join("", cmds);
