@@ -1073,14 +1073,14 @@ namespace DebugHelper.Common.ViewModel
         private void InitDevIdList(SubDevTempDpModel model)
         {
             // A known sub-device only gets its data points replaced. A new one is put at the front
-            // of both the id list and the cache. The old product key is passed on so the DP list
-            // is reloaded only when it changed.
+            // of both the id list and the cache. The selected device's old product key is passed
+            // on so the DP list is reloaded only when it changed.
             var dev = dpCacheList.FirstOrDefault(p => p.SubId == model.SubId);
-            var prdKey = "";
+            var key = DpModel.DevId?.Key ?? "";
+            var prdKey = dpCacheList.FirstOrDefault(p => p.SubId == key)?.DataPoint?.Pro_Key ?? "";//记录旧的PrdKey
 
             if (dev != null)
             {//存在
-                prdKey = dev.DataPoint.Pro_Key;//记录旧的PrdKey
                 dev.DataPoint = model.DataPoint != null ? Function.Clone(model.DataPoint) : null;
             }
             else
