@@ -77,10 +77,10 @@ namespace DebugHelper.Common.ViewModel
             {
                 SendDataSet.WiFiDataFormat = SendDataSet.Dataformat == DataFormat.Combination ? "combine" : "subsection";
                 SendDataSet.TimeFlag = SendDataSet.DataSendmode == 0 ? false : true;
-                // Empty timing or interval text means 100; non-numeric text makes int.Parse throw
-                // and nothing is saved.
-                SendDataSet.DelayTimes = string.IsNullOrEmpty(SendDataSet.TimingTime) ? 100 : int.Parse(SendDataSet.TimingTime);
-                SendDataSet.IntervalTimes = string.IsNullOrEmpty(SendDataSet.IntervalTime) ? 100 : int.Parse(SendDataSet.IntervalTime);
+                // Empty or non-numeric timing or interval text means 100.
+                int delayTimes, intervalTimes;
+                SendDataSet.DelayTimes = int.TryParse(SendDataSet.TimingTime, out delayTimes) ? delayTimes : 100;
+                SendDataSet.IntervalTimes = int.TryParse(SendDataSet.IntervalTime, out intervalTimes) ? intervalTimes : 100;
                 SendDataSet.DataType = Convert.ToInt32(SendDataSet.DataCurrentType);
             }
 
