@@ -592,7 +592,7 @@ namespace DebugHelper.GateWay.ViewModel
                 {
                     break;
                 }
-                res = res + (int)aa[i];
+                res = res + (char)aa[i];
 
             }
             return res;
@@ -1252,11 +1252,11 @@ namespace DebugHelper.GateWay.ViewModel
             _gatewayMcuModel.gatewayDPList.RemoveAll(gtmodel => gtmodel.Pro_Key == gatewayMcuModel.curGatewayProkey);
             _gatewayMcuModel.gatewayProkeyList.Remove(gatewayMcuModel.curGatewayProkey);
             // Sub devices belonging to the deleted gateway key are removed from the DP list.
-            var temp = _gatewayMcuModel.subdevicesDPList.Find(sbmodel => sbmodel.mainDevicesProKey == gatewayMcuModel.curGatewayProkey);
+            var temp = _gatewayMcuModel.subdevicesDPList.FindAll(sbmodel => sbmodel.mainDevicesProKey == gatewayMcuModel.curGatewayProkey);
             _gatewayMcuModel.subdevicesDPList.RemoveAll(sbmodel => sbmodel.mainDevicesProKey == gatewayMcuModel.curGatewayProkey);
             if (temp != null)
             {
-                _gatewayMcuModel.subdevicesSubidList.Remove(temp.subid);
+                temp.ForEach(p => _gatewayMcuModel.subdevicesSubidList.Remove(p.subid));
             }
         }
 
