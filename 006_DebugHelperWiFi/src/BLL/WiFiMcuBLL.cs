@@ -1330,7 +1330,7 @@ namespace DebugHelper.WiFi.BLL
                             }
                         }
                     }
-                    index += len + 4 + (len - 1);
+                    index += len + 4;
                     break;
                 default:
                     msg.msg = SingletonInfo.GetInstance().globalresdic["ErrNumber"].ToString() + dp.Id + SingletonInfo.GetInstance().globalresdic["DpNo"].ToString() + dp.Name + SingletonInfo.GetInstance().globalresdic["DataTypeUnknown"].ToString();
@@ -1434,8 +1434,8 @@ namespace DebugHelper.WiFi.BLL
                 case "bitmap":
                     dpList.Add(0x05);
                     dpList.Add(0x00);
-                    dpList.Add((byte)(item.Property.Label.Count / 8));
-                    for (int j = 0; j < (item.Property.Label.Count / 8); j++)
+                    dpList.Add((byte)((item.Property.Label.Count + 7) / 8));
+                    for (int j = 0; j < ((item.Property.Label.Count + 7) / 8); j++)
                     {
                         dpList.Add(0x01);
                     }
