@@ -44,6 +44,8 @@ namespace DebugHelper.WiFi.View
             WiFiDpExceptionUC.SetPortVer(3);
             // Pairs with UnRegister in UnloadedControl, so each load registers once.
             wiFiMcuViewModel.Register();
+            Messenger.Default.Unregister<bool>(this, MessengerCmd.SetWiFiMcuViewAttribute);
+            this.Register();
         }
         public void UnloadedControl()
         {
