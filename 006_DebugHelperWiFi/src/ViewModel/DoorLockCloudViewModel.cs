@@ -174,8 +174,7 @@ namespace DebugHelper.WiFi.ViewModel
             // item that is no longer in the list.
             CloudModel.DevNetStatus = null;
             // The list is filled only when the general dictionary loaded. If confData is null, the
-            // list stays empty and DevNetStatus stays null, while SendDevNetStatus reads
-            // DevNetStatus.Key.
+            // list stays empty, DevNetStatus stays null and SendDevNetStatus sends nothing.
             confData?.DevNetStatus.ForEach(p =>
             {
                 ComboBoxInfoModel<int> devNetStatus = new ComboBoxInfoModel<int>();
@@ -745,6 +744,10 @@ namespace DebugHelper.WiFi.ViewModel
         private void SendDevNetStatus()
         {
             // The key of the chosen network status is sent, so an item must be selected.
+            if (CloudModel.DevNetStatus == null)
+            {
+                return;
+            }
             doorLockBLL?.SendDevNetStatus(CloudModel.DevNetStatus.Key);
         }
         #endregion
