@@ -296,9 +296,8 @@ namespace DebugHelper.WiFi.ViewModel
 
             var dataType = sendDataSetModel.WiFiDataFormat;
             // A "combine" report with the timer off is sent once, merged into a single frame, and
-            // always with transfer parameter 0x07 whatever report type is chosen. With the timer
-            // on, the "combine" branch further down repeats the merged frame and uses the report
-            // type's parameter.
+            // with the transfer parameter of the chosen report type. With the timer on, the
+            // "combine" branch further down repeats the merged frame and uses the same parameter.
             if ("combine".Equals(dataType) && !sendDataSetModel.TimeFlag)
             {
                 // The send runs on a pool task so the UI thread is not blocked. The message
@@ -313,7 +312,7 @@ namespace DebugHelper.WiFi.ViewModel
                         // and 8 bytes give one 17-byte payload in list order.
                         tempBytes = Function.MergerArray(tempBytes, item.DpCmdBytes);
                     }
-                    ReportCmd(tempBytes);
+                    ReportCmdEx(tempBytes);
                 });
                 mcuTask.Start();
                 return;
