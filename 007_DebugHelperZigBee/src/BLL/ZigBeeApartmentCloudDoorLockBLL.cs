@@ -720,9 +720,9 @@ namespace DebugHelper.ZigBee.BLL
             otaInfo.msg = SingletonInfo.GetInstance().globalresdic["Message17"].ToString();
             this.SendToShowControl(otaInfo);
             List<byte> date = new List<byte>();
-            // Two timestamps are sent, the first from DateTime.Now and the second from its
-            // ToLocalTime conversion.
-            date.AddRange(Function.CalculateUTC(DateTime.Now));
+            // Two timestamps are sent, the first the standard time from DateTime.UtcNow and the
+            // second the local time.
+            date.AddRange(Function.CalculateUTC(DateTime.UtcNow));
             date.AddRange(Function.CalculateUTC(DateTime.Now.ToLocalTime()));
             BaseRsp response;
             this.CloudSever.SendData(0x24, date.ToArray(), out response, Ver, frame.SerialNumber);
