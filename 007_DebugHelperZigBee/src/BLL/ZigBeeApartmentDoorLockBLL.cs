@@ -1491,7 +1491,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 dataPoints.Add(0x1B);
                 dataPoints.Add(0x02);
-                dataPoints.Add(0x01);
+                dataPoints.Add(0x00);
                 dataPoints.Add(0x01);
                 dataPoints.Add(0x00);
             }
