@@ -292,14 +292,15 @@ namespace DebugHelper.ZigBee.BLL
 
             byte status = 0;
             // Status 1 rejects the upgrade when the PID differs or when the offered version is not
-            // newer than the current one. Only status 0 starts a download.
+            // newer than the current one; an empty current version rejects no version. Only status
+            // 0 starts a download.
             if (pid != DataModel.Pid)
             {
                 status = 1;
                 msg.msg += "\r\n" + SingletonInfo.GetInstance().globalresdic["InconsistentPid"].ToString();
                 msg.msgType = MsgType.Error;
             }
-            else if (new Version(DataModel.ProVer) >= new Version(upVer))
+            else if (Version.TryParse(DataModel.ProVer, out Version current) && current >= new Version(upVer))
             {
                 status = 1;
                 msg.msg += "\r\n" + SingletonInfo.GetInstance().globalresdic["CurrentVerNew"].ToString();
@@ -427,10 +428,11 @@ namespace DebugHelper.ZigBee.BLL
                     //发送下一包
                     content.AddRange(frame.Data.Skip(1).Take(9));
                     content.AddRange(Function.Int32toByte(offset + dataLen));
+                    int onePackageSize = DataModel.PackageSize <= 0 ? 1 : DataModel.PackageSize;
                     // The last request is trimmed to the bytes that remain. For example, fileSize
                     // 1000, offset 900, dataLen 64 and PackageSize 64 give 1028 > 1000, so 36 is
                     // requested instead of 64.
-                    if (offset + dataLen + DataModel.PackageSize > fileSize)
+                    if (offset + dataLen + onePackageSize > fileSize)
                     {
                         // The length field is a single byte, so any remaining size above 255 would
                         // be truncated by the cast.
@@ -438,9 +440,9 @@ namespace DebugHelper.ZigBee.BLL
                     }
                     else
                     {
-                        // This uses the raw PackageSize without the clamp to at least 1 that
+                        // This uses PackageSize with the same clamp to at least 1 that
                         // applies to the first request.
-                        content.Add((byte)DataModel.PackageSize);
+                        content.Add((byte)onePackageSize);
                     }
                     // Content requests go out with serial number 0x0000 and not with the sequence
                     // of the incoming frame.
