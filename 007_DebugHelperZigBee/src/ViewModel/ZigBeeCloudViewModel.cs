@@ -157,10 +157,11 @@ namespace DebugHelper.ZigBee.ViewModel
             {
                 dataBLL.PortSever.Stop();
             }
-            // Closing the port while the loop runs resets the UI to stopped, but dataBLL.Stop is
-            // not called here, unlike Stop().
+            // Closing the port while the loop runs stops the BLL loop and resets the UI to
+            // stopped, as Stop() does.
             if (this.isStart)
             {
+                dataBLL.Stop();
                 DataModel.MainBtnName = "Start";
                 this.isStart = false;
                 DataModel.IsCanFunc = false;
