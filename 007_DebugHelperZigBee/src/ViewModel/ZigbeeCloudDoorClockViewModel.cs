@@ -1180,14 +1180,13 @@ namespace DebugHelper.ZigBee.ViewModel
             }
 
             string[] strFireVer = InputFireVer.Split('.');
-            if (strFireVer.Length != 3)
+            if (strFireVer.Length != 3 || !Version.TryParse(InputFireVer, out Version soft_version))
             {
                 Messenger.Default.Send(SingletonInfo.GetInstance().globalresdic["UpgradeVerErr"].ToString(),
                     MessengerCmd.SendCommonMessageShow);
                 return;
             }
 
-            Version soft_version = new Version(InputFireVer);
             // Version compares each part as a number, so "3.3.9" passes because 9 is less than 15.
             // "3.4.0" and "4.0.0" are rejected.
             if (soft_version > new Version("3.3.15"))
