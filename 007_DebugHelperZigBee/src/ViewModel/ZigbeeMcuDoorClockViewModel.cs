@@ -97,14 +97,14 @@ namespace DebugHelper.ZigBee.ViewModel
             Messenger.Default.Register<List<byte[]>>(this, "ZigbeeMcuDoorClockHexSend", msg =>
             {
                 // Hex frames arriving while the port is closed are dropped.
-                if (!zigbeeMcuDoorClockBll.zigbeeMcuSever.ConnectEntity.IsOpen)
+                if (zigbeeMcuDoorClockBll.zigbeeMcuSever?.ConnectEntity.IsOpen != true)
                     return;
                 SendHexCmdInfo(msg, zigbeeMcuDoorClockBll.zigbeeMcuSever.SendData);
             });
             Messenger.Default.Register<byte[]>(this, "ZigbeeMcuDoorClockDebug", SendDebugCmd);
             Messenger.Default.Register<TmpPassword>(this, "ZigbeeMcuDoorClockTmpPasswordReportCmd", msg =>
             {
-                if (!zigbeeMcuDoorClockBll.zigbeeMcuSever.ConnectEntity.IsOpen)
+                if (zigbeeMcuDoorClockBll.zigbeeMcuSever?.ConnectEntity.IsOpen != true)
                     return;
                 ThreadPool.QueueUserWorkItem(delegate
                 {
@@ -239,7 +239,7 @@ namespace DebugHelper.ZigBee.ViewModel
             //远程开锁，先验证有无此密码，有就开锁
             Messenger.Default.Register<string>(this, "ZigbeeMcuDoorClockRemotePasswordReportCmd", msg =>
             {
-                if (!zigbeeMcuDoorClockBll.zigbeeMcuSever.ConnectEntity.IsOpen)
+                if (zigbeeMcuDoorClockBll.zigbeeMcuSever?.ConnectEntity.IsOpen != true)
                     return;
 
                 // Marshalled to the UI thread the same way as temporary password reports, because
@@ -334,7 +334,7 @@ namespace DebugHelper.ZigBee.ViewModel
             else
             {
                 // Closing the port resets the same flags as Stop but does not call the BLL's Stop.
-                if (zigbeeMcuDoorClockBll.zigbeeMcuSever.ConnectEntity.IsOpen)
+                if (zigbeeMcuDoorClockBll.zigbeeMcuSever?.ConnectEntity.IsOpen == true)
                 {
                     zigbeeMcuDoorClockBll.zigbeeMcuSever.Stop();
                 }
@@ -1025,7 +1025,7 @@ namespace DebugHelper.ZigBee.ViewModel
         private void ReportCmd(ObservableCollection<DPCmdInfo> msg)
         {
             // Reports are dropped while the port is closed.
-            if (!zigbeeMcuDoorClockBll.zigbeeMcuSever.ConnectEntity.IsOpen)
+            if (zigbeeMcuDoorClockBll.zigbeeMcuSever?.ConnectEntity.IsOpen != true)
                 return;
             if (sendDataSetModel?.DataSendmode == DataSendMode.Single)
             {
