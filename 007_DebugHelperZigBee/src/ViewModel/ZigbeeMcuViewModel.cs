@@ -250,7 +250,11 @@ namespace DebugHelper.ZigBee.ViewModel
             zigbeeMcuBll.ProVer = ZigMcuModel.ProVer;
             zigbeeMcuBll.Pid = ZigMcuModel.Pid;
             // Version "2" becomes the single byte 0x02.
-            zigbeeMcuBll.Ver = new byte[] { (byte)int.Parse(ZigMcuModel.Version) };
+            if (!int.TryParse(ZigMcuModel.Version, out int version))
+            {
+                return;
+            }
+            zigbeeMcuBll.Ver = new byte[] { (byte)version };
 
             zigbeeMcuBll.Start();
             ZigMcuModel.MainBtnName = "Stop";
