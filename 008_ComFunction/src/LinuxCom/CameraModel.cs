@@ -50,6 +50,6 @@ namespace ComFunction.LinuxCom
         /// 预览URL
         /// </summary>
         [JsonProperty(PropertyName = "rtspUrl")]
-        public int RTSPUrl { get; set; }
+        public string RTSPUrl { get; set; }
     }
 }
