@@ -143,7 +143,9 @@ namespace ComFunction.WiFiCom
                 Header = new byte[] { 0x55, 0xAA },
                 Version = new byte[] { 0x00 },
                 CMD = new byte[] { cmd },
-                DataLength = reqData == null ? new byte[] { 0x00, 0x00 } : CommunicationHelper.CalculateLength(reqData.Length, 2),
+                DataLength = reqData == null ? new byte[] { 0x00, 0x03 } : CommunicationHelper.CalculateLength(reqData.Length + 3, 2),
+                ProtocolType = new byte[] { 0x01 },
+                SubCMD = subCmd,
                 Data = reqData
             };
 
@@ -310,7 +312,7 @@ namespace ComFunction.WiFiCom
         public bool ParametricFileTransfer(byte[] req, int receiveRetryTimes = 3, int retryInterval = 300)
         {
             // Success requires a first reply byte of 00.
-            if (SendData((byte)0x0C, null as byte[], out byte[] frameReceive, receiveRetryTimes, retryInterval))
+            if (SendData((byte)0x0C, req, out byte[] frameReceive, receiveRetryTimes, retryInterval))
             {
                 if (frameReceive[0] == 0x00)
                 {
@@ -435,7 +437,7 @@ namespace ComFunction.WiFiCom
         {
             // Key events arrive as several frames. The handler sees each decoded TestKeyRsp and
             // decides when to stop. The default allows 30 receive attempts, 300 ms apart.
-            return SendData((byte)0x0A, new byte[] { 0x00, 0x03 }, null as BaseReq, handler, receiveRetryTimes, retryInterval);
+            return SendData((byte)0xF0, new byte[] { 0x00, 0x03 }, null as BaseReq, handler, receiveRetryTimes, retryInterval);
         }
 
         /// <summary>
