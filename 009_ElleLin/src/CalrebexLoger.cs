@@ -19,8 +19,7 @@ namespace ElleLin
         private static string _fileName = "";
         /// <summary>
         /// Keyed by file offset, with the locked length as the value. Entries are added and never
-        /// removed, and the dictionary is not synchronized, so concurrent writers share it without
-        /// a guard.
+        /// removed, and concurrent writers access it only while holding a lock on the dictionary.
         /// </summary>
         private static Dictionary<long, long> lockDic = new Dictionary<long, long>();
 
@@ -106,7 +105,7 @@ namespace ElleLin
                         if (seekPosition >= fs.Length)
                         {
                             fs.Lock(seekPosition, dataLenth);
-                            lockDic[seekPosition] = dataLenth;
+                            lock (lockDic) { lockDic[seekPosition] = dataLenth; }
                             canLock = false;
                         }
                         else
@@ -121,9 +120,12 @@ namespace ElleLin
                         // The lock failed because another writer holds that range. Skip past the
                         // ranges recorded in lockDic. For example, a 40-byte entry recorded at
                         // offset 100 moves the next try to 140.
-                        while (lockDic.ContainsKey(seekPosition))
+                        lock (lockDic)
                         {
-                            seekPosition = seekPosition + lockDic[seekPosition];
+                            while (lockDic.ContainsKey(seekPosition))
+                            {
+                                seekPosition = seekPosition + lockDic[seekPosition];
+                            }
                         }
                     }
                 }
