@@ -353,6 +353,10 @@ namespace DebugHelper.WiFi.ViewModel
         }
         private void SendDevNetStatus()
         {
+            if (DataModel.DevNetStatus == null)
+            {
+                return;
+            }
             dataBLL?.SendDevNetStatus(DataModel.DevNetStatus.Key);
         }
 
