@@ -271,13 +271,10 @@ namespace ComFunction.LinuxCom
         public int Thresh { get; set; }
     }
 
-    /// <summary>
-    /// "rtspUrl" is read as an int, so the JSON value must be numeric to deserialize.
-    /// </summary>
     public class PreviewVideoRsp : BaseRsp
     {
         [JsonProperty("rtspUrl")]
-        public int RTSPUrl { get; set; }
+        public string RTSPUrl { get; set; }
     }
 
     public class TestIRCUTReq
