@@ -678,7 +678,7 @@ namespace DebugHelper.Ble.BLL
             {
                 dataList.Add(0x01);
             }
-            else if (new Version(DataModel.ProVer) >= new Version(otaFileVer))
+            else if (Version.TryParse(DataModel.ProVer, out Version current) && current >= new Version(otaFileVer))
             {
                 dataList.Add(0x02);
             }
