@@ -1024,10 +1024,9 @@ namespace DebugHelper.ZigBee.BLL
 
             var ret = 0;
             // The reply is 0 (accept) only when the announced version is strictly newer than
-            // DataModel.ProVer and the PID matches DataModel.Pid. Otherwise it is 1 and no chunks
-            // are requested. new Version throws on a string that is not a version, and
-            // DataReceived catches and shows that exception.
-            var currVerControlRuslt = new Version(DataModel.ProVer) < new Version(otaUpgradeVer);
+            // DataModel.ProVer, or ProVer is empty, and the PID matches DataModel.Pid. Otherwise
+            // it is 1 and no chunks are requested.
+            var currVerControlRuslt = !Version.TryParse(DataModel.ProVer, out Version current) || current < new Version(otaUpgradeVer);
             if (!currVerControlRuslt || DataModel.Pid != otaPid)
                 ret = 1;
             McuSever.SendData(0x0b,(byte)(ret),out BaseRsp rspUpgrade,Ver,frame.SerialNumber);
