@@ -1,4 +1,6 @@
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using DebugHelper.Ble.ViewModel.doorlock;
 using DebugHelper.Common;
@@ -95,6 +97,15 @@ namespace DebugHelper.Tests.BlePages
                     vm.DataModel.WorkStatus = vm.DataModel.WorkStatusList[2];
                     System.Threading.Tasks.Task.Run(() => vm.WorkStatusCommand.Execute(null));
                     Assert.Equal(new byte[] { 2 }, device.Read((byte)0x03));
+
+                    // record DPs go out time-stamped under 0xE0, each value as the panel built it
+                    ((DebugHelper.Ble.BLL.BLEDoorLockCloudBLL)typeof(BLEDoorLockCloudViewModel).GetField("dataBLL", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(vm)).dpmodel = BleDevice.Schema();
+                    Messenger.Default.Send(new SendDataSetModel { Dataformat = DataFormat.Subsection, DataSendmode = DataSendMode.Single, IntervalTime = "0" }, MessengerCmd.SendDataSetModelInfo);
+                    var count = new DPCmdInfo { DpCmdBytes = new byte[] { 12, 2, 0, 4, 0, 0, 1, 0x2C } };
+                    var alarmOff = new DPCmdInfo { DpCmdBytes = new byte[] { 13, 1, 0, 1, 0 } };
+                    Messenger.Default.Send(new ObservableCollection<DPCmdInfo> { count, alarmOff }, "DoorCloudDpReportCmd");
+                    Assert.Equal(count.DpCmdBytes, device.Read(0xE0).Skip(14));
+                    Assert.Equal(alarmOff.DpCmdBytes, device.Read(0xE0).Skip(14));
 
                     // a command the module side does not know is shown, not answered
                     device.Send(0x5A);

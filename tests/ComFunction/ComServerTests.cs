@@ -110,6 +110,24 @@ namespace DebugHelper.Tests.ComFunction
         }
 
         [Fact]
+        public async Task WiFiKeyTestSendsThePeripheralTestAndHandsOnTheKeyEvents()
+        {
+            using (var m = new NullModem())
+            {
+                var server = Open<WiFiComServer>(m);
+                var keys = new List<int>();
+                var call = Task.Run(() => server.TestKey(rsp => { keys.Add(rsp.KeyId); return keys.Count == 2 ? ReceiveControl.Break : ReceiveControl.Continue; }));
+                byte[] request = Frame(0x00, 0xF0, Ex(0x00, 0x03, new byte[0]));
+                Assert.Equal(request, m.Receive(request.Length));
+                m.Send(Frame(0x00, 0xF0, Ex(0x00, 0x03, Json("{\"keyID\":1}"))));
+                m.Send(Frame(0x00, 0xF0, Ex(0x00, 0x03, Json("{\"keyID\":2}"))));
+                Assert.True(await call);
+                Assert.Equal(new[] { 1, 2 }, keys);
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public async Task RepliesToAnotherCommandOrSubCommandAreIgnored()
         {
             using (var m = new NullModem())

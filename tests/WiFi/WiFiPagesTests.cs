@@ -55,7 +55,8 @@ namespace DebugHelper.Tests.WiFi
                 Dp_Data = new List<DpDataItem>
                 {
                     new DpDataItem { Id = 1, Name = "Switch", Mode = "rw", Type = "obj", Property = new Property { Type = "bool" } },
-                    new DpDataItem { Id = 2, Name = "Temperature", Mode = "rw", Type = "obj", Property = new Property { Type = "value", Min = 0, Max = 1000 } }
+                    new DpDataItem { Id = 2, Name = "Temperature", Mode = "rw", Type = "obj", Property = new Property { Type = "value", Min = 0, Max = 1000 } },
+                    new DpDataItem { Id = 3, Name = "Fault", Mode = "rw", Type = "obj", Property = new Property { Type = "bitmap", Label = Enumerable.Range(0, 10).Select(b => "f" + b).ToList() } }
                 }
             };
         }
@@ -159,6 +160,12 @@ namespace DebugHelper.Tests.WiFi
             modem.Send(Frame(0, 0x06, SwitchOn));
             Expect(Frame(3, 0x07, SwitchOn));
             WaitShown(m => m.msg.Contains("Switch"));
+
+            // a two-byte bitmap before DP 1: each DP is read from its own offset and answered
+            byte[] faultAndSwitch = new byte[] { 3, 5, 0, 2, 0x01, 0x02 }.Concat(SwitchOn).ToArray();
+            modem.Send(Frame(0, 0x06, faultAndSwitch));
+            Expect(Frame(3, 0x07, faultAndSwitch));
+            Expect(Frame(3, 0x07, faultAndSwitch));
 
             // the user reports DP 2 = 300
             byte[] temperature = { 2, 2, 0, 4, 0, 0, 1, 0x2C };

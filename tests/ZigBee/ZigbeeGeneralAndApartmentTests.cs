@@ -124,6 +124,10 @@ namespace DebugHelper.Tests.ZigBee
             byte[] info = Data(ReadCmd(modem, 0x01));
             Assert.Equal("{\"p\":\"lockpid1\",\"v\":\"1.0.0\"}", Encoding.UTF8.GetString(info, 0, info.Length - 1));
             Assert.Equal(0x00, info[info.Length - 1]);
+
+            // asked for lock state 3, the lock reports DP 0x1B with its one-byte value
+            modem.Send(Frame(0x03, 0x04, new byte[] { 0x00, 0x52 }, 0x20, 0x00, 0x00, 0x00, 0x03));
+            Assert.Equal(new byte[] { 0x1B, 0x02, 0x00, 0x01, 0x00 }, Data(ReadCmd(modem, 0x23)).Skip(5));
         }
 
         public void Dispose()
