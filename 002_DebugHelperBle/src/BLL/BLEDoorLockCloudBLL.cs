@@ -886,7 +886,7 @@ namespace DebugHelper.Ble.BLL
                 switch (dpinfo.Property.Type)
                 {
                     case "bool":
-                        byte boolvalue = (byte)((value is byte[]) ? ((((byte[])value).Length == 0 || ((byte[])value)[0] == 0) ? 0 : 1) : ((value.ToString() == "0") ? 0 : 1));
+                        byte boolvalue = (byte)((value is byte[] bytes) ? ((bytes.Length == 0 || bytes[0] == 0) ? 0 : 1) : ((value.ToString() == "0") ? 0 : 1));
                         data[i++] = 0x01;  //0x01表示是bool类型
                         data[i++] = 0x00;
                         data[i++] = (byte)1;

@@ -559,7 +559,7 @@ namespace DebugHelper.Common.ViewModel
             DPModel.PropertyList.Clear();
             // Once the last page has reached Max, or no further step fits within Max, the list
             // wraps back to the first page starting at Min.
-            if (iTmpDataValue == DPModel.DpCmd.DataItem.Property.Max || iTmpDataValue + DPModel.DpCmd.DataItem.Property.Step > DPModel.DpCmd.DataItem.Property.Max)
+            if (iTmpDataValue + DPModel.DpCmd.DataItem.Property.Step > DPModel.DpCmd.DataItem.Property.Max)
             {
                 iTmpDataValue = 0;
                 upIndex = 0;

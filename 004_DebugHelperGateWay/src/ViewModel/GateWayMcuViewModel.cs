@@ -1254,10 +1254,7 @@ namespace DebugHelper.GateWay.ViewModel
             // Sub devices belonging to the deleted gateway key are removed from the DP list.
             var temp = _gatewayMcuModel.subdevicesDPList.FindAll(sbmodel => sbmodel.mainDevicesProKey == gatewayMcuModel.curGatewayProkey);
             _gatewayMcuModel.subdevicesDPList.RemoveAll(sbmodel => sbmodel.mainDevicesProKey == gatewayMcuModel.curGatewayProkey);
-            if (temp != null)
-            {
-                temp.ForEach(p => _gatewayMcuModel.subdevicesSubidList.Remove(p.subid));
-            }
+            temp.ForEach(p => _gatewayMcuModel.subdevicesSubidList.Remove(p.subid));
         }
 
         private void subdevicesBrowse()
