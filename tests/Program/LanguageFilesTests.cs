@@ -39,8 +39,8 @@ namespace DebugHelper.Tests.Program
                 .SelectMany(f => caption.Matches(File.ReadAllText(f.FullName)).Cast<Match>())
                 .Select(m => m.Groups[1].Value));
 
-            var zh = Keys(Path.Combine(root.FullName, "001_DebugHelper", "Language", "zh-cn.xaml"));
-            var en = Keys(Path.Combine(root.FullName, "001_DebugHelper", "Language", "en-us.xaml"));
+            var zh = Keys(Path.Combine(root.FullName, "DebugHelper", "Language", "zh-cn.xaml"));
+            var en = Keys(Path.Combine(root.FullName, "DebugHelper", "Language", "en-us.xaml"));
             Assert.Equal(zh.Count, zh.Distinct().Count());
             Assert.Equal(zh.OrderBy(k => k), en.OrderBy(k => k));
             Assert.Empty(codeKeys.Except(zh));

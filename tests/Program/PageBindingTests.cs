@@ -18,7 +18,7 @@ namespace DebugHelper.Tests.Program
     {
         private static readonly string[] PageFolders =
         {
-            "002_DebugHelperBle", "004_DebugHelperGateWay", "005_DebugHelperNB", "006_DebugHelperWiFi", "007_DebugHelperZigBee"
+            "DebugHelper.Ble", "DebugHelper.GateWay", "DebugHelper.NB", "DebugHelper.WiFi", "DebugHelper.ZigBee"
         };
 
         // TransFile has an empty body in the first commit; the file transfer runs through ImportFile and Download.
