@@ -7,6 +7,7 @@ using ComFunction.LinuxCom;
 using ComFunction.WiFiCom;
 using ComFunction.ZigbeeCom;
 using DebugHelper.Tests.Helpers;
+using TuyaSmart.PMS.Models.CmdModels;
 using TuyaSmart.PMS.Modules;
 using Xunit;
 using static DebugHelper.Tests.Helpers.Frames;
@@ -92,6 +93,21 @@ namespace DebugHelper.Tests.ComFunction
         }
 
         [Fact]
+        public async Task LinuxLedTestSendsTheLightActionAsANumber()
+        {
+            using (var m = new NullModem())
+            {
+                var server = Open<LinuxComServer>(m);
+                var call = Task.Run(() => server.TestLED(new TestLEDReq { LightAction = TestLEDReq.LightActionType.Twinkle }, out var rsp) ? rsp : null);
+                byte[] request = Frame(0x00, (byte)LinuxCmdType.TestLED, Json("{\"lightAction\":2}"));
+                Assert.Equal(request, m.Receive(request.Length));
+                m.Send(Frame(0x00, (byte)LinuxCmdType.TestLED, Json("{\"ret\":true}")));
+                Assert.True((await call).Ret);
+                server.Stop();
+            }
+        }
+
+        [Fact]
         public async Task KeyEventsGoToTheHandlerUntilItBreaks()
         {
             using (var m = new NullModem())
@@ -123,6 +139,25 @@ namespace DebugHelper.Tests.ComFunction
                 m.Send(Frame(0x00, 0xF0, Ex(0x00, 0x03, Json("{\"keyID\":2}"))));
                 Assert.True(await call);
                 Assert.Equal(new[] { 1, 2 }, keys);
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task BleKeyTestSendsThePeripheralTestAndIsFalseWhenNoReplyCame()
+        {
+            using (var m = new NullModem())
+            {
+                var server = Open<BleCom.BleComServer>(m);
+                var keys = new List<int>();
+                var call = Task.Run(() => server.TestKey(rsp => { keys.Add(rsp.KeyId); return ReceiveControl.Break; }));
+                byte[] request = Frame(0x00, 0xF0, Ex(0x00, 0x03, new byte[0]));
+                Assert.Equal(request, m.Receive(request.Length));
+                m.Send(Frame(0x00, 0xF0, Ex(0x00, 0x03, Json("{\"keyID\":1}"))));
+                Assert.True(await call);
+                Assert.Equal(new[] { 1 }, keys);
+
+                Assert.False(server.TestKey(rsp => ReceiveControl.Break, 2, 50));
                 server.Stop();
             }
         }

@@ -119,14 +119,14 @@ namespace ComFunction.BleCom
         {
             //请求数据
             var data = req == null ? null : Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(req));
-            // This frame sets no ProtocolType or SubCMD, while the expected response frame carries
-            // both, and its length still counts the three sub-protocol bytes.
             var frameSend = new BasicFrameEx
             {
                 Header = new byte[] { 0x55, 0xaa },
                 Version = new byte[] { 0x00 },
                 CMD = new byte[] { cmd },
                 DataLength = data == null ? new byte[] { 0x00, 0x03 } : CommunicationHelper.CalculateLength(data.Length + 3, 2),//子协议类型(1) + 子命令序号(2) + 响应数据(n)    
+                ProtocolType = new byte[] { 0x01 },
+                SubCMD = subCmd,
                 Data = data
             };
             //响应数据
@@ -143,18 +143,19 @@ namespace ComFunction.BleCom
             // and a null handler stops after the first frame. Otherwise the handler's
             // ReceiveControl decides whether to keep listening, so the loop continues for as long
             // as the module keeps reporting key events.
+            bool received = false;
             FrameHandler.SendWaitMultiFrame(frameSend, receiveRetryTimes, retryInterval, frameReceive, frame =>
             {
                 if (frame == null) return ReceiveControl.Continue;
+                received = true;
                 if (handler == null) return ReceiveControl.Break;
                 // Each frame's payload is deserialized as UTF-8 JSON before it is passed to the
                 // handler.
                 var rsp = JsonConvert.DeserializeObject<TRsp>(frame.Data.ConvertByteToString());
                 return handler(rsp);
             });
-            // This always returns true. Timeouts and failures show up only through what the
-            // handler was given, not through this result.
-            return true;
+            // False when no reply came at all within the retries.
+            return received;
         }
 
         /// <summary>
@@ -295,9 +296,9 @@ namespace ComFunction.BleCom
         /// <param name="retryInterval">重试间隔，单位ms</param>
         public bool TestKey(Func<TestKeyRsp, ReceiveControl> handler, int receiveRetryTimes = 30, int retryInterval = 300)
         {
-            // Key testing uses command 0x0A with a streamed response. The 30 retries at 300 ms
-            // allow about 9 s for the operator to press keys.
-            return SendData<BaseReq, TestKeyRsp>(0x0A, new byte[] { 0x00, 0x03 }, null, handler, receiveRetryTimes, retryInterval);
+            // Key testing is peripheral test 0x00 0x03 of command 0xF0, with a streamed response.
+            // The 30 retries at 300 ms allow about 9 s for the operator to press keys.
+            return SendData<BaseReq, TestKeyRsp>(0xF0, new byte[] { 0x00, 0x03 }, null, handler, receiveRetryTimes, retryInterval);
         }
         /// <summary>
         /// 测试湿度温度传感器

@@ -118,9 +118,6 @@ namespace ComFunction.LinuxCom
 
     public class TestLEDReq
     {
-        /// <summary>
-        /// StringEnumConverter writes the member name (for example "AllOn"), not the numeric value.
-        /// </summary>
         public enum LightActionType
         {
             /// <summary>
@@ -143,7 +140,6 @@ namespace ComFunction.LinuxCom
         /// lightAction说明：0：灯亮、1：灯灭、2：灯闪烁
         /// </summary>
         [JsonProperty("lightAction")]
-        [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
         public LightActionType LightAction { get; set; }
 
     }

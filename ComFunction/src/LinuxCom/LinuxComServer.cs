@@ -116,13 +116,15 @@ namespace ComFunction.LinuxCom
             // Each received frame, or each empty wait, is passed to the callback, and the
             // ReceiveControl value it returns decides whether to keep listening. This lets one
             // command, such as key monitoring, deliver several replies.
+            bool received = false;
             FrameHandler.SendWaitMultiFrame(frame_send, receiveRetryTimes, retryInterval, frame_receive, frame =>
             {                
                 // An empty wait keeps the loop going; the number of such waits is limited by
                 // receiveRetryTimes.
                 if (frame == null)
                     return ReceiveControl.Continue;
-                else if (handler == null)
+                received = true;
+                if (handler == null)
                     return ReceiveControl.Break;
 
                 // A new response object is built for every frame, so the handler must not expect
@@ -132,9 +134,8 @@ namespace ComFunction.LinuxCom
                 // has been seen.
                 return handler(rsp);
             });
-            // Always returns true, even if no frame ever arrived, so success has to be judged from
-            // what the handler observed.
-            return true;
+            // False when no frame arrived at all.
+            return received;
         }
 
         /// <summary>

@@ -131,7 +131,7 @@ namespace ComFunction.WiFiCom
 
         /// <summary>
         /// Receives a stream of replies and lets the handler decide, for each one, whether to keep
-        /// receiving or stop. The result is always true, whatever the handler or the replies did.
+        /// receiving or stop. The result is false when no reply came at all.
         /// </summary>
         private bool SendData<TReq, TRsp>(byte cmd, byte[] subCmd, TReq req, Func<TRsp, ReceiveControl> handler, int receiveRetryTimes, int retryInterval)
         {
@@ -158,6 +158,7 @@ namespace ComFunction.WiFiCom
                 SubCMD = subCmd
             };
 
+            bool received = false;
             this.FrameHandler.SendWaitMultiFrame(
                 sendFrame, receiveRetryTimes, retryInterval, frameWaited,
                 frameReceive =>
@@ -168,6 +169,7 @@ namespace ComFunction.WiFiCom
                     {
                         return ReceiveControl.Continue;
                     }
+                    received = true;
                     // With no handler, the first reply received ends the exchange without error.
                     if (handler == null)
                     {
@@ -178,7 +180,7 @@ namespace ComFunction.WiFiCom
                     return handler(rsp);
                 }
             );
-            return true;
+            return received;
         }
         #endregion
 

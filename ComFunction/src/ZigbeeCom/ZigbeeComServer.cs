@@ -100,6 +100,7 @@ namespace ComFunction.ZigbeeCom
             };
             // This callback runs once per poll. Its ReceiveControl result tells the frame handler
             // whether to continue or stop.
+            bool received = false;
             FrameHandler.SendWaitMultiFrame(frame_send, receiveRetryTimes, retryInterval, frame_receive, frame_receive_temp =>
             {
                 // A poll with no frame keeps waiting rather than ending the exchange.
@@ -107,6 +108,7 @@ namespace ComFunction.ZigbeeCom
                 {
                     return ReceiveControl.Continue;
                 }
+                received = true;
                 // With no handler, the first matching frame ends the exchange without being
                 // parsed.
                 if (handler == null)
@@ -116,9 +118,8 @@ namespace ComFunction.ZigbeeCom
                 var rsp = JsonConvert.DeserializeObject<Rsp>(CommunicationHelper.ConvertByteToString(frame_receive_temp.Data));
                 return handler(rsp);
             });
-            // Returns true whether or not any frame arrived, so results come only through the
-            // handler.
-            return true;
+            // False when no frame arrived at all.
+            return received;
         }
         #endregion
 
