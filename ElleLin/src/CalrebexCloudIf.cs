@@ -283,7 +283,7 @@ namespace ElleLin
         where Req : BaseRequest
         where Rsp : BaseResponse
         {
-            Rsp rsp = default(Rsp);
+            Rsp rsp = Activator.CreateInstance<Rsp>();
             try
             {
                 string reqs = Newtonsoft.Json.JsonConvert.SerializeObject(ReqParas);
@@ -1243,16 +1243,22 @@ namespace ElleLin
             req.fileSize = ReqParas.fileSize;
             req.processChanged = ReqParas.processChanged;
             req.workComplete = ReqParas.workComplete;
-            DownloadTasks.Add(req);
-
-            if (DloadFileWork == null)
+            // The worker takes tasks, and lets itself go, under this lock: a task queued here is
+            // taken by the running worker, or finds none and starts one.
+            lock (DownloadTasks)
             {
-                DloadFileWork = new BackgroundWorker();
+                DownloadTasks.Add(req);
 
-                CalrebexLoger.WriteLine("start to dowork ...");
-                DloadFileWork.DoWork += DloadFileWork_DoWork;
-                DloadFileWork.WorkerReportsProgress = false;
-                DloadFileWork.WorkerSupportsCancellation = true;
+                if (DloadFileWork == null)
+                {
+                    DloadFileWork = new BackgroundWorker();
+
+                    CalrebexLoger.WriteLine("start to dowork ...");
+                    DloadFileWork.DoWork += DloadFileWork_DoWork;
+                    DloadFileWork.WorkerReportsProgress = false;
+                    DloadFileWork.WorkerSupportsCancellation = true;
+                }
+                // A request queued on a running worker is told of its progress and end too.
                 if (ReqParas.processChanged != null)
                 {
                     DloadFileWork.WorkerReportsProgress = true;
@@ -1262,9 +1268,9 @@ namespace ElleLin
                 {
                     DloadFileWork.RunWorkerCompleted += ReqParas.workComplete.Invoke;
                 }
+                if(!DloadFileWork.IsBusy)
+                    DloadFileWork.RunWorkerAsync();
             }
-            if(!DloadFileWork.IsBusy)
-                DloadFileWork.RunWorkerAsync();
 
             rsp.success = true;
             return rsp;
@@ -1274,8 +1280,18 @@ namespace ElleLin
         private void DloadFileWork_DoWork(object sender, DoWorkEventArgs e)
         {
             bool fDoneOk = false;
-            while (DownloadTasks.Count > 0)
+            while (true)
             { 
+                lock (DownloadTasks)
+                {
+                    if (DownloadTasks.Count == 0)
+                    {
+                        e.Result = fDoneOk;
+                        DloadFileWork.Dispose();
+                        DloadFileWork = null;
+                        return;
+                    }
+                }
             
                 try
                 {
@@ -1290,13 +1306,13 @@ namespace ElleLin
                     string DestinationFile = DownloadTasks[0].DestinationFile;
                     HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                     httpWebRequest.Proxy = null;
-                    HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
-                    Stream responseStream = httpWebResponse.GetResponseStream();
+                    using HttpWebResponse httpWebResponse = httpWebRequest.GetResponse() as HttpWebResponse;
+                    using Stream responseStream = httpWebResponse.GetResponseStream();
 
                     long totalDownloadedByte = httpWebResponse.ContentLength;
                    
                     long proLen = 0;
-                    Stream writeStream = new FileStream(DestinationFile, FileMode.Create);
+                    using Stream writeStream = new FileStream(DestinationFile, FileMode.Create);
                     
                     byte[] btArray = new byte[1024];
                    
@@ -1338,15 +1354,15 @@ namespace ElleLin
                         CalrebexLoger.WriteLine("file download fail.");
                         if (DloadFileWork.WorkerReportsProgress)
                             DloadFileWork.ReportProgress(90, obj);
-                        DownloadTasks.Clear();
+                        lock (DownloadTasks) DownloadTasks.Clear();
                         fDoneOk = false;
-                        break;
+                        continue;
                     }
                     obj[0] = string.Format("文件下载成功！");
                     CalrebexLoger.WriteLine("file download ok.");
                     if (DloadFileWork.WorkerReportsProgress)
                         DloadFileWork.ReportProgress(100, obj);
-                    DownloadTasks.RemoveAt(0);
+                    lock (DownloadTasks) DownloadTasks.RemoveAt(0);
                     fDoneOk = true;
 
 
@@ -1356,18 +1372,12 @@ namespace ElleLin
                 {
                    
 
-                    e.Result = false;
+                    fDoneOk = false;
                     CalrebexLoger.WriteLine("download file err:" + ex.Message);
-                    DownloadTasks.Clear();
-                    break;
+                    lock (DownloadTasks) DownloadTasks.Clear();
                 }
 
             }
-            e.Result = fDoneOk;
-            DownloadTasks.Clear();
-            DloadFileWork.Dispose();
-            DloadFileWork = null;
-
         }
         public static string MD5EncryptFile(string path)
         {

@@ -100,6 +100,44 @@ namespace DebugHelper.Tests.ElleLin
 
                 Assert.False(await Download(cloud.FileUrl, "0123456789abcdef0123456789abcdef", dest));
                 Assert.False(File.Exists(dest));
+
+                // Downloads that fail on writing free their connection, or the next one waits for it.
+                string nowhere = Path.Combine(dir, "missing", "downloaded.bin");
+                Assert.False(await Download(cloud.FileUrl, "NONE", nowhere));
+                Assert.False(await Download(cloud.FileUrl, "NONE", nowhere));
+                Assert.True(await Download(cloud.FileUrl, "NONE", dest));
+            }
+        }
+
+        [Fact]
+        public async Task ADownloadQueuedOnARunningOneIsToldOfTheQueuesFailure()
+        {
+            string file = Path.Combine(dir, "firmware.bin");
+            File.WriteAllText(file, "firmware");
+            using (var cloud = new CloudServer { FilePath = file })
+            {
+                var second = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
+                var client = new CalrebexCloudIf();
+                client.DownloadFile(new DownloadFileReqParas { url = cloud.FileUrl, md5 = "NONE", DestinationFile = Path.Combine(dir, "a.bin") });
+                client.DownloadFile(new DownloadFileReqParas { url = cloud.Url + "no-such-file", md5 = "NONE", DestinationFile = Path.Combine(dir, "b.bin"), workComplete = (s, e) => second.TrySetResult(e.Result) });
+                Assert.Same(second.Task, await Task.WhenAny(second.Task, Task.Delay(10000)));
+                Assert.False((bool)second.Task.Result);
+            }
+        }
+
+        [Fact]
+        public void AnAnswerThatDoesNotFitTheGenericCallGivesAnError()
+        {
+            string file = Path.Combine(dir, "bom.bin");
+            File.WriteAllText(file, "bom");
+            using (var cloud = new CloudServer { FilePath = file })
+            {
+                PointAt(cloud.Url);
+                // This call's result is a URL, not an upgrade result.
+                var rsp = CalrebexCloudIf.CallRemoteInterface<SoftwareVerUpgradeReqParas, SoftwareVerUpgradeRspParas>(
+                    new SoftwareVerUpgradeReqParas { softwareIdentity = "DebugHelper", softwareVersion = "1.0.0" }, "s.pt.dev.bom.download.url.get");
+                Assert.False(rsp.success);
+                Assert.NotEmpty(rsp.errorMsg);
             }
         }
 
