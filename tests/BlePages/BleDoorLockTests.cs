@@ -94,6 +94,13 @@ namespace DebugHelper.Tests.BlePages
                     device.Send(0xE6, Encoding.ASCII.GetBytes("12345679"));
                     Assert.Equal(new byte[] { 1 }, device.Read((byte)0xE6));
 
+                    // the time in milliseconds since 1970: eight bytes, high byte first
+                    device.Send(0xE1, new byte[] { 0x01 });
+                    byte[] time = device.Read((byte)0xE1);
+                    Assert.Equal(new byte[] { 0, 1 }, time.Take(2));
+                    long ms = System.BitConverter.ToInt64(time.Skip(2).Reverse().ToArray(), 0);
+                    Assert.InRange(System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - ms, -60000, 60000);
+
                     vm.DataModel.WorkStatus = vm.DataModel.WorkStatusList[2];
                     System.Threading.Tasks.Task.Run(() => vm.WorkStatusCommand.Execute(null));
                     Assert.Equal(new byte[] { 2 }, device.Read((byte)0x03));

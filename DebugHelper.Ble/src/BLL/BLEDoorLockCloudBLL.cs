@@ -570,8 +570,8 @@ namespace DebugHelper.Ble.BLL
         {
             string timeTypeStr = "";
             List<byte> byteSend = new List<byte>();
-            // Reply is a leading 0x00, then the time type echoed back, then the time bytes: 4
-            // bytes in both branches.
+            // Reply is a leading 0x00, then the time type echoed back, then the time bytes: 4 of
+            // seconds or 8 of milliseconds.
             byteSend.Add(0x00);
             byteSend.Add(frame.Data[0]);
             // Type 0x00 asks for seconds; any other value is answered in milliseconds.
@@ -609,8 +609,7 @@ namespace DebugHelper.Ble.BLL
             // Epoch is converted to local time so that subtracting it from DateTime.Now, also
             // local, gives seconds since the UTC epoch.
             DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            // Cast through long to int keeps only 32 bits; fine for seconds, but the millisecond
-            // count below wraps.
+            // Seconds fit 32 bits; the millisecond count below takes 64.
             byte[] datetime = BitConverter.GetBytes((int)(long)(DateTime.Now - time).TotalSeconds);
             // Reversed to big-endian, the order the module reads multi-byte numbers in.
             Array.Reverse(datetime);
@@ -624,7 +623,7 @@ namespace DebugHelper.Ble.BLL
         private byte[] CalculateUTC_ms()
         {
             DateTime time = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            byte[] datetime = BitConverter.GetBytes((int)(long)(DateTime.Now - time).TotalMilliseconds);
+            byte[] datetime = BitConverter.GetBytes((long)(DateTime.Now - time).TotalMilliseconds);
             Array.Reverse(datetime);
             return datetime;
         }
