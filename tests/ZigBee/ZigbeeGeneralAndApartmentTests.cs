@@ -128,6 +128,13 @@ namespace DebugHelper.Tests.ZigBee
             // asked for lock state 3, the lock reports DP 0x1B with its one-byte value
             modem.Send(Frame(0x03, 0x04, new byte[] { 0x00, 0x52 }, 0x20, 0x00, 0x00, 0x00, 0x03));
             Assert.Equal(new byte[] { 0x1B, 0x02, 0x00, 0x01, 0x00 }, Data(ReadCmd(modem, 0x23)).Skip(5));
+
+            // the module's result for a report: 01 is a timeout, not a network state
+            using (var shown = new ShownMessages(MessengerCmd.ZigBeeMCUShowMsg))
+            {
+                modem.Send(Frame(0x03, 0x05, new byte[] { 0x00, 0x53 }, 0x01));
+                Assert.NotNull(shown.Next(m => m.Data?.CMD[0] == 0x05 && m.msg == "Timed out"));
+            }
         }
 
         public void Dispose()

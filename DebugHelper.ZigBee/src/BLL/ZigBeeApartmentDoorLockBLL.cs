@@ -719,43 +719,43 @@ namespace DebugHelper.ZigBee.BLL
             {
                 //成功
                 case 0x00:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state0"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult0"].ToString();
                     break;
                 //超时
                 case 0x01:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state1"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult1"].ToString();
                     break;
                 //通讯服务器连接失败
                 case 0x02:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state2"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult2"].ToString();
                     break;
                 //通讯服务器产品ID错误
                 case 0x03:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state3"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult3"].ToString();
                     break;
                 //通讯服务器设备验证错误
                 case 0x04:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state4"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult4"].ToString();
                     break;
                 //维护中
                 case 0x05:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state5"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult5"].ToString();
                     break;
                 //OTA
                 case 0x10:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state6"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult6"].ToString();
                     break;
                 //不支持
                 case 0x20:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state7"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult7"].ToString();
                     break;
                 //Zigbee链路错误
                 case 0x40:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state8"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult8"].ToString();
                     break;
                 //主MCU串口通讯异常
                 case 0x80:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["state9"].ToString() ;
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult9"].ToString() ;
                     break;
                 //未知
                 default:
