@@ -74,8 +74,8 @@ namespace DebugHelper.WiFi.ViewModel
             {
                 // Stores a clone so later changes by the sender do not leak into this view model.
                 sendDataSetModel = Function.Clone(msg);
-                // The test panel is shown only when the test function is reported Disabled.
-                DataModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.DisEnable;
+                // The test panel is shown only when the test function is reported Enabled.
+                DataModel.IsShowTest = sendDataSetModel.TestFuncStatus == EnabledState.Enable;
             });
 
             Messenger.Default.Register<List<SourceData>>(this, SelectDataName + "MessageId", (msg) =>
