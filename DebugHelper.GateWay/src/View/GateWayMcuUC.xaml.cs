@@ -45,5 +45,15 @@ namespace DebugHelper.GateWay.View
         {
             Messenger.Default.Unregister(this.DataContext as GateWayMcuViewModel);
         }
+
+        /// <summary>
+        /// Called by the owning page on load: registers the view model again after an unload, and
+        /// only once.
+        /// </summary>
+        public void LoadedControl()
+        {
+            UnloadedControl();
+            (this.DataContext as GateWayMcuViewModel).Register();
+        }
     }
 }

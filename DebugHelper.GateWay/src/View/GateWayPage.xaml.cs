@@ -36,6 +36,7 @@ namespace DebugHelper.GateWay.View
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             GateWayCloudUC.LoadedControl(GateWayCloudShowMsg.Name);
+            GateWayMcuUC.LoadedControl();
         }
 
     }
