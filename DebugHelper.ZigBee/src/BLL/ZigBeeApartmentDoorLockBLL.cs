@@ -719,7 +719,7 @@ namespace DebugHelper.ZigBee.BLL
             {
                 //成功
                 case 0x00:
-                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["ReportResult0"].ToString();
+                    showMsg.msg = SingletonInfo.GetInstance().globalresdic["Success"].ToString();
                     break;
                 //超时
                 case 0x01:
